@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BlockFlyThrough : CameraFlyThrough
+{
+	private void AddWaypoint( GameObject ob )
+	{
+		_waypoints.Add( ob );
+	}
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+
+public class CatwalkBelow : OneWayWallOutside {
+
+	/// <summary>
+	/// A block carried by a player under the catwalk is passed so it can come up with the player.
+	/// </summary>
+	void OnTriggerStay(Collider other)
+	{
+		PlayerCarryManager pcm = other.gameObject.GetComponent<PlayerCarryManager>();
+		if(pcm != null)
+		{
+			Block block = pcm.Block;
+			if( block != null )
+			{
+				_oneWayWall.passObject(block.gameObject);
+			}
+		}
+	}
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class TurretPeonAnimations : MonoBehaviour 
+{
+	// Use this for initialization
+	private void Start()
+	{
+		animation.Stop();
+
+		// A layer above the default with additive blending lets idle add on top of other clips.
+		int priority = 2;
+
+		// idle
+		AnimationState test = animation[ "idle" ];
+		test.layer = priority;
+		test.blendMode = AnimationBlendMode.Additive;
+		test.wrapMode = WrapMode.Loop;
+	}
+}
