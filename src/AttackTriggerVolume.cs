@@ -133,18 +133,18 @@ public class AttackTriggerVolume : MonoBehaviour
             // For now, only play impact sounds for peons and cannon enemies
             if (otherObject.GetComponent<Peon>())
             {
-                Globals.PlaySound(GnomadSound.PL_HIT, _audioSource);
+                Globals.PlaySound(GnomadSound.PL_HIT, _audioSource, false);
             }
             else if (otherObject.GetComponent<CannonEnemy>())
             {
-                Globals.PlaySound(GnomadSound.PL_HITCANNON, _audioSource);
+                Globals.PlaySound(GnomadSound.PL_HITCANNON, _audioSource, false);
             }
 
             if (hitEnemy._canBeDamagedByHammer)
             {
                 // Dereferences _playerAttack unconditionally, so SetPlayerAttack must have been
                 // called before any hit lands.
-                hitEnemy.TakeDamageFromPlayer(_damageToDeal, _playerAttack.gameObject, _affectsIfDazed);
+                hitEnemy.TakeDamageFromPlayer(_damageToDeal, _playerAttack.gameObject, _affectsIfDazed, true, null);
             }
 
             if (_mover && !_mover.IsGrounded)
@@ -154,7 +154,7 @@ public class AttackTriggerVolume : MonoBehaviour
 
             if (Globals.GetStats(Stats.firemeleeability, _playerAttack.GetPlayerNumber()) != 0)
             {
-                Globals.BurnEnemy(hitEnemy.gameObject, _playerAttack.gameObject);
+                Globals.BurnEnemy(hitEnemy.gameObject, _playerAttack.gameObject, null);
             }
 
             if (_isChargeAttack)

@@ -50,6 +50,21 @@ public class BaseMaterialModifier : MonoBehaviour {
 		set{_flashingPeriodHalfLength = value;}
 	}
 
+	public void ActivateFlashing(Color color, float power, float periodHalfLength, int timesToFlash = 1){
+		// The colour to return to is only taken when no flash is running, so it is never a flash colour.
+		if (!_isFlashing){
+			_originalColor = MaterialColor;
+			_flashingTimeDelta = 0.0f;
+			_flashingIncrease = true;
+		}
+		_flashingColor = color;
+		_flashingPower = power;
+		_flashingPeriodHalfLength = periodHalfLength;
+		_timesToFlash = timesToFlash;
+		_waitingToStop = false;
+		_isFlashing = true;
+	}
+
 	protected virtual void StopGlow(){
 		MaterialColor = _originalColor;
 	}

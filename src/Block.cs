@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GnomeFu;
 
 /// <summary>
 /// A physics block that snaps to other blocks through four edge sensors, sharing one group
@@ -448,7 +447,7 @@ public class Block : MonoBehaviour
 				}
 			}
 			otherBlock.transform.position = transform.position
-				+ transform.localToWorldMatrix * directionTowards
+				+ (Vector3)(transform.localToWorldMatrix * directionTowards)
 				* _idleDistanceMultiplier;
 
 			otherBlock.transform.rotation = Quaternion.FromToRotation(Vector3.up,

@@ -89,7 +89,7 @@ public class Bow : PersistentAbility
         if (_isButtonDown && !_charged && Time.time - _buttonPressTime > _timeBeforeCharging)
         {
             _charged = true;
-            Globals.PlaySound(GnomadSound.PL_CHARGEDYNAMITE, _audioSource);
+            Globals.PlaySound(GnomadSound.PL_CHARGEDYNAMITE, _audioSource, false);
             _fireAngle = _movement.IsFacingLeft ? 180 - _defaultAngle : _defaultAngle;
             _currentAmmoSpeed = _minAmmoSpeed;
             CalculateAngles();
@@ -294,7 +294,7 @@ public class Bow : PersistentAbility
         }
 
         _animations.PlayAnimation(PlayerAnimations._bowReleaseAnimationName);
-        Globals.PlaySound(GnomadSound.PL_RELEASEDYNAMITE, _audioSource);
+        Globals.PlaySound(GnomadSound.PL_RELEASEDYNAMITE, _audioSource, false);
         // Strictly greater than, so a release exactly at the cooldown boundary does not fire. A
         // quick tap under _timeBeforeCharging still fires at _minAmmoSpeed.
         if (Time.time > _fireTime + _cooldown)
@@ -318,7 +318,7 @@ public class Bow : PersistentAbility
                 Quaternion angleDev = Quaternion.Euler(randomVec);
                 Dynamite dyn = Instantiate(_ammoPrefab, _startLocation.position + _spawnDistance * _fireOffset, _fireAngleQuat * angleDev) as Dynamite;
                 dyn.SetSpeed(_currentAmmoSpeed);
-                dyn.SetShooter(_playerNumber);
+                dyn.SetShooter(_playerNumber, null);
                 dyn.SourceBow = this;
                 _movingDynamite.Add(dyn);
                 if (Globals.GetStats(Stats.bounceability, _playerNumber) != 0)

@@ -203,7 +203,7 @@ public class CameraFlyThrough : CustomEventScript
     {
         _currentWaypoint = 0;
         // The same toggle is called again in FinishFlythrough, so the two calls must stay paired.
-        Globals.TogglePaused(-2);
+        Globals.TogglePaused(-2, true);
         _lastTime = Time.realtimeSinceStartup;
 
         _home = new GameObject("Home");
@@ -231,7 +231,7 @@ public class CameraFlyThrough : CustomEventScript
     }
     public void FinishFlythrough()
     {
-        Globals.TogglePaused(-2);
+        Globals.TogglePaused(-2, true);
         // Setting -1 stops Update from driving the camera.
         _currentWaypoint = -1;
         _scriptComplete = true;

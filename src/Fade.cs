@@ -19,6 +19,19 @@ public partial class Fade : MonoBehaviour
 
 	public delegate void FUNC();
 
+	/*
+		Fades from clear to black over fadeLength seconds, runs the function, then fades back.
+	*/
+	public void DoFade(float fadeLength, FUNC functionToRun)
+	{
+		_fadeLength = fadeLength;
+		_start = Color.clear;
+		_end = Color.black;
+		_startTime = Time.time;
+		_hasFunctionFired = false;
+		_functionToRun = functionToRun;
+	}
+
 	public void Awake()
 	{
 		// GUITexture positions are in viewport space, so 0.5, 0.5 is the screen centre; the large

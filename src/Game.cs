@@ -891,15 +891,15 @@ public class Game:MonoBehaviour{
 			}
 			
 			if(Input.GetKeyDown(KeyCode.Q)) {
-				player._profile.BuyRank(Stats.meleeRank, Stats.meleeMeter);
+				player._profile.BuyRank("meleeRank", "meleeMeter");
 			}
 			
 			if(Input.GetKeyDown(KeyCode.A)) {
-				player._profile.BuyRank(Stats.rangedRank, Stats.rangedMeter);
+				player._profile.BuyRank("rangedRank", "rangedMeter");
 			}
 			
 			if(Input.GetKeyDown(KeyCode.Z)) {
-				player._profile.BuyRank(Stats.buildRank, Stats.buildMeter);
+				player._profile.BuyRank("buildRank", "buildMeter");
 			}
 			
 			if(Input.GetKeyDown(KeyCode.LeftBracket)) {

@@ -380,7 +380,7 @@ public class Globals
 		{ 
 			if( PlayerProfile._statDefinitions[ i ]._displayCondition.GetValueStatDisplayCondition() == StatDisplayCondition.Postgame
 					|| PlayerProfile._statDefinitions[ i ]._displayCondition.GetValueStatDisplayCondition() == StatDisplayCondition.PostgameTeam
-					|| PlayerProfile._statDefinitions[ i ]._displayCondition.GetValueStatDisplayCondition() == StatDisplayCondition.None ) 
+					|| PlayerProfile._statDefinitions[ i ]._displayCondition.GetValueStatDisplayCondition() == StatDisplayCondition.Never ) 
 			{ 
 				foreach( Player p in _players.Values ) 
 				{ 

@@ -41,6 +41,21 @@ public class Glower : MonoBehaviour
 		_glowRenderer.material.SetColor(blurName, new Color(0, 0, 0, 0));
 	}
 
+	public void Glow(Color color, float strength)
+	{
+		_idealColor = color;
+		_alpha = strength;
+		_myState = GlowState.RAMP_UP;
+	}
+
+	public void InstantGlow(Color color, float strength)
+	{
+		_idealColor = color;
+		_alpha = strength;
+		_glowRamp = 1.0f;
+		_myState = GlowState.FULL_GLOW;
+	}
+
 	public void StopGlow()
 	{
 		_myState = GlowState.COOL_DOWN;

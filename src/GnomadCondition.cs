@@ -72,7 +72,7 @@ public class GnomadCondition
 			bool noActiveConditions = false;//if we get no active conditions, the no active
 			//component of the condition groups will START False by default
 			foreach (GnomadSubcondition subcon in Subconditions) {
-				if (subcon.Type == GnomadSubcondition.ConditionType.INACTIVE) {
+				if (subcon.Type == GnomadSubcondition.SubconditionType.UNDEFINED) {
 					continue;
 				} else {
 					//ON PURPOSE evaluate the subcondition first

@@ -78,13 +78,13 @@ public static class Gnomath
 				if (distance < minRadius)
 				{
 					// The player's damage handler sits on the parent of the PlayerMovement object.
-					target.transform.parent.GetComponent<PlayerKillableControls>().MonsterAttack(maxDamage, Vector3.zero);
+					target.transform.parent.GetComponent<PlayerKillableControls>().MonsterAttack(maxDamage, Vector3.zero, null);
 				}
 				else
 				{
 					float distThroughRange = (distance - minRadius) / (maxRadius - minRadius);
 					int damage = Mathf.RoundToInt(Mathf.Lerp(maxDamage, minDamage, distThroughRange));
-					target.transform.parent.GetComponent<PlayerKillableControls>().MonsterAttack(damage, Vector3.zero);
+					target.transform.parent.GetComponent<PlayerKillableControls>().MonsterAttack(damage, Vector3.zero, null);
 				}
 			}
 		}

@@ -203,7 +203,7 @@ public class Hookshot : MonoBehaviour {
 			float dot = Vector3.Dot(directionToCollider, shotDirection);
 
 			if (hookshotObj.isCurrentlyCarried ||
-				hookshotObj.myCanBeHitBy == Hookshotable.CanBeHitBy.GRAB_NONE ||
+				hookshotObj.myCanBeHitBy == Hookshotable.CanBeHitBy.NO_HOOKSHOTS ||
 				(hookshotObj.myCanBeHitBy == Hookshotable.CanBeHitBy.UPGRADED_GRAB_ENEMIES && !canGrabEnemies) ||
 				(hookshotObj.myCanBeHitBy == Hookshotable.CanBeHitBy.UPGRADED_GRAB_PLAYERS && !canGrabPlayers)) {
 				continue;

@@ -177,7 +177,7 @@ public class Mover : MonoBehaviour {
 		
 		// Outside normal play, horizontal motion stops but gravity still applies so the player
 		// settles.
-		if(_playerControls.playerStatus != Globals.PlayerStatus.Playing) {
+		if(_playerControls.playerStatus != PlayerKillableControls.PlayerStatus.ALIVE) {
 			rigidbody.velocity = new Vector3( 0, rigidbody.velocity.y, 0 );
 			ApplyGravity();
 			return;
@@ -388,7 +388,7 @@ public class Mover : MonoBehaviour {
 			// terminal value by the decay ratio each step, but never made faster. With terminal
 			// 100 and ratio 0.2, a fall of -150 becomes -120 and then -100, while -50 stays -50.
 			rigidbody.velocity = new Vector3(rigidbody.velocity.x, Mathf.Max(yvelocity, Mathf.Min(-_verticalTerminalFallingVelocity, yvelocity * (1 - _verticalTerminalFallingVelocityDecayRatio))), 0);
-			if(_playerControls.playerStatus == Globals.PlayerStatus.Playing) {
+			if(_playerControls.playerStatus == PlayerKillableControls.PlayerStatus.ALIVE) {
 				_animations.PlayFallingAnimation();
 			}
 		}

@@ -133,6 +133,15 @@ public class Peon : Enemy
 	///METHODS///
 	/////////////
 	
+	protected override void Awake()
+	{
+		base.Awake();
+		_mover = GetComponent<PeonMover>();
+		_animationManager = GetComponent<PeonAnimationManager>();
+		_animationManager.MyPeon = this;
+		_audioSource = GetComponent<AudioSource>();
+	}
+	
 	protected void Start ()
 	{
 		base.Start();

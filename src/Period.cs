@@ -75,7 +75,7 @@ public class Period {
 	{
 		get
 		{
-			return _lifetime.Contains(_timeGetter());
+			return !_manuallyExpired && _lifetime.Contains(_timeGetter());
 		}
 	}
 
@@ -83,7 +83,7 @@ public class Period {
 	{
 		// The callback fires on the first Update after the span ends, then is cleared so it runs
 		// only once. Update is also inactive before the span begins, so a callback queued on a
-		// future period fires early. _manuallyExpired is never set in this class.
+		// future period fires early. A period ended by Expire never fires its callback.
 		if (!_manuallyExpired && !IsActive && _queuedCallback != null)
 		{
 			_queuedCallback();
@@ -109,6 +109,14 @@ public class Period {
 	public void QueueCallbackOnComplete(VoidCallback callback)
 	{
 		_queuedCallback = callback;
+	}
+
+	/// <summary>
+	/// Ends the period now; its queued callback is dropped.
+	/// </summary>
+	public void Expire()
+	{
+		_manuallyExpired = true;
 	}
 
 	private void SetRange(Range range)

@@ -11,6 +11,7 @@ public class Player
 	public PlayerTexture _texture;
 	public PlayerProfile _profile;
 	public Mover _mover;
+	public PlayerControls _controls;
 	public CenterMarker _centerMarker;
 	
 	/* Cached per-game info about the player. Currently, this includes whether 

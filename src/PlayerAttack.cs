@@ -219,10 +219,10 @@ public class PlayerAttack : MonoBehaviour
         Enemy seenEnemy = _movement.IsOnAnEnemy();
         if (seenEnemy && seenEnemy.GetComponent<Gyrocopter>() == null && seenEnemy != null && Time.time - _lastEnemyJumpTime > _minEnemyJumpTime)
         {
-            seenEnemy.TakeDamageFromPlayer(_jumpOnEnemyDamageDealt, gameObject, _jumpingKillsEnemies);
+            seenEnemy.TakeDamageFromPlayer(_jumpOnEnemyDamageDealt, gameObject, _jumpingKillsEnemies, true, null);
             _controls.MonsterAttack(_jumpOnEnemyDamageTaken, Vector3.down, seenEnemy);
             rigidbody.velocity = Vector3.zero;
-            GetComponent<Mover>().StartJumping(true);
+            GetComponent<Mover>().StartJumping(true, false);
             _lastEnemyJumpTime = Time.time;
         }
     }
@@ -277,7 +277,7 @@ public class PlayerAttack : MonoBehaviour
                 _animations.PlayAnimationInstantly(PlayerAnimations._meleeChargeUpBridgeAnimationName);
                 _animations.QueueAnimation(PlayerAnimations._meleeChargeUpLoopAnimationName);
                 _chargeBar.StartCharging();
-                Globals.PlaySound(GnomadSound.PL_CHARGEUP, _audioSource);
+                Globals.PlaySound(GnomadSound.PL_CHARGEUP, _audioSource, false);
             }
         }
         else if (_chargeState == AttackState.CHARGING)
@@ -520,7 +520,7 @@ public class PlayerAttack : MonoBehaviour
         SendMessageUpwards("IncrementPlayerStat", Stats.pgsmelees);
 
         _animations.PlayAnimationInstantly(PlayerAnimations._groundPoundEndAnimationName);
-        Globals.PlaySound(GnomadSound.PL_HIT, _audioSource);
+        Globals.PlaySound(GnomadSound.PL_HIT, _audioSource, false);
         _chargeState = AttackState.IDLE;
 
         //Gnomad Ground Pound Upgrade: AoE Damage
@@ -547,7 +547,7 @@ public class PlayerAttack : MonoBehaviour
             }
             if (nearestEnemy)
             {
-                nearestEnemy.TakeDamageFromPlayer(_groundPoundDamage, gameObject, _groundPoundKillsEnemies, true);
+                nearestEnemy.TakeDamageFromPlayer(_groundPoundDamage, gameObject, _groundPoundKillsEnemies, true, null);
 
                 if (isGpImpact)
                 {

@@ -78,7 +78,7 @@ public class PlayerCheckTriggerVolume : TriggerVolume
 			{
 				// Dead players are skipped unless _countDeadPlayers is set. When it is set, every
 				// player must meet the check.
-				PlayerKillableControls.PlayerStatus s = player.GetComponent<PlayerControls>()._playerStatus;
+				PlayerKillableControls.PlayerStatus s = player.GetComponent<PlayerControls>().playerStatus;
 				if (s != PlayerKillableControls.PlayerStatus.DEAD)
 				{
 					nobodyAlive = false;
@@ -133,7 +133,7 @@ public class PlayerCheckTriggerVolume : TriggerVolume
 			
 			if (_countDeadPlayers == false)
 			{
-				PlayerKillableControls.PlayerStatus s = player.GetComponent<PlayerControls>()._playerStatus;
+				PlayerKillableControls.PlayerStatus s = player.GetComponent<PlayerControls>().playerStatus;
 				if (s != PlayerKillableControls.PlayerStatus.DEAD)
 				{
 					nobodyAlive = false;

@@ -10,7 +10,7 @@ public class EnemySpawner : MonoBehaviour
 
     public bool _shouldSpawn = false;
     public Vector3 _spawnRegion = new Vector3(5f, 5f, 7.5f);
-    private List<GameObject> _currentWaveEnemies;
+    private List<GameObject> _currentWaveEnemies = new List<GameObject>();
     public int _enemiesSpawnedThisWave = 0;
     protected int _numSpawned = 0;
     public float _stuckEnemyKillTime = 2.0f;
@@ -422,6 +422,7 @@ public class PlayerSpawner : MonoBehaviour
                 // Set the controller number
                 PlayerControls pControls = newPlayer.GetComponent<PlayerControls>();
                 pControls.SetPlayerNumber(_playerNum);
+                player._controls = pControls;
 
                 PlayerHitPoints pHitPoints = newPlayer.GetComponent<PlayerHitPoints>();
                 pHitPoints.DEBUG_INVINCIBILITY = DEBUG_INVINCIBILITY;
@@ -868,6 +869,7 @@ public enum StatDisplayType
 /// </summary>
 public enum Stats
 {
+    unlock_ability,
     timeplayed,           // Probably not going to record this one at the time.
     teamtimeplayed,
     teamdistance,

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// Runs the game from its first scene. Input comes from a text file, one change a line:
+/// "frame name value", e.g. "10 1Start 1" holds player 1's Start from frame 10 and "12 1Start 0"
+/// lets it go; an axis such as "1LStickX" takes the value as it is. The run ends after the last
+/// frame the file names, or at Application.Quit.
+/// </summary>
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		if (args.Length != 1)
+		{
+			Console.Error.WriteLine("usage: dotnet run --project example -- <input file>");
+			return 2;
+		}
+		List<KeyValuePair<int, KeyValuePair<string, float>>> changes = ReadInput(args[0]);
+		int lastFrame = changes.Count > 0 ? changes[changes.Count - 1].Key : 0;
+
+		Scenes.Setup(Directory.GetCurrentDirectory());
+		Host.LoadLevel(0);
+		int next = 0;
+		for (int frame = 0; frame <= lastFrame && !Host.quit; frame++)
+		{
+			for (; next < changes.Count && changes[next].Key <= frame; next++)
+				Host.SetInput(changes[next].Value.Key, changes[next].Value.Value);
+			Host.Frame();
+			if (frame % 60 == 59 || frame == lastFrame)
+				PrintScreen(frame);
+		}
+		return 0;
+	}
+
+	static List<KeyValuePair<int, KeyValuePair<string, float>>> ReadInput(string path)
+	{
+		var changes = new List<KeyValuePair<int, KeyValuePair<string, float>>>();
+		foreach (string line in File.ReadAllLines(path))
+		{
+			string[] parts = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 0 || parts[0].StartsWith("#"))
+				continue;
+			changes.Add(new KeyValuePair<int, KeyValuePair<string, float>>(int.Parse(parts[0]),
+				new KeyValuePair<string, float>(parts[1], float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture))));
+		}
+		changes.Sort((a, b) => a.Key.CompareTo(b.Key));
+		return changes;
+	}
+
+	// The screen is its texts: every active GUIText and TextMesh, and where each player stands.
+	static void PrintScreen(int frame)
+	{
+		StringBuilder screen = new StringBuilder("[frame " + frame + "] screen:");
+		foreach (GameObject go in Host.Objects())
+		{
+			if (!go.active)
+				continue;
+			GUIText guiText = go.GetComponent<GUIText>();
+			TextMesh textMesh = go.GetComponent<TextMesh>();
+			string text = guiText && guiText.enabled ? guiText.text : textMesh ? textMesh.text : null;
+			if (!string.IsNullOrEmpty(text))
+				screen.Append(" \"" + text.Replace("\n", " ") + "\"");
+		}
+		Console.WriteLine(screen);
+		foreach (KeyValuePair<int, Player> pair in Globals._players)
+			if (pair.Value._mover)
+				Console.WriteLine("[frame " + frame + "] " + pair.Value._name + " at " + pair.Value._mover.transform.position
+					+ (pair.Value._gameInfo._isDead ? ", dead" : ""));
+	}
+}

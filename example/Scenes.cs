@@ -1,0 +1,411 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The objects that Unity's scenes would hold, built in code with the scripts' own classes and the
+/// inspector values they need: scene 0 is the shell (title, join and start menus), 1 the tutorial
+/// level and 2 the level. Prefabs the scenes name are built here too; the ones the scripts load
+/// by path are in Resources/.
+/// </summary>
+public static class Scenes
+{
+	public static void Setup(string dataPath)
+	{
+		Application.dataPath = dataPath;
+		Screen.width = 1280;
+		Screen.height = 720;
+		Host.frameLength = 1f / 60f;
+		Host.scenes[0] = Shell;
+		Host.scenes[1] = () => Level(true);
+		Host.scenes[2] = () => Level(false);
+	}
+
+	static GameObject Make(string name, GameObject parent, Vector3 localPosition)
+	{
+		GameObject go = new GameObject(name);
+		if (parent)
+			go.transform.parent = parent.transform;
+		go.transform.localPosition = localPosition;
+		return go;
+	}
+
+	static GameObject Prefab(string name)
+	{
+		return Host.Prefab(new GameObject(name));
+	}
+
+	static BoxCollider Box(GameObject go, Vector3 center, Vector3 size, bool isTrigger)
+	{
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.center = center;
+		box.size = size;
+		box.isTrigger = isTrigger;
+		return box;
+	}
+
+	static GUIText Text(GameObject go, string text)
+	{
+		GUIText guiText = go.AddComponent<GUIText>();
+		guiText.text = text;
+		return guiText;
+	}
+
+	static GameObject TextPrefab(string name)
+	{
+		GameObject prefab = Prefab(name);
+		Text(prefab, "");
+		return prefab;
+	}
+
+	static GUITexture Background(string name)
+	{
+		GUITexture background = Prefab(name).AddComponent<GUITexture>();
+		background.texture = new Texture2D(512, 256);
+		return background;
+	}
+
+	static GameObject MainCamera(Vector3 position)
+	{
+		GameObject camera = Make("Main Camera", null, position);
+		camera.AddComponent<Camera>();
+		camera.AddComponent<AudioSource>();
+		return camera;
+	}
+
+	//-----------------------------------------------------------------------------------------
+	// scene 0: the shell
+	//-----------------------------------------------------------------------------------------
+	static GameObject MenuItemPrefab(string name, string label)
+	{
+		GameObject prefab = Prefab(name);
+		if (label == null)
+		{
+			// Hidden: bound to a button, always listening, and the menu stays open.
+			prefab.AddComponent<MenuItemBase>()._shouldTriggerOutro = false;
+			return prefab;
+		}
+		MenuItem item = prefab.AddComponent<MenuItem>();
+		item._displayRegular = Text(Make(name + " text", prefab, Vector3.zero), label);
+		item._displaySelected = Text(Make(name + " selected", prefab, Vector3.zero), "> " + label + " <");
+		item._scale = 1;
+		item._selectedFactor = 1;
+		return prefab;
+	}
+
+	static T MenuEventOn<T>(GameObject item, string button, bool anyController) where T : MenuEvent
+	{
+		T menuEvent = item.AddComponent<T>();
+		menuEvent._activateButtons = new List<string> { button };
+		menuEvent._activateAxes = new List<string>();
+		item.GetComponent<MenuItemBase>()._dominantPlayerOnly = !anyController;
+		return menuEvent;
+	}
+
+	static T MenuPrefab<T>(string name, params GameObject[] items) where T : SelectableMenu
+	{
+		T menu = Prefab(name).AddComponent<T>();
+		menu._backgroundPrefab = Background(name + " background");
+		menu._introTime = 0.5f;
+		menu._startX = 0.5f;
+		menu._startY = 0.4f;
+		foreach (GameObject item in items)
+			menu._itemPrefabs.Add(item.GetComponent<MenuItemBase>());
+		return menu;
+	}
+
+	static void Shell()
+	{
+		MainCamera(new Vector3(0, 1, -10));
+		// Not a level: the Game here starts the globals and is what the menus ask about.
+		Game game = Make("Game", null, Vector3.zero).AddComponent<Game>();
+		game._isLevel = false;
+		game._checkpoints = new List<Checkpoint>();
+		game._phases = new List<Phase>();
+
+		GameObject pressStart = MenuItemPrefab("Press start", "Press Start");
+		PressStartEvent pressStartEvent = MenuEventOn<PressStartEvent>(pressStart, "Start", true);
+		SelectableMenu title = MenuPrefab<SelectableMenu>("Title menu", pressStart);
+
+		GameObject startGame = MenuItemPrefab("Start game", "Start the game");
+		MenuEventOn<StartGameEvent>(startGame, "Start", false);
+		GameObject join = MenuItemPrefab("Join", null);
+		MenuEventOn<RegisterPlayerEvent>(join, "A", true);
+		GameObject leave = MenuItemPrefab("Leave", null);
+		MenuEventOn<UnregisterPlayerEvent>(leave, "B", true);
+		CharacterMenu joinMenu = MenuPrefab<CharacterMenu>("Join menu", startGame, join, leave);
+		joinMenu._backMenu = title.gameObject;
+		joinMenu._items = new List<CharacterMenuItem>();
+		foreach (int i in Menu._controllerNumbers)
+		{
+			CharacterMenuItem slot = new CharacterMenuItem();
+			slot._signInText = Make("Sign in " + i, joinMenu.gameObject, Vector3.zero);
+			Text(Make("Sign in text " + i, slot._signInText, new Vector3(0.2f * i, 0.6f, 0)), "Press A to join");
+			slot._signOutText = Make("Sign out " + i, joinMenu.gameObject, Vector3.zero);
+			Text(Make("Sign out text " + i, slot._signOutText, new Vector3(0.2f * i, 0.6f, 0)), "Press B to leave");
+			slot._playerName = Make("Player name " + i, joinMenu.gameObject, new Vector3(0.2f * i, 0.7f, 0));
+			Text(slot._playerName, "");
+			slot._playerModel = Make("Player model " + i, joinMenu.gameObject, new Vector3(2 * i - 5, 0, 0));
+			slot._playerModel.AddComponent<Animation>();
+			slot._playerModel.AddComponent<PlayerAnimations>();
+			Make("Renderer", slot._playerModel, Vector3.zero).AddComponent<SkinnedMeshRenderer>();
+			joinMenu._items.Add(slot);
+		}
+		pressStartEvent._nextMenu = joinMenu.gameObject;
+
+		Object.Instantiate(title.gameObject);
+	}
+
+	//-----------------------------------------------------------------------------------------
+	// scenes 1 and 2: a level
+	//-----------------------------------------------------------------------------------------
+	static void Level(bool tutorial)
+	{
+		GameObject floor = Make("Floor", null, new Vector3(0, -0.5f, 0));
+		Box(floor, Vector3.zero, new Vector3(60, 1, 4), false);
+		floor.AddComponent<Wall>();
+
+		PeonTargetPoint left = Make("Left peon target", null, new Vector3(-25, 1, 0)).AddComponent<PeonTargetPoint>();
+		PeonTargetPoint right = Make("Right peon target", null, new Vector3(25, 1, 0)).AddComponent<PeonTargetPoint>();
+
+		GameObject spawnerObject = Make("Enemy spawner", null, new Vector3(20, 1, 0));
+		Box(spawnerObject, Vector3.zero, new Vector3(2, 2, 2), true);
+		EnemySpawner spawner = spawnerObject.AddComponent<EnemySpawner>();
+		spawner._thingsToSpawn = new List<GameObject>();
+		spawner._spawnVelocity = new Vector3(-2, 0, 0);
+
+		GameObject winTrigger = Make("Win trigger", null, new Vector3(28, 1, 0));
+		Box(winTrigger, Vector3.zero, new Vector3(2, 4, 4), true);
+
+		Phase phase = Make("Phase", null, Vector3.zero).AddComponent<Phase>();
+		phase._enemySpawners = new List<GameObject> { spawnerObject };
+		phase._killVolumes = new List<GameObject>();
+		phase._trapVolumes = new List<GameObject>();
+		phase._catwalksToLockMoveUp = new List<Catwalk>();
+		phase._catwalksToLockMoveDown = new List<Catwalk>();
+		phase._winTrigger = winTrigger;
+		phase._leftPeonTarget = left;
+		phase._rightPeonTarget = right;
+		phase._cameraY = 4;
+		phase._maxCameraZoom = -12;
+		phase._objective = "Defend the tower";
+
+		Checkpoint checkpoint = Make("Checkpoint", null, Vector3.zero).AddComponent<Checkpoint>();
+		checkpoint._phaseToLoad = phase;
+		checkpoint._playerSpawners = new List<GameObject>();
+		GameObject player = PlayerPrefab();
+		// One spawner a joined player; with none joined, Game registers two.
+		for (int i = 1; i <= Mathf.Max(Globals._players.Count, 2); i++)
+		{
+			PlayerSpawner playerSpawner = Make("Player spawner " + i, null, new Vector3(2 * i - 6, 1, 0)).AddComponent<PlayerSpawner>();
+			playerSpawner._playerNum = i;
+			playerSpawner._spawnPrefab = player;
+			checkpoint._playerSpawners.Add(playerSpawner.gameObject);
+		}
+
+		TimelineScript timeline = Make("Timeline", null, Vector3.zero).AddComponent<TimelineScript>();
+		GnomadEvent wave = new GnomadEvent("First wave");
+		wave._isWaveEvent = true;
+		wave._waveList.Add(new EnemyWave { _enemyPrefab = PeonPrefab(), _enemySpawner = spawner });
+		wave.addInitialCondition();
+		wave.InitialConditions[0].addSubcondition();
+		GnomadSubcondition started = wave.InitialConditions[0].Subconditions[0];
+		started.Type = GnomadSubcondition.SubconditionType.GAME_STARTED;
+		started._minWait = started._maxWait = 3;
+		timeline.Events.Add(wave);
+
+		Make("AI Director", null, Vector3.zero).AddComponent<AIDirector>();
+		MainCamera(new Vector3(0, 4, -20)).AddComponent<GlowEffect>();
+
+		GameObject gameObject = Make("Game", null, Vector3.zero);
+		Game game = gameObject.AddComponent<Game>();
+		game._isTutorial = tutorial;
+		game._levelXP = 100;
+		game._checkpoints = new List<Checkpoint> { checkpoint };
+		game._phases = new List<Phase> { phase };
+		game._destructibleObjects = new List<HitPoints>();
+		game._rightArrowTexture = new Texture2D(32, 32);
+		game._leftArrowTexture = new Texture2D(32, 32);
+		game._rightArrowLocation = new Vector2(0.95f, 0.5f);
+		game._leftArrowLocation = new Vector2(0.05f, 0.5f);
+		Countdown countdown = gameObject.AddComponent<Countdown>();
+		countdown._textPrefab = TextPrefab("HUD text");
+		countdown._playerIndicators = new List<GameObject>();
+		foreach (int i in Menu._controllerNumbers)
+		{
+			GameObject indicator = TextPrefab("Escaped player " + i);
+			indicator.AddComponent<GUITexture>();
+			countdown._playerIndicators.Add(indicator);
+		}
+		TooltipDisplay tooltips = gameObject.AddComponent<TooltipDisplay>();
+		tooltips._textPrefab = TextPrefab("Tooltip text");
+		tooltips._pauseTextPrefab = TextPrefab("Pause tooltip text");
+		tooltips._screenPosition = new Vector2(0.5f, 0.2f);
+		tooltips._pausePosition = new Vector2(0.5f, 0.5f);
+		tooltips._fadeTime = 0.5f;
+	}
+
+	// The player's root holds the controls and hit points; its mover child carries the body,
+	// the movement, attacks, bow, hookshot and carrying, with the sensors below it.
+	static GameObject PlayerPrefab()
+	{
+		GameObject player = Prefab("Player");
+		GameObject mover = Make("Mover", player, Vector3.zero);
+		mover.layer = 8;
+		mover.transform.localRotation = Quaternion.Euler(0, 90, 0);
+		Rigidbody body = mover.AddComponent<Rigidbody>();
+		body.useGravity = false;
+		body.freezeRotation = true;
+		CapsuleCollider capsule = mover.AddComponent<CapsuleCollider>();
+		capsule.center = new Vector3(0, 1, 0);
+
+		GameObject model = Make("Renderer", mover, Vector3.zero);
+		SkinnedMeshRenderer skin = model.AddComponent<SkinnedMeshRenderer>();
+		PlayerMaterialModifier materialModifier = model.AddComponent<PlayerMaterialModifier>();
+		GameObject center = Make("CenterMarker", mover, new Vector3(0, 1, 0));
+		center.AddComponent<CenterMarker>();
+		GameObject hand = Make("Hand", mover, new Vector3(0, 1, 0.5f));
+		GameObject shoulders = Make("Shoulders", mover, new Vector3(0, 1.8f, 0));
+
+		GameObject floorSensor = Make("FloorSensor", mover, Vector3.zero);
+		Box(floorSensor, Vector3.zero, new Vector3(0.8f, 0.3f, 0.8f), true);
+		GameObject wallSensor = Make("WallSensor", mover, new Vector3(0, 1.2f, 0));
+		Box(wallSensor, Vector3.zero, new Vector3(1, 0.8f, 1.4f), true);
+		GameObject climbSensor = Make("ClimbSensor", mover, new Vector3(0, 1.2f, 0));
+		Box(climbSensor, Vector3.zero, new Vector3(1, 1, 1.6f), true);
+		GameObject teeterSensor = Make("TeeterSensor", mover, new Vector3(0, 0.5f, 0.6f));
+		teeterSensor.transform.localRotation = Quaternion.Euler(90, 0, 0);
+		GameObject attackVolume = Make("AttackVolume", mover, new Vector3(0, 1, 1));
+		Box(attackVolume, Vector3.zero, new Vector3(1, 1.5f, 1.5f), true);
+		GameObject carryTrigger = Make("CarryTrigger", mover, new Vector3(0, 2.5f, 0));
+		Box(carryTrigger, Vector3.zero, Vector3.one, true);
+
+		Mover moverScript = mover.AddComponent<Mover>();
+		moverScript._cogBone = center.transform;
+		moverScript._floorSensor = floorSensor.AddComponent<FloorSensor>();
+		moverScript._wallSensor = wallSensor.AddComponent<WallSensor>();
+		moverScript._climbSensor = climbSensor.AddComponent<WallSensor>();
+		moverScript._teeterSensor = teeterSensor.AddComponent<TeeterSensor>();
+		attackVolume.AddComponent<AttackTriggerVolume>();
+		mover.AddComponent<PlayerMovement>();
+		mover.AddComponent<Animation>();
+		PlayerAnimations animations = mover.AddComponent<PlayerAnimations>();
+		AudioSource audio = mover.AddComponent<AudioSource>();
+
+		PlayerAttack attack = mover.AddComponent<PlayerAttack>();
+		attack._playerCenter = center.GetComponent<CenterMarker>();
+		attack._quickAttackDamage = 20;
+		attack._cooldownTimeQuickAttack = 0.3f;
+		attack._maxNumStrikes = 3;
+		attack._continueComboStrikeTime = 0.3f;
+		attack._stopComboStrikeTime = 0.6f;
+		attack._timeBeforeCharging = 0.3f;
+		attack._chargeTime = 1;
+		attack._cooldownTimeChargeAttack = 0.5f;
+		attack._minChargeDamage = 20;
+		attack._maxChargeDamage = 60;
+		attack._enemyForceMultiplier = 1;
+		attack._chargeBarWidth = 40;
+		attack._chargeBarHeight = 6;
+		attack._groundPoundDamage = 30;
+		attack._gpBaseAttackDist = 2;
+		attack._jumpOnEnemyDamageDealt = 10;
+
+		Bow bow = mover.AddComponent<Bow>();
+		bow._ammoPrefab = DynamitePrefab();
+		bow._startLocation = hand.transform;
+		bow._bowChargeMaterial = new Material((Shader)null);
+		Hookshot hookshot = mover.AddComponent<Hookshot>();
+		hookshot.lineMaterial = new Material((Shader)null);
+		hookshot.handLocation = hand.transform;
+		hookshot.aimCenter = center.transform;
+		hookshot.hookshotEnd = Prefab("Hookshot end");
+		hookshot.hookshotEnd.AddComponent<MeshRenderer>();
+		Box(hookshot.hookshotEnd, Vector3.zero, new Vector3(0.3f, 0.3f, 0.3f), true);
+		hookshot.hookshotEnd.AddComponent<HookshotCollisionManager>();
+
+		PlayerCarryManager carry = mover.AddComponent<PlayerCarryManager>();
+		carry._playerCarryTrigger = carryTrigger.AddComponent<PlayerCarryTrigger>();
+		carry._playerShoulders = shoulders.transform;
+		carry.offsetFromShoulders = new Vector3(0, 0.7f, 0);
+		carry._playerAnimations = animations;
+		carry._movement = mover.GetComponent<PlayerMovement>();
+		carry._mover = moverScript;
+		carry._audioSource = audio;
+		mover.AddComponent<SpecialAttack>();
+		mover.AddComponent<Defend>();
+		mover.AddComponent<PlayerName>()._textPrefab = TextPrefab("Player name");
+
+		GameObject deathTrigger = Make("DeathTrigger", player, new Vector3(0, 1, 0));
+		Box(deathTrigger, Vector3.zero, new Vector3(2, 2, 2), true);
+		deathTrigger.AddComponent<DeathTrigger>();
+
+		PlayerControls controls = player.AddComponent<PlayerControls>();
+		controls._animations = animations;
+		controls._deathTrigger = deathTrigger;
+		controls._skinnedMeshRenderer = skin;
+		PlayerHitPoints hitPoints = player.AddComponent<PlayerHitPoints>();
+		hitPoints._materialModifier = materialModifier;
+		hitPoints._healthRegenDelay = 3;
+		hitPoints._healthRegenRate = 5;
+		hitPoints._invulnerabilityTime = 0.5f;
+		hitPoints._arrowImage = new Texture2D(32, 32);
+		hitPoints._reviveImages = new List<Texture2D> { new Texture2D(32, 32) };
+		player.AddComponent<ActionManager>();
+		return player;
+	}
+
+	static Dynamite DynamitePrefab()
+	{
+		GameObject dynamite = Prefab("Dynamite");
+		dynamite.AddComponent<Rigidbody>().useGravity = false;
+		Box(dynamite, Vector3.zero, new Vector3(0.4f, 0.4f, 0.4f), true);
+		dynamite.AddComponent<MeshRenderer>();
+		Dynamite script = dynamite.AddComponent<Dynamite>();
+		script._damage = 20;
+		script._gravity = 20;
+		return script;
+	}
+
+	// A peon walks toward the farther peon target, climbs its fellows and attacks what is in its
+	// way.
+	static GameObject PeonPrefab()
+	{
+		GameObject peon = Prefab("Peon");
+		peon.layer = 11;
+		Rigidbody body = peon.AddComponent<Rigidbody>();
+		body.useGravity = false;
+		body.freezeRotation = true;
+		Box(peon, new Vector3(0, 0.75f, 0), new Vector3(1, 1.5f, 1), false);
+		peon.AddComponent<AudioSource>();
+
+		GameObject pivot = Make("Pivot", peon, Vector3.zero);
+		GameObject model = Make("Model", pivot, Vector3.zero);
+		model.AddComponent<Animation>();
+		model.AddComponent<SkinnedMeshRenderer>();
+		Make("CenterMarker", peon, new Vector3(0, 0.75f, 0)).AddComponent<CenterMarker>();
+		GameObject attack = Make("AttackTrigger", peon, new Vector3(0, 0.75f, 0));
+		Box(attack, Vector3.zero, new Vector3(2, 1, 1), true);
+		attack.AddComponent<EnemyAttackTriggerVolume>();
+		GameObject hitEffects = Make("HitEffects", peon, new Vector3(0, 0.75f, 0));
+		Box(hitEffects, Vector3.zero, new Vector3(1, 1.5f, 1), true);
+		hitEffects.AddComponent<EnemyHitEffects>();
+		GameObject trigger = Make("PeonTrigger", peon, new Vector3(0, 1.5f, 0));
+		Box(trigger, Vector3.zero, new Vector3(1, 0.5f, 1), true);
+		GameObject floorSensor = Make("FloorSensor", peon, Vector3.zero);
+		Box(floorSensor, Vector3.zero, new Vector3(0.8f, 0.3f, 0.8f), true);
+		floorSensor.AddComponent<FloorSensor>();
+		GameObject wallSensor = Make("WallSensor", peon, new Vector3(0, 0.75f, 0));
+		Box(wallSensor, Vector3.zero, new Vector3(1.4f, 0.8f, 1), true);
+		wallSensor.AddComponent<WallSensor>();
+
+		Peon script = peon.AddComponent<Peon>();
+		script._model = model;
+		script._myTrigger = trigger.AddComponent<PeonTrigger>();
+		script._spawnObjects = new GameObject[0];
+		script._percentageChances = new int[0];
+		peon.AddComponent<PeonMover>();
+		peon.AddComponent<PeonAnimationManager>();
+		peon.AddComponent<EnemyHitPoints>()._startinghealth = 40;
+		return peon;
+	}
+}
