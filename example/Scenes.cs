@@ -406,6 +406,7 @@ public static class Scenes
 		peon.AddComponent<PeonMover>();
 		peon.AddComponent<PeonAnimationManager>();
 		peon.AddComponent<EnemyHitPoints>()._startinghealth = 40;
+		peon.AddComponent<RegisterWithAIDirector>();
 		return peon;
 	}
 }

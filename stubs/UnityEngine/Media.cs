@@ -5,9 +5,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
+	public enum QueueMode { PlayNow = 2 }
 	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
 
 	public class TrackedReference
@@ -65,7 +65,7 @@ namespace UnityEngine
 			if (!state._playing) state._time = 0;
 			state._playing = targetWeight > 0;
 		}
-		public AnimationState PlayQueued(string animation) { return PlayQueued(animation, QueueMode.CompleteOthers); }
+		public AnimationState PlayQueued(string animation) { return PlayQueued(animation, (QueueMode)0); }
 		public AnimationState PlayQueued(string animation, QueueMode queue)
 		{
 			if (queue == QueueMode.PlayNow || !isPlaying) { Play(animation); this[animation]._time = 0; }

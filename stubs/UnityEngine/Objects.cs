@@ -5,8 +5,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideAndDontSave = 13 }
-	public enum Space { World, Self }
+	public enum HideFlags { HideAndDontSave = 13 }
+	public enum Space { Self = 1 }
 
 	public class Object
 	{
@@ -279,12 +279,7 @@ namespace UnityEngine
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 		public void Rotate(Vector3 eulerAngles) { _localRotation = _localRotation * Quaternion.Euler(eulerAngles); }
 		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-		public void Rotate(Vector3 axis, float angle, Space relativeTo)
-		{
-			Quaternion turn = Quaternion.AngleAxis(angle, axis);
-			if (relativeTo == Space.Self) _localRotation = _localRotation * turn;
-			else rotation = turn * rotation;
-		}
+		public void Rotate(Vector3 axis, float angle, Space relativeTo) { _localRotation = _localRotation * Quaternion.AngleAxis(angle, axis); }
 		// The angle is in radians, as in Unity's old RotateAroundLocal.
 		public void RotateAroundLocal(Vector3 axis, float angle) { Rotate(axis, angle * Mathf.Rad2Deg, Space.Self); }
 

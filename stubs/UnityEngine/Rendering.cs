@@ -13,10 +13,10 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		[NonSerialized] Dictionary<string, object> _properties = new Dictionary<string, object>();
-		public Shader shader;
+		Shader _shader;
 
-		public Material(Shader shader) { this.shader = shader; }
-		internal Material(Material source) { shader = source.shader; _properties = new Dictionary<string, object>(source._properties); name = source.name; }
+		public Material(Shader shader) { _shader = shader; }
+		internal Material(Material source) { _shader = source._shader; _properties = new Dictionary<string, object>(source._properties); name = source.name; }
 		internal override Object Clone() { return new Material(this); }
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
@@ -111,14 +111,14 @@ namespace UnityEngine
 		public float startWidth = 1f, time = 5f;
 	}
 
-	public enum CameraClearFlags { Skybox = 1, Color = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Depth = 3 }
 
 	public class Camera : Behaviour
 	{
 		[NonSerialized] static readonly List<Camera> _all = new List<Camera>();
 		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
 		public int cullingMask = -1;
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+		public CameraClearFlags clearFlags = (CameraClearFlags)1;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		public bool isOrthoGraphic;
 		Matrix4x4? _projection, _worldToCamera;
@@ -190,7 +190,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { UpperCenter = 1, MiddleCenter = 4, MiddleRight = 5 }
 
 	public class GUIElement : Behaviour
 	{
