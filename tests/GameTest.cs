@@ -27,6 +27,7 @@ public abstract class GameTest
 		Globals.ResetColors();
 		Globals._isGamePaused = false;
 		Time.timeScale = 1;
+		Host.errors = 0;
 		if (Directory.Exists(Globals._gamedataPath))
 			Directory.Delete(Globals._gamedataPath, true);
 	}

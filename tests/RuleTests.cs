@@ -91,9 +91,12 @@ public class RuleTests : GameTest
 	{
 		Host.LoadLevel(2);
 		Frames(2);
+		// The key is read in FixedUpdate, so the frame that presses it is one fixed step long.
+		Host.frameLength = Time.fixedDeltaTime;
 		Host.SetInput("Q", 1);
 		Host.Frame();
 		Host.SetInput("Q", 0);
+		Host.frameLength = 1f / 60f;
 
 		foreach (Player player in Globals._players.Values)
 		{

@@ -1,0 +1,64 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The branches of the shell: who may leave the join menu, going back to the title, and which
+/// level the start button loads.
+/// </summary>
+public class ShellTests : GameTest
+{
+	static void Press(string button)
+	{
+		Host.SetInput(button, 1);
+		Frames(2);
+		Host.SetInput(button, 0);
+		Frames(40);
+	}
+
+	static bool OnScreen(string text)
+	{
+		return Host.Objects().Any(go => go.active && go.GetComponent<GUIText>() && go.GetComponent<GUIText>().text == text);
+	}
+
+	[Fact]
+	public void OnlyAPlayerWhoIsNotDominantLeavesAndTheDominantOnesBackReturnsToTheTitle()
+	{
+		Host.LoadLevel(0);
+		Frames(40);
+		Press("2Start");
+		Press("1A");
+		Assert.Equal(2, Globals._dominantPlayer);
+		Assert.Equal(new[] { 1, 2 }, Globals._players.Keys.OrderBy(k => k));
+
+		Press("1B");
+		Assert.Equal(new[] { 2 }, Globals._players.Keys);
+		Assert.True(OnScreen("> Start the game <"));
+
+		Press("2B");
+		Assert.Equal(new[] { 2 }, Globals._players.Keys);
+		Assert.True(OnScreen("> Press Start <"));
+		Assert.False(OnScreen("> Start the game <"));
+	}
+
+	[Fact]
+	public void StartingWhenEveryPlayerHasPlayedTheTutorialLoadsTheLevel()
+	{
+		Globals.Startup();
+		Globals.RegisterPlayer(1);
+		Globals._players[1]._profile._playedTutorial.SetValueBool(true);
+		Globals.DumpAllProfiles();
+		Globals._players.Clear();
+		Globals.ResetColors();
+
+		Host.LoadLevel(0);
+		Frames(40);
+		Press("1Start");
+		Press("1Start");
+		Frames(30);
+
+		Assert.True(Globals._game._isLevel);
+		Assert.False(Globals._game._isTutorial);
+	}
+}
