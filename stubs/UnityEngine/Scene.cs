@@ -118,6 +118,10 @@ namespace UnityEngine
 			{
 				Debug.LogError(e.InnerException);
 			}
+			catch (ArgumentException e)
+			{
+				Debug.LogError(e);
+			}
 		}
 
 		internal static void Send(GameObject go, string name, object arg, bool hasArg)
