@@ -21,8 +21,7 @@ namespace UnityEngine
 				Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = -min;
 				for (int i = 0; i < 8; i++)
 				{
-					Vector3 corner = local.center + Vector3.Scale(local.extents, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1));
-					Vector3 p = m.MultiplyPoint(corner);
+					Vector3 p = m.MultiplyPoint(local.Corner(i));
 					min = Vector3.Min(min, p);
 					max = Vector3.Max(max, p);
 				}

@@ -80,11 +80,10 @@ namespace UnityEngine
 				Camera cam = Camera.main;
 				if (!enabled || cam == null) return false;
 				Bounds b = bounds;
+				Rect r = cam.pixelRect;
 				for (int i = 0; i < 8; i++)
 				{
-					Vector3 corner = b.center + Vector3.Scale(b.extents, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1));
-					Vector3 p = cam.WorldToScreenPoint(corner);
-					Rect r = cam.pixelRect;
+					Vector3 p = cam.WorldToScreenPoint(b.Corner(i));
 					if (p.z > 0 && p.x >= r.xMin && p.x <= r.xMax && p.y >= r.yMin && p.y <= r.yMax) return true;
 				}
 				return false;
