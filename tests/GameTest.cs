@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -30,6 +31,11 @@ public abstract class GameTest
 		Host.errors = 0;
 		if (Directory.Exists(Globals._gamedataPath))
 			Directory.Delete(Globals._gamedataPath, true);
+	}
+
+	protected static bool OnScreen(string text)
+	{
+		return Host.Objects().Any(go => go.active && go.GetComponent<GUIText>() && go.GetComponent<GUIText>().text == text);
 	}
 
 	protected static void Frames(int count)

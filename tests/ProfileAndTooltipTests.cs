@@ -26,11 +26,6 @@ public class ProfileAndTooltipTests : GameTest
 		Assert.Equal(errors + 1, Host.errors);
 	}
 
-	static bool TooltipShown(string text)
-	{
-		return Host.Objects().Any(go => go.active && go.GetComponent<GUIText>() && go.GetComponent<GUIText>().text == text);
-	}
-
 	// The definitions are shared and remember being shown, so each level here starts them afresh.
 	static void LoadLevelWithTooltipsUnshown()
 	{
@@ -52,7 +47,7 @@ public class ProfileAndTooltipTests : GameTest
 		Frames(2);
 		Globals.SetStats(Stats.pgdistance, 3, 1);
 		Frames(2);
-		Assert.True(TooltipShown("Press A to jump"));
+		Assert.True(OnScreen("Press A to jump"));
 
 		LoadLevelWithTooltipsUnshown();
 		Frames(2);
@@ -60,6 +55,6 @@ public class ProfileAndTooltipTests : GameTest
 		Frames(2);
 		Globals.SetStats(Stats.pgdistance, 3, 1);
 		Frames(2);
-		Assert.False(TooltipShown("Press A to jump"));
+		Assert.False(OnScreen("Press A to jump"));
 	}
 }

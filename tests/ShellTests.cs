@@ -17,11 +17,6 @@ public class ShellTests : GameTest
 		Frames(40);
 	}
 
-	static bool OnScreen(string text)
-	{
-		return Host.Objects().Any(go => go.active && go.GetComponent<GUIText>() && go.GetComponent<GUIText>().text == text);
-	}
-
 	[Fact]
 	public void OnlyAPlayerWhoIsNotDominantLeavesAndTheDominantOnesBackReturnsToTheTitle()
 	{
