@@ -160,8 +160,10 @@ public static class Scenes
 	//-----------------------------------------------------------------------------------------
 	static void Level(bool tutorial)
 	{
+		// A cube scaled to size, as the scripts measure boxes by their transforms.
 		GameObject floor = Make("Floor", null, new Vector3(0, -0.5f, 0));
-		Box(floor, Vector3.zero, new Vector3(60, 1, 4), false);
+		floor.transform.localScale = new Vector3(60, 1, 4);
+		Box(floor, Vector3.zero, Vector3.one, false);
 		floor.AddComponent<Wall>();
 
 		PeonTargetPoint left = Make("Left peon target", null, new Vector3(-25, 1, 0)).AddComponent<PeonTargetPoint>();
@@ -253,6 +255,7 @@ public static class Scenes
 		mover.layer = 8;
 		mover.transform.localRotation = Quaternion.Euler(0, 90, 0);
 		Rigidbody body = mover.AddComponent<Rigidbody>();
+		body.mass = 0.2f;
 		body.useGravity = false;
 		body.freezeRotation = true;
 		CapsuleCollider capsule = mover.AddComponent<CapsuleCollider>();

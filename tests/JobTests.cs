@@ -65,9 +65,13 @@ public class JobTests : GameTest
 			Assert.False(player._gameInfo._isDead);
 			Assert.Equal(PlayerKillableControls.PlayerStatus.ALIVE, player._controls.playerStatus);
 		}
-		// Player 1 ran right from its spawner at x = -4, player 2 left from x = -2.
+		// Player 1 ran right from its spawner at x = -4, player 2 left from x = -2; both stand on
+		// the floor, whose top is y = 0, and player 1 has jumped and come back down.
 		Assert.True(Globals._players[1]._mover.transform.position.x > 0);
 		Assert.True(Globals._players[2]._mover.transform.position.x < -10);
+		foreach (Player player in Globals._players.Values)
+			Assert.InRange(player._mover.transform.position.y, -0.05f, 0.05f);
+		Assert.True(Globals._players[1]._profile.GetStat(Stats.pgjumps) >= 1);
 		Assert.Equal(0, Host.errors);
 	}
 }

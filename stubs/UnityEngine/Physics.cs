@@ -1,5 +1,7 @@
 // A stand-in for Unity's engine (see README): axis-aligned box physics. Rigidbodies move by gravity,
-// forces and velocity; overlapping boxes get trigger and collision messages; nothing is pushed apart.
+// forces and velocity; fixed joints hold jointed bodies together and break past their breakForce;
+// a body that overlaps a solid collider is pushed out along the axis of least overlap; overlapping
+// boxes get trigger and collision messages.
 using System;
 using System.Collections.Generic;
 
@@ -88,6 +90,9 @@ namespace UnityEngine
 	{
 		public Rigidbody connectedBody;
 		public float breakForce = Mathf.Infinity;
+		// The connected body's offset from this one when the joint first held it.
+		[NonSerialized] internal Rigidbody _heldBody;
+		[NonSerialized] internal Vector3 _offset;
 	}
 	public class FixedJoint : Joint { }
 
@@ -146,14 +151,18 @@ namespace UnityEngine
 			return result;
 		}
 
-		// Moves the rigidbodies, then sends Enter, Stay and Exit to the pairs whose boxes start,
-		// keep or stop overlapping.
+		// Moves the rigidbodies, holds the joints, pushes bodies out of solid colliders, then sends
+		// Enter, Stay and Exit to the pairs whose boxes start, keep or stop overlapping. Solid boxes
+		// a skin apart still touch, so a body resting on another stays in touch with it.
 		internal static void Step(float dt)
 		{
+			var joints = new List<Joint>();
 			foreach (GameObject go in Scene.Objects())
 				if (go.activeInHierarchy)
 					foreach (Component c in go._components.ToArray())
 						if (c is Rigidbody) ((Rigidbody)c).Step(dt);
+						else if (c is Joint) joints.Add((Joint)c);
+			var groups = HoldJoints(joints, dt);
 
 			List<Collider> all = Colliders(-1);
 			Bounds[] boxes = new Bounds[all.Count];
@@ -168,8 +177,11 @@ namespace UnityEngine
 					if (bodies[i] != null && bodies[i] == bodies[j]) continue;
 					if (!trigger && bodies[i] == null && bodies[j] == null) continue;
 					long key = Key(a, b);
-					if (_ignored.Contains(key) || !boxes[i].Intersects(boxes[j])) continue;
+					Bounds box = boxes[i];
+					if (!trigger) box.extents += Vector3.one * Skin;
+					if (_ignored.Contains(key) || !box.Intersects(boxes[j])) continue;
 					now[key] = new KeyValuePair<Collider, Collider>(a, b);
+					if (!trigger) PushApart(a, b, bodies[i], bodies[j], groups);
 				}
 			foreach (KeyValuePair<long, KeyValuePair<Collider, Collider>> pair in now)
 				Contact(pair.Value.Key, pair.Value.Value, _touching.ContainsKey(pair.Key) ? "Stay" : "Enter");
@@ -178,6 +190,135 @@ namespace UnityEngine
 					Contact(pair.Value.Key, pair.Value.Value, "Exit");
 			_touching.Clear();
 			foreach (KeyValuePair<long, KeyValuePair<Collider, Collider>> pair in now) _touching[pair.Key] = pair.Value;
+		}
+
+		const float Skin = 0.001f;
+
+		// A jointed group of bodies: its members, and whether a kinematic member holds it still.
+		class Group { internal readonly List<Rigidbody> members = new List<Rigidbody>(); internal bool held; }
+
+		static Group GroupOf(Rigidbody body, Dictionary<Rigidbody, Group> groups)
+		{
+			Group group;
+			if (!groups.TryGetValue(body, out group))
+			{
+				groups[body] = group = new Group();
+				group.members.Add(body);
+				group.held = body.isKinematic;
+			}
+			return group;
+		}
+
+		// Joins the bodies of the joints into groups that move as one, each body at its joint's
+		// offset; a group with a kinematic body stays put. A joint whose hold on a body takes
+		// more than its breakForce (the change of velocity times the mass, over the step) breaks.
+		static Dictionary<Rigidbody, Group> HoldJoints(List<Joint> joints, float dt)
+		{
+			while (true)
+			{
+				var groups = new Dictionary<Rigidbody, Group>();
+				var links = new Dictionary<Rigidbody, List<KeyValuePair<Rigidbody, Vector3>>>();
+				foreach (Joint joint in joints)
+				{
+					Rigidbody a = joint.GetComponent<Rigidbody>(), b = joint.connectedBody;
+					if (joint._destroyed || !a || !b || !b.gameObject.activeInHierarchy || a == b) continue;
+					if (joint._heldBody != b) { joint._heldBody = b; joint._offset = b.transform.position - a.transform.position; }
+					Link(links, a, b, joint._offset);
+					Link(links, b, a, -joint._offset);
+					Group ga = GroupOf(a, groups), gb = GroupOf(b, groups);
+					if (ga == gb) continue;
+					ga.held |= gb.held;
+					foreach (Rigidbody m in gb.members) { ga.members.Add(m); groups[m] = ga; }
+				}
+				var velocities = new Dictionary<Group, Vector3>();
+				foreach (Group group in groups.Values)
+				{
+					if (velocities.ContainsKey(group)) continue;
+					Vector3 velocity = Vector3.zero;
+					float mass = 0;
+					if (!group.held)
+						foreach (Rigidbody m in group.members) { velocity += m.velocity * m.mass; mass += m.mass; }
+					velocities[group] = mass > 0 ? velocity / mass : velocity;
+				}
+				bool broke = false;
+				foreach (Joint joint in joints)
+				{
+					Rigidbody a = joint.GetComponent<Rigidbody>(), b = joint.connectedBody;
+					if (joint._destroyed || !a || !groups.ContainsKey(a)) continue;
+					Vector3 v = velocities[groups[a]];
+					if (Math.Max(Hold(a, v), Hold(b, v)) / dt > joint.breakForce) { Scene.Destroy(joint, true); broke = true; }
+				}
+				if (broke) continue;
+				foreach (KeyValuePair<Group, Vector3> pair in velocities) Move(pair.Key, pair.Value, links);
+				return groups;
+			}
+		}
+
+		static void Link(Dictionary<Rigidbody, List<KeyValuePair<Rigidbody, Vector3>>> links, Rigidbody from, Rigidbody to, Vector3 offset)
+		{
+			if (!links.ContainsKey(from)) links[from] = new List<KeyValuePair<Rigidbody, Vector3>>();
+			links[from].Add(new KeyValuePair<Rigidbody, Vector3>(to, offset));
+		}
+
+		// The change of velocity times the mass that holding a body at the group's velocity takes.
+		static float Hold(Rigidbody body, Vector3 velocity)
+		{
+			return body.isKinematic ? 0 : (velocity - body.velocity).magnitude * body.mass;
+		}
+
+		// Places each member at its offset from the first (a kinematic one if the group has one),
+		// the group where the members' mass puts it, and gives them the group's velocity.
+		static void Move(Group group, Vector3 velocity, Dictionary<Rigidbody, List<KeyValuePair<Rigidbody, Vector3>>> links)
+		{
+			Rigidbody first = group.members.Find(m => m.isKinematic) ?? group.members[0];
+			var offsets = new Dictionary<Rigidbody, Vector3> { { first, Vector3.zero } };
+			var queue = new Queue<Rigidbody>();
+			queue.Enqueue(first);
+			while (queue.Count > 0)
+			{
+				Rigidbody m = queue.Dequeue();
+				foreach (KeyValuePair<Rigidbody, Vector3> link in links[m])
+					if (!offsets.ContainsKey(link.Key)) { offsets[link.Key] = offsets[m] + link.Value; queue.Enqueue(link.Key); }
+			}
+			Vector3 position = first.transform.position;
+			if (!group.held)
+			{
+				float mass = 0;
+				position = Vector3.zero;
+				foreach (Rigidbody m in group.members) { position += (m.transform.position - offsets[m]) * m.mass; mass += m.mass; }
+				position /= mass;
+			}
+			foreach (Rigidbody m in group.members)
+				if (!m.isKinematic) { m.transform.position = position + offsets[m]; m.velocity = velocity; }
+		}
+
+		// Pushes the moving side of a solid pair out along the axis of least overlap and zeroes its
+		// velocity toward the other; two moving sides share the way. A jointed group moves whole.
+		static void PushApart(Collider a, Collider b, Rigidbody ra, Rigidbody rb, Dictionary<Rigidbody, Group> groups)
+		{
+			Group ga = ra ? GroupOf(ra, groups) : null, gb = rb ? GroupOf(rb, groups) : null;
+			bool moveA = ga != null && !ga.held, moveB = gb != null && !gb.held;
+			if (!moveA && !moveB || ga == gb) return;
+			Bounds x = a.bounds, y = b.bounds;
+			Vector3 overlap = Vector3.Min(x.max, y.max) - Vector3.Max(x.min, y.min), apart = x.center - y.center;
+			if (overlap.x <= 0 || overlap.y <= 0 || overlap.z <= 0) return;
+			Vector3 by = overlap.x <= overlap.y && overlap.x <= overlap.z ? new Vector3(apart.x >= 0 ? overlap.x : -overlap.x, 0, 0)
+				: overlap.y <= overlap.z ? new Vector3(0, apart.y >= 0 ? overlap.y : -overlap.y, 0)
+				: new Vector3(0, 0, apart.z >= 0 ? overlap.z : -overlap.z);
+			if (moveA && moveB) by *= 0.5f;
+			if (moveA) Push(ga, by);
+			if (moveB) Push(gb, -by);
+		}
+
+		static void Push(Group group, Vector3 by)
+		{
+			Vector3 normal = by.normalized;
+			foreach (Rigidbody m in group.members)
+			{
+				m.transform.position += by;
+				float toward = Vector3.Dot(m.velocity, normal);
+				if (toward < 0) m.velocity -= normal * toward;
+			}
 		}
 
 		static void Contact(Collider a, Collider b, string phase)
