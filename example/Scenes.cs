@@ -64,6 +64,14 @@ public static class Scenes
 		return background;
 	}
 
+	// An effect prefab: a particle emitter.
+	static GameObject Effect(string name)
+	{
+		GameObject effect = Prefab(name);
+		effect.AddComponent<ParticleEmitter>();
+		return effect;
+	}
+
 	static GameObject MainCamera(Vector3 position)
 	{
 		GameObject camera = Make("Main Camera", null, position);
@@ -158,13 +166,20 @@ public static class Scenes
 	//-----------------------------------------------------------------------------------------
 	// scenes 1 and 2: a level
 	//-----------------------------------------------------------------------------------------
+	// A unit cube scaled to size, as the scripts measure boxes by their transforms.
+	static GameObject Cube(string name, Vector3 position, Vector3 scale, bool isTrigger)
+	{
+		GameObject cube = Make(name, null, position);
+		cube.transform.localScale = scale;
+		Box(cube, Vector3.zero, Vector3.one, isTrigger);
+		return cube;
+	}
+
 	static void Level(bool tutorial)
 	{
-		// A cube scaled to size, as the scripts measure boxes by their transforms.
-		GameObject floor = Make("Floor", null, new Vector3(0, -0.5f, 0));
-		floor.transform.localScale = new Vector3(60, 1, 4);
-		Box(floor, Vector3.zero, Vector3.one, false);
-		floor.AddComponent<Wall>();
+		Cube("Floor", new Vector3(0, -0.5f, 0), new Vector3(60, 1, 4), false).AddComponent<Wall>();
+		if (!tutorial)
+			Buildings();
 
 		PeonTargetPoint left = Make("Left peon target", null, new Vector3(-25, 1, 0)).AddComponent<PeonTargetPoint>();
 		PeonTargetPoint right = Make("Right peon target", null, new Vector3(25, 1, 0)).AddComponent<PeonTargetPoint>();
@@ -357,6 +372,131 @@ public static class Scenes
 		return player;
 	}
 
+	//-----------------------------------------------------------------------------------------
+	// the level's blocks and buildings
+	//-----------------------------------------------------------------------------------------
+	public static GameObject _blockPrefab, _generatorPrefab, _turretPrefab;
+
+	// A block: a unit cube on the block layer with its model first (a hit shakes it), a glow, and
+	// the four edge sensors in the order up, right, down, left, each turned to face out.
+	static GameObject BlockPrefab(string name)
+	{
+		GameObject block = Prefab(name);
+		block.layer = 9;
+		block.AddComponent<Rigidbody>().freezeRotation = true;
+		Box(block, Vector3.zero, Vector3.one, false);
+		Make("Model", block, Vector3.zero).AddComponent<MeshRenderer>();
+		GameObject glow = Make("Glow", block, Vector3.zero);
+		glow.AddComponent<MeshRenderer>();
+		glow.AddComponent<Glower>();
+		Vector3[] sides = { Vector3.up, Vector3.right, Vector3.down, Vector3.left };
+		for (int i = 0; i < 4; i++)
+		{
+			GameObject sensor = Make("Sensor " + i, block, sides[i] * 0.55f);
+			sensor.transform.localRotation = Quaternion.Euler(0, 0, -90 * i);
+			Box(sensor, Vector3.zero, new Vector3(0.5f, 0.2f, 0.5f), true);
+			sensor.AddComponent<MeshRenderer>();
+			sensor.AddComponent<BlockSensor>();
+		}
+		block.AddComponent<Block>();
+		block.AddComponent<BlockHitPoints>()._startinghealth = 100;
+		block.AddComponent<Hookshotable>().myCanBeHitBy = Hookshotable.CanBeHitBy.ALL_HOOKSHOTS;
+		return block;
+	}
+
+	static void MakeBlockPrefabs()
+	{
+		if (_blockPrefab)
+			return;
+		_blockPrefab = BlockPrefab("Block");
+
+		_generatorPrefab = BlockPrefab("Generator block");
+		Generator generator = _generatorPrefab.AddComponent<Generator>();
+		generator._healthRegenDelay = 2;
+		generator._healthRegenPerLevel = new float[] { 0, 10, 5, 2 };
+		GeneratorBlockAnimations propellor = _generatorPrefab.AddComponent<GeneratorBlockAnimations>();
+		propellor._propellor = Make("Propellor", _generatorPrefab, new Vector3(0, 0, -0.5f)).transform;
+		propellor._minRotationsPerSecond = 0.5f;
+		propellor._maxRotationsPerSecond = 1;
+
+		_turretPrefab = BlockPrefab("Turret block");
+		GameObject cannon = Make("Turret", _turretPrefab, Vector3.zero);
+		Make("Shot Spawner", cannon, new Vector3(0, 0.8f, 0));
+		cannon.AddComponent<AudioSource>();
+		Turret turret = cannon.AddComponent<Turret>();
+		turret._isOwnedByPlayer = true;
+		turret._turretFireEffect = Effect("Turret fire");
+		GameObject shell = Prefab("Cannon ball");
+		Box(shell, Vector3.zero, new Vector3(0.4f, 0.4f, 0.4f), true);
+		CannonBall cannonBall = shell.AddComponent<CannonBall>();
+		cannonBall._damage = 20;
+		cannonBall._speed = 1;
+		turret._shotType = shell;
+	}
+
+	static Block PlaceBlock(GameObject prefab, Vector3 position)
+	{
+		return ((GameObject)Object.Instantiate(prefab, position, Quaternion.identity)).GetComponent<Block>();
+	}
+
+	// Players and blocks stand on the floor (a wall, which floor blocks ignore); set in it, a
+	// joint's length apart and a joint's length below a block on the floor, is the row of surface
+	// floor blocks that anchors towers to the ground. Two walls close the ends; there is a small tower of a plain, a generator and a turret block, a
+	// zone for a tower, a catwalk, a one-way wall, a forcefield around the play area, a blocking
+	// volume and a peon barrier over the enemy spawner.
+	static void Buildings()
+	{
+		MakeBlockPrefabs();
+		for (int i = 0; i <= 50; i++)
+		{
+			Block floorBlock = PlaceBlock(_blockPrefab, new Vector3(-27.5f + 1.1f * i, -0.6f, 0));
+			floorBlock.name = "Floor block " + i;
+			floorBlock._floor = true;
+			floorBlock._surfaceFloor = true;
+		}
+		Cube("Left wall", new Vector3(-28.6f, 5, 0), new Vector3(1, 12, 4), false).AddComponent<Wall>();
+		Cube("Right wall", new Vector3(28.6f, 5, 0), new Vector3(1, 12, 4), false).AddComponent<Wall>();
+
+		// On the floor over floor blocks 30 and 31 (x 5.5 and 6.6), with a turret on the first.
+		PlaceBlock(_blockPrefab, new Vector3(5.5f, 0.5f, 0));
+		PlaceBlock(_generatorPrefab, new Vector3(6.6f, 0.5f, 0));
+		PlaceBlock(_turretPrefab, new Vector3(5.5f, 1.6f, 0));
+
+		GameObject zone = Cube("Tower zone", new Vector3(0, 3, 0), new Vector3(4, 6, 4), true);
+		zone.AddComponent<TriggerVolumeBlock>();
+
+		GameObject catwalk = Make("Catwalk", null, new Vector3(-12, 4, 0));
+		GameObject walk = Make("Walk", catwalk, Vector3.zero);
+		walk.transform.localScale = new Vector3(6, 0.3f, 4);
+		Box(walk, Vector3.zero, Vector3.one, false);
+		walk.AddComponent<Catwalk>();
+		GameObject below = Make("Below", catwalk, new Vector3(0, -0.6f, 0));
+		below.transform.localScale = new Vector3(6, 0.9f, 4);
+		Box(below, Vector3.zero, Vector3.one, true);
+		below.AddComponent<CatwalkBelow>();
+
+		GameObject oneWay = Make("One-way wall", null, new Vector3(-8, 1.5f, 0));
+		// Its up points left: what comes from the right passes, what comes from the left is stopped.
+		GameObject wall = Make("Wall", oneWay, Vector3.zero);
+		wall.transform.localScale = new Vector3(3, 0.3f, 4);
+		wall.transform.localRotation = Quaternion.Euler(0, 0, 90);
+		Box(wall, Vector3.zero, Vector3.one, false);
+		wall.AddComponent<OneWayWall>();
+		GameObject outside = Make("Outside", oneWay, new Vector3(0.6f, 0, 0));
+		outside.transform.localScale = new Vector3(0.9f, 3, 4);
+		Box(outside, Vector3.zero, Vector3.one, true);
+		outside.AddComponent<OneWayWallOutside>();
+
+		Cube("Forcefield", new Vector3(0, 10, 0), new Vector3(56, 24, 4), true).AddComponent<BlockForcefield>();
+
+		BlockingVolume blocking = Cube("Blocking volume", new Vector3(-24, 3, 0), new Vector3(1, 6, 4), false).AddComponent<BlockingVolume>();
+		blocking._collideWithEnemies = true;
+		blocking._killBlocks = true;
+		blocking._killPlayerProjectiles = true;
+
+		Cube("Peon barrier", new Vector3(20, 4, 0), new Vector3(3, 1, 4), false).AddComponent<PeonBarrier>();
+	}
+
 	static Dynamite DynamitePrefab()
 	{
 		GameObject dynamite = Prefab("Dynamite");
@@ -385,13 +525,16 @@ public static class Scenes
 		GameObject model = Make("Model", pivot, Vector3.zero);
 		model.AddComponent<Animation>();
 		model.AddComponent<SkinnedMeshRenderer>();
+		model.AddComponent<FullBodyGlower>();
 		Make("CenterMarker", peon, new Vector3(0, 0.75f, 0)).AddComponent<CenterMarker>();
 		GameObject attack = Make("AttackTrigger", peon, new Vector3(0, 0.75f, 0));
 		Box(attack, Vector3.zero, new Vector3(2, 1, 1), true);
 		attack.AddComponent<EnemyAttackTriggerVolume>();
 		GameObject hitEffects = Make("HitEffects", peon, new Vector3(0, 0.75f, 0));
 		Box(hitEffects, Vector3.zero, new Vector3(1, 1.5f, 1), true);
-		hitEffects.AddComponent<EnemyHitEffects>();
+		EnemyHitEffects effects = hitEffects.AddComponent<EnemyHitEffects>();
+		effects._hitByBlockEffect = Effect("Hit by block");
+		effects._hitByProjectileEffect = Effect("Hit by projectile");
 		GameObject trigger = Make("PeonTrigger", peon, new Vector3(0, 1.5f, 0));
 		Box(trigger, Vector3.zero, new Vector3(1, 0.5f, 1), true);
 		GameObject floorSensor = Make("FloorSensor", peon, Vector3.zero);
@@ -404,8 +547,11 @@ public static class Scenes
 		Peon script = peon.AddComponent<Peon>();
 		script._model = model;
 		script._myTrigger = trigger.AddComponent<PeonTrigger>();
-		script._spawnObjects = new GameObject[0];
-		script._percentageChances = new int[0];
+		MakeBlockPrefabs();
+		script._spawnObjects = new GameObject[] { _blockPrefab, _generatorPrefab, _turretPrefab };
+		script._percentageChances = new int[] { 70, 15, 15 };
+		script._deathParticleEffect = Effect("Peon death");
+		peon.AddComponent<Hookshotable>();
 		peon.AddComponent<PeonMover>();
 		peon.AddComponent<PeonAnimationManager>();
 		peon.AddComponent<EnemyHitPoints>()._startinghealth = 40;

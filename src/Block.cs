@@ -166,6 +166,7 @@ public class Block : MonoBehaviour
 		// Blocks live on the z = 0 plane; the initial position is captured after flattening so the
 		// floor snap-back in Update stays on that plane.
 		transform.position = new Vector3(transform.position.x, transform.position.y, 0.0f);
+		_renderer = GetComponentInChildren<Renderer>();
 		_initialPosition = transform.position;
 		_initialRotation = transform.rotation;
 

@@ -15,10 +15,7 @@ public class Connection {
 	
 	// Value 0 to _maxStress - when this broken, it kills the connection
 	float _heat;
-	/// <summary>
-	/// Never set here, so stress alone cannot break a connection unless set elsewhere.
-	/// </summary>
-	bool _destroyByStress;
+	bool _destroyByStress = true;
 
 	static ConnectionManager _connectionManager;
 	

@@ -93,10 +93,9 @@ public class Turret : MonoBehaviour
 			// _facingDirection still 0 this filter never rejects anything.
 			if ( possibleTarget && !_isOwnedByPlayer )
 			{
-				if ( ( _facingDirection == 1.0f && possibleTarget.transform.position.x > transform.position.x ) ||
-				     ( _facingDirection == -1.0f && possibleTarget.transform.position.x < transform.position.x ) )
+				if ( ( _facingDirection == 1.0f && possibleTarget.transform.position.x < transform.position.x ) ||
+				     ( _facingDirection == -1.0f && possibleTarget.transform.position.x > transform.position.x ) )
 				{
-					_target = null;
 					continue; //Target is not in the direction we are facing
 				}
 			}

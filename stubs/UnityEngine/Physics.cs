@@ -18,16 +18,16 @@ namespace UnityEngine
 		{
 			get
 			{
+				// The box around the turned box: each world half-size is the sum of the local
+				// half-sizes along the matrix's absolute row.
 				Bounds local = LocalBox;
 				Matrix4x4 m = transform.localToWorldMatrix;
-				Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = -min;
-				for (int i = 0; i < 8; i++)
-				{
-					Vector3 p = m.MultiplyPoint(local.Corner(i));
-					min = Vector3.Min(min, p);
-					max = Vector3.Max(max, p);
-				}
-				return new Bounds((min + max) * 0.5f, max - min);
+				Vector3 e = local.extents;
+				Vector3 size = new Vector3(
+					Math.Abs(m[0, 0]) * e.x + Math.Abs(m[0, 1]) * e.y + Math.Abs(m[0, 2]) * e.z,
+					Math.Abs(m[1, 0]) * e.x + Math.Abs(m[1, 1]) * e.y + Math.Abs(m[1, 2]) * e.z,
+					Math.Abs(m[2, 0]) * e.x + Math.Abs(m[2, 1]) * e.y + Math.Abs(m[2, 2]) * e.z) * 2f;
+				return new Bounds(m.MultiplyPoint(local.center), size);
 			}
 		}
 		internal Rigidbody attachedRigidbody
@@ -88,11 +88,15 @@ namespace UnityEngine
 
 	public class Joint : Component
 	{
-		public Rigidbody connectedBody;
+		[SerializeField] Rigidbody _connectedBody;
 		public float breakForce = Mathf.Infinity;
-		// The connected body's offset from this one when the joint first held it.
-		[NonSerialized] internal Rigidbody _heldBody;
-		[NonSerialized] internal Vector3 _offset;
+		// The connected body's offset from this one when it was connected.
+		[SerializeField] internal Vector3 _offset;
+		public Rigidbody connectedBody
+		{
+			get { return _connectedBody; }
+			set { _connectedBody = value; if (value) _offset = value.transform.position - transform.position; }
+		}
 	}
 	public class FixedJoint : Joint { }
 
@@ -169,17 +173,22 @@ namespace UnityEngine
 			Rigidbody[] bodies = new Rigidbody[all.Count];
 			for (int i = 0; i < all.Count; i++) { boxes[i] = all[i].bounds; bodies[i] = all[i].attachedRigidbody; }
 			var now = new Dictionary<long, KeyValuePair<Collider, Collider>>();
-			for (int i = 0; i < all.Count; i++)
-				for (int j = i + 1; j < all.Count; j++)
+			// Sweep along x: only boxes whose x spans meet can overlap.
+			int[] order = new int[all.Count];
+			for (int i = 0; i < order.Length; i++) order[i] = i;
+			Array.Sort(order, (x, y) => x == y ? 0 : boxes[x].min.x != boxes[y].min.x ? boxes[x].min.x.CompareTo(boxes[y].min.x) : x.CompareTo(y));
+			for (int oi = 0; oi < order.Length; oi++)
+				for (int oj = oi + 1, i = order[oi], j; oj < order.Length && boxes[j = order[oj]].min.x <= boxes[i].max.x + Skin; oj++)
 				{
 					Collider a = all[i], b = all[j];
 					bool trigger = a.isTrigger || b.isTrigger;
 					if (bodies[i] != null && bodies[i] == bodies[j]) continue;
 					if (!trigger && bodies[i] == null && bodies[j] == null) continue;
-					long key = Key(a, b);
 					Bounds box = boxes[i];
 					if (!trigger) box.extents += Vector3.one * Skin;
-					if (_ignored.Contains(key) || !box.Intersects(boxes[j])) continue;
+					if (!box.Intersects(boxes[j])) continue;
+					long key = Key(a, b);
+					if (_ignored.Contains(key)) continue;
 					now[key] = new KeyValuePair<Collider, Collider>(a, b);
 					if (!trigger) PushApart(a, b, bodies[i], bodies[j], groups);
 				}
@@ -222,7 +231,6 @@ namespace UnityEngine
 				{
 					Rigidbody a = joint.GetComponent<Rigidbody>(), b = joint.connectedBody;
 					if (joint._destroyed || !a || !b || !b.gameObject.activeInHierarchy || a == b) continue;
-					if (joint._heldBody != b) { joint._heldBody = b; joint._offset = b.transform.position - a.transform.position; }
 					Link(links, a, b, joint._offset);
 					Link(links, b, a, -joint._offset);
 					Group ga = GroupOf(a, groups), gb = GroupOf(b, groups);

@@ -1,0 +1,186 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Blocks and buildings in the level: towers, damage, generators, turrets, the tower zone,
+/// catwalks and volumes.
+/// </summary>
+public class BlockTests : GameTest
+{
+	static Block Drop(GameObject prefab, float x, float y)
+	{
+		return ((GameObject)Object.Instantiate(prefab, new Vector3(x, y, 0), Quaternion.identity)).GetComponent<Block>();
+	}
+
+	static T Find<T>(System.Func<T, bool> which) where T : Component
+	{
+		return Host.Objects().Select(go => go.GetComponent<T>()).First(c => c && which(c));
+	}
+
+	static Block BlockAt(float x, float y)
+	{
+		return Find<Block>(b => !b.IsFloor && (b.transform.position - new Vector3(x, y, 0)).magnitude < 0.2f);
+	}
+
+	static void LoadLevel()
+	{
+		Host.LoadLevel(2);
+		Frames(60);
+	}
+
+	[Fact]
+	public void ADroppedBlockSnapsOntoATowerAndAHardKnockBreaksItsJointAndSplitsTheGroup()
+	{
+		LoadLevel();
+		Block bottom = BlockAt(6.6f, 0.5f);
+		Block top = Drop(Scenes._blockPrefab, 6.8f, 3);
+		Frames(90);
+
+		Assert.True((top.transform.position - new Vector3(6.6f, 1.6f, 0)).magnitude < 0.05f);
+		Assert.Contains(top, bottom.Neighbors);
+		Assert.Contains(bottom, top.Neighbors);
+		FixedJoint joint = top.GetComponent<FixedJoint>() ?? bottom.GetComponent<FixedJoint>();
+		Assert.Contains(joint.connectedBody, new[] { top.rigidbody, bottom.rigidbody });
+		Assert.True(top.isConnectedTo(bottom, new Stack<Block>()));
+		Assert.True(top.towerIsConnectedToGround(new Stack<Block>()));
+
+		top.ApplyForce(Vector3.up, 3000);
+		Frames(5);
+		Assert.True(joint == null);
+		Assert.DoesNotContain(bottom, top.Neighbors);
+		Assert.DoesNotContain(top, bottom.Neighbors);
+		Assert.False(top.towerIsConnectedToGround(new Stack<Block>()));
+		Assert.True(bottom.towerIsConnectedToGround(new Stack<Block>()));
+	}
+
+	[Fact]
+	public void AHitBlockShakesAndSmokesAJoinedGeneratorHealsItAndAtZeroItExplodesAndLeavesTheDirector()
+	{
+		LoadLevel();
+		Block block = Drop(Scenes._blockPrefab, 6.6f, 3);
+		Frames(60);
+		Assert.Contains(block, BlockAt(6.6f, 0.5f).Neighbors);
+		BlockHitPoints hitPoints = block.GetComponent<BlockHitPoints>();
+
+		Assert.False(block.MonsterAttack(60));
+		Host.Frame();
+		Assert.NotEqual(Vector3.zero, block._renderer.transform.localPosition);
+		Assert.True(block.GetComponentInChildren<BlockDamageSmoke>().particleEmitter.maxEmission > 0);
+
+		Frames(180);
+		Assert.InRange(hitPoints.GetHealth(), 50, 99);
+		Assert.NotNull(block.GetComponentInChildren<HealingFire>());
+
+		Assert.True(block.MonsterAttack(1000));
+		Host.Frame();
+		Assert.True(block == null);
+		Assert.DoesNotContain(block, Globals._game.Director._blocks);
+		Assert.Contains(Host.Objects(), go => go.name == "Explosion(Clone)");
+	}
+
+	[Fact]
+	public void AGeneratorHealsNearerBlocksFasterAndItsFirstSightingGivesATour()
+	{
+		LoadLevel();
+		Drop(Scenes._generatorPrefab, -17.6f, 3);
+		Frames(2);
+		Assert.True(Globals._isGamePaused);
+		bool captioned = false;
+		for (int i = 0; i < 900 && Globals._isGamePaused; i++, captioned |= OnScreen("Repair Block"))
+			Host.Frame();
+		Assert.True(captioned);
+		Assert.False(Globals._isGamePaused);
+		Assert.True(PlayerProfile.HaveAllDoneAction("seenGenerator"));
+		Frames(60);
+
+		Block near = Drop(Scenes._blockPrefab, -17.6f, 2.5f);
+		Frames(60);
+		Block far = Drop(Scenes._blockPrefab, -17.6f, 3.5f);
+		Frames(60);
+		Assert.Contains(far, near.Neighbors);
+		near.MonsterAttack(80);
+		far.MonsterAttack(80);
+		Frames(240);
+		int nearHealth = near.GetComponent<HitPoints>().GetHealth(), farHealth = far.GetComponent<HitPoints>().GetHealth();
+		Assert.True(nearHealth > farHealth && farHealth > 20, nearHealth + " " + farHealth);
+
+		Drop(Scenes._generatorPrefab, -6.6f, 3);
+		Frames(2);
+		Assert.False(Globals._isGamePaused);
+	}
+
+	[Fact]
+	public void ATurretShellsAnEnemyInRangeAndStopsWhenItsBlockIsBadlyHurt()
+	{
+		LoadLevel();
+		Turret turret = Find<Turret>(t => true);
+		GameObject peon = (GameObject)Object.Instantiate(Globals._game._timeline.Events[0]._waveList[0]._enemyPrefab, new Vector3(12, 0.1f, 0), Quaternion.identity);
+		HitPoints peonHealth = peon.GetComponent<HitPoints>();
+		int shells = 0;
+		for (int i = 0; i < 240 && peonHealth.GetHealth() == peonHealth.GetFullHealth(); i++)
+		{
+			Host.Frame();
+			shells += Host.Objects().Count(go => go.GetComponent<CannonBall>() && go.name == "Cannon ball(Clone)") > 0 ? 1 : 0;
+		}
+		Assert.True(shells > 0);
+		Assert.True(peonHealth.GetHealth() < peonHealth.GetFullHealth());
+
+		turret.transform.parent.GetComponent<Block>().MonsterAttack(80);
+		Frames(2);
+		Assert.Equal(Turret.CannonState.DAMAGED, typeof(Turret).GetField("_currentState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(turret));
+	}
+
+	[Fact]
+	public void ATowerStandingInTheZoneForFiveSecondsActivatesIt()
+	{
+		LoadLevel();
+		TriggerVolumeBlock zone = Find<TriggerVolumeBlock>(z => true);
+		Drop(Scenes._blockPrefab, 0, 2);
+		Frames(60);
+		Assert.Equal(1, zone.NumBlocksInTrigger);
+		Frames(240);
+		Assert.False(zone.TriggerIsActivated);
+		Frames(60);
+		Assert.True(zone.TriggerIsActivated);
+	}
+
+	[Fact]
+	public void CatwalksOneWayWallsTheForcefieldBlockingVolumesAndThePeonBarrierActOnWhatReachesThem()
+	{
+		LoadLevel();
+		// A block lying on the catwalk drops through after its delay; one thrown up from below
+		// passes through and lands on it.
+		Block lying = Drop(Scenes._blockPrefab, -13.5f, 6);
+		Block thrown = Drop(Scenes._blockPrefab, -10.5f, 1.5f);
+		thrown.rigidbody.velocity = new Vector3(0, 12, 0);
+		Frames(150);
+		Assert.InRange(lying.transform.position.y, 4.5f, 4.8f);
+		Assert.InRange(thrown.transform.position.y, 4.5f, 4.8f);
+		Frames(240);
+		Assert.InRange(lying.transform.position.y, 0.4f, 0.6f);
+		Assert.InRange(thrown.transform.position.y, 4.5f, 4.8f);
+
+		// The one-way wall at x = -8 lets player 1 through from the right, then stops it coming
+		// back from the left.
+		Mover one = Globals._players[1]._mover;
+		Host.SetInput("1LStickX", -1);
+		Frames(40);
+		Assert.True(one.transform.position.x < -10, one.transform.position.ToString());
+		Host.SetInput("1LStickX", 1);
+		Frames(100);
+		Host.SetInput("1LStickX", 0);
+		Assert.InRange(one.transform.position.x, -9, -8.6f);
+
+		// Blocks are kept inside the forcefield, removed in the blocking volume and by the peon
+		// barrier.
+		Block outside = Drop(Scenes._blockPrefab, 0, 40);
+		Block blocked = Drop(Scenes._blockPrefab, -24, 3);
+		Block barred = Drop(Scenes._blockPrefab, 20, 6);
+		Frames(60);
+		Assert.True(outside && outside.transform.position.y <= 22.01f);
+		Assert.True(blocked == null);
+		Assert.True(barred == null);
+	}
+}
