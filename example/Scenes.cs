@@ -18,6 +18,8 @@ public static class Scenes
 		Host.scenes[0] = Shell;
 		Host.scenes[1] = () => Level(true);
 		Host.scenes[2] = () => Level(false);
+		MakeBlockPrefabs();
+		_peonPrefab = PeonPrefab();
 	}
 
 	static GameObject Make(string name, GameObject parent, Vector3 localPosition)
@@ -222,7 +224,7 @@ public static class Scenes
 		TimelineScript timeline = Make("Timeline", null, Vector3.zero).AddComponent<TimelineScript>();
 		GnomadEvent wave = new GnomadEvent("First wave");
 		wave._isWaveEvent = true;
-		wave._waveList.Add(new EnemyWave { _enemyPrefab = PeonPrefab(), _enemySpawner = spawner });
+		wave._waveList.Add(new EnemyWave { _enemyPrefab = _peonPrefab, _enemySpawner = spawner });
 		wave.addInitialCondition();
 		wave.InitialConditions[0].addSubcondition();
 		GnomadSubcondition started = wave.InitialConditions[0].Subconditions[0];
@@ -375,7 +377,7 @@ public static class Scenes
 	//-----------------------------------------------------------------------------------------
 	// the level's blocks and buildings
 	//-----------------------------------------------------------------------------------------
-	public static GameObject _blockPrefab, _generatorPrefab, _turretPrefab;
+	public static GameObject _blockPrefab, _generatorPrefab, _turretPrefab, _peonPrefab;
 
 	// A block: a unit cube on the block layer with its model first (a hit shakes it), a glow, and
 	// the four edge sensors in the order up, right, down, left, each turned to face out.
@@ -406,8 +408,6 @@ public static class Scenes
 
 	static void MakeBlockPrefabs()
 	{
-		if (_blockPrefab)
-			return;
 		_blockPrefab = BlockPrefab("Block");
 
 		_generatorPrefab = BlockPrefab("Generator block");
@@ -446,7 +446,6 @@ public static class Scenes
 	// volume and a peon barrier over the enemy spawner.
 	static void Buildings()
 	{
-		MakeBlockPrefabs();
 		for (int i = 0; i <= 50; i++)
 		{
 			Block floorBlock = PlaceBlock(_blockPrefab, new Vector3(-27.5f + 1.1f * i, -0.6f, 0));
@@ -547,7 +546,6 @@ public static class Scenes
 		Peon script = peon.AddComponent<Peon>();
 		script._model = model;
 		script._myTrigger = trigger.AddComponent<PeonTrigger>();
-		MakeBlockPrefabs();
 		script._spawnObjects = new GameObject[] { _blockPrefab, _generatorPrefab, _turretPrefab };
 		script._percentageChances = new int[] { 70, 15, 15 };
 		script._deathParticleEffect = Effect("Peon death");

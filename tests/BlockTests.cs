@@ -183,4 +183,60 @@ public class BlockTests : GameTest
 		Assert.True(blocked == null);
 		Assert.True(barred == null);
 	}
+
+	[Fact]
+	public void BlocksJoinedInTheAirLineUpOnTheGridWithMatchingSidesAndTheRangeQueryCountsLinks()
+	{
+		Host.LoadLevel(-1);
+		Host.Frame();
+		Block[] row = new Block[4];
+		for (int i = 0; i < row.Length; i++)
+		{
+			row[i] = Drop(Scenes._blockPrefab, 1.12f * i, 10);
+			row[i].transform.rotation = Quaternion.Euler(0, 0, 90 * i + 3);
+			row[i].rigidbody.useGravity = false;
+		}
+		Frames(180);
+
+		for (int i = 1; i < row.Length; i++)
+		{
+			Assert.InRange((row[i].transform.position - row[i - 1].transform.position).magnitude, 1.09f, 1.11f);
+			int side = System.Array.IndexOf(row[i - 1].Neighbors, row[i]);
+			Assert.Equal((side + 2) % 4, System.Array.IndexOf(row[i].Neighbors, row[i - 1]));
+			float turn = Mathf.Abs(Vector3.Dot(row[i].transform.up, row[i - 1].transform.up));
+			Assert.True(turn < 0.01f || turn > 0.99f, turn.ToString());
+		}
+		List<Block> inRange = new List<Block>();
+		row[0].getConnectedBlocksInRange(2, inRange, new Queue<Block>());
+		Assert.Equal(row.Take(3).OrderBy(b => b.name).ToList(), inRange.OrderBy(b => b.name).ToList());
+	}
+
+	[Fact]
+	public void ATurretPicksTheNearestUndazedTargetAimsAtItsSideAndAnEnemyTurretOnlyLooksAhead()
+	{
+		LoadLevel();
+		Turret turret = Find<Turret>(t => true);
+		float x = turret.transform.position.x;
+		Peon near = Spawn(x + 5), next = Spawn(x + 8), behind = Spawn(x - 8);
+		Host.Frame();
+
+		turret.SelectBestTarget(new List<Peon> { next, near, behind }, 2147470075);
+		Assert.Same(near.gameObject, turret.Target);
+		Assert.InRange(turret.IntendedAngle, 270, 360);
+		near.GetComponent<HitPoints>().Kill();
+		Assert.True(near.IsDazed);
+		turret.SelectBestTarget(new List<Peon> { near, next, behind }, 2147470075);
+		Assert.Same(next.gameObject, turret.Target);
+
+		turret._isOwnedByPlayer = false;
+		turret.ChangeFacingDirection(-1);
+		turret.SelectBestTarget(new List<Peon> { behind, next }, 2147470075);
+		Assert.Same(behind.gameObject, turret.Target);
+		Assert.InRange(turret.IntendedAngle, 0, 90);
+	}
+
+	static Peon Spawn(float x)
+	{
+		return ((GameObject)Object.Instantiate(Scenes._peonPrefab, new Vector3(x, 0.1f, 0), Quaternion.identity)).GetComponent<Peon>();
+	}
 }
