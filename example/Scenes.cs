@@ -36,6 +36,9 @@ public static class Scenes
 		return Host.Prefab(new GameObject(name));
 	}
 
+	// Sensors and other helper triggers lie on Unity's Ignore Raycast layer.
+	const int IgnoreRaycast = 2;
+
 	static BoxCollider Box(GameObject go, Vector3 center, Vector3 size, bool isTrigger)
 	{
 		BoxCollider box = go.AddComponent<BoxCollider>();
@@ -207,6 +210,8 @@ public static class Scenes
 		phase._cameraY = 4;
 		phase._maxCameraZoom = -12;
 		phase._objective = "Defend the tower";
+		if (!tutorial)
+			PlayerThings(phase);
 
 		Checkpoint checkpoint = Make("Checkpoint", null, Vector3.zero).AddComponent<Checkpoint>();
 		checkpoint._phaseToLoad = phase;
@@ -238,6 +243,7 @@ public static class Scenes
 		GameObject gameObject = Make("Game", null, Vector3.zero);
 		Game game = gameObject.AddComponent<Game>();
 		game._isTutorial = tutorial;
+		game._dynamiteLocked = game._hookshotLocked = !tutorial;
 		game._levelXP = 100;
 		game._checkpoints = new List<Checkpoint> { checkpoint };
 		game._phases = new List<Phase> { phase };
@@ -281,22 +287,30 @@ public static class Scenes
 		GameObject model = Make("Renderer", mover, Vector3.zero);
 		SkinnedMeshRenderer skin = model.AddComponent<SkinnedMeshRenderer>();
 		PlayerMaterialModifier materialModifier = model.AddComponent<PlayerMaterialModifier>();
+		model.AddComponent<FullBodyGlower>();
+		mover.AddComponent<Hookshotable>().myCanBeHitBy = Hookshotable.CanBeHitBy.UPGRADED_GRAB_PLAYERS;
 		GameObject center = Make("CenterMarker", mover, new Vector3(0, 1, 0));
 		center.AddComponent<CenterMarker>();
 		GameObject hand = Make("Hand", mover, new Vector3(0, 1, 0.5f));
 		GameObject shoulders = Make("Shoulders", mover, new Vector3(0, 1.8f, 0));
 
 		GameObject floorSensor = Make("FloorSensor", mover, Vector3.zero);
+		floorSensor.layer = IgnoreRaycast;
 		Box(floorSensor, Vector3.zero, new Vector3(0.8f, 0.3f, 0.8f), true);
 		GameObject wallSensor = Make("WallSensor", mover, new Vector3(0, 1.2f, 0));
+		wallSensor.layer = IgnoreRaycast;
 		Box(wallSensor, Vector3.zero, new Vector3(1, 0.8f, 1.4f), true);
 		GameObject climbSensor = Make("ClimbSensor", mover, new Vector3(0, 1.2f, 0));
+		climbSensor.layer = IgnoreRaycast;
 		Box(climbSensor, Vector3.zero, new Vector3(1, 1, 1.6f), true);
 		GameObject teeterSensor = Make("TeeterSensor", mover, new Vector3(0, 0.5f, 0.6f));
+		teeterSensor.layer = IgnoreRaycast;
 		teeterSensor.transform.localRotation = Quaternion.Euler(90, 0, 0);
 		GameObject attackVolume = Make("AttackVolume", mover, new Vector3(0, 1, 1));
+		attackVolume.layer = IgnoreRaycast;
 		Box(attackVolume, Vector3.zero, new Vector3(1, 1.5f, 1.5f), true);
 		GameObject carryTrigger = Make("CarryTrigger", mover, new Vector3(0, 2.5f, 0));
+		carryTrigger.layer = IgnoreRaycast;
 		Box(carryTrigger, Vector3.zero, Vector3.one, true);
 
 		Mover moverScript = mover.AddComponent<Mover>();
@@ -329,6 +343,17 @@ public static class Scenes
 		attack._groundPoundDamage = 30;
 		attack._gpBaseAttackDist = 2;
 		attack._jumpOnEnemyDamageDealt = 10;
+		attack._jumpOnEnemyDamageTaken = 5;
+		attack._cooldownTimeGroundPound = 0.5f;
+		attack._inAirTimeBeforeGroundPound = 0.2f;
+		attack._minChargeForce = 200;
+		attack._maxChargeForce = 600;
+		attack.blockAttackMovementVector = new Vector3(1, 0.5f, 0);
+		attack._gpUpgrFullDamageRadius = 2;
+		attack._gpUpgrMinDamageRadius = 4;
+		attack._gpUpgrMaxDamage = 40;
+		attack._gpUpgrMinDamage = 10;
+		attack._gpUpgrExplosionEffect = Effect("Ground pound explosion");
 
 		Bow bow = mover.AddComponent<Bow>();
 		bow._ammoPrefab = DynamitePrefab();
@@ -342,6 +367,7 @@ public static class Scenes
 		hookshot.hookshotEnd.AddComponent<MeshRenderer>();
 		Box(hookshot.hookshotEnd, Vector3.zero, new Vector3(0.3f, 0.3f, 0.3f), true);
 		hookshot.hookshotEnd.AddComponent<HookshotCollisionManager>();
+		hookshot._hookshotFireEffect = Effect("Hookshot fire");
 
 		PlayerCarryManager carry = mover.AddComponent<PlayerCarryManager>();
 		carry._playerCarryTrigger = carryTrigger.AddComponent<PlayerCarryTrigger>();
@@ -351,8 +377,9 @@ public static class Scenes
 		carry._movement = mover.GetComponent<PlayerMovement>();
 		carry._mover = moverScript;
 		carry._audioSource = audio;
-		mover.AddComponent<SpecialAttack>();
+		mover.AddComponent<SpecialAttack>().explosionEffect = Effect("Special attack explosion");
 		mover.AddComponent<Defend>();
+		mover.AddComponent<PlayerParticles>()._dustCloudEffect = Effect("Dust cloud");
 		mover.AddComponent<PlayerName>()._textPrefab = TextPrefab("Player name");
 
 		GameObject deathTrigger = Make("DeathTrigger", player, new Vector3(0, 1, 0));
@@ -369,8 +396,16 @@ public static class Scenes
 		hitPoints._healthRegenRate = 5;
 		hitPoints._invulnerabilityTime = 0.5f;
 		hitPoints._arrowImage = new Texture2D(32, 32);
-		hitPoints._reviveImages = new List<Texture2D> { new Texture2D(32, 32) };
+		hitPoints._reviveImages = new List<Texture2D> { new Texture2D(32, 32), new Texture2D(32, 32) };
+		hitPoints._startinghealth = 100;
+		HealthBar healthBar = Make("HealthBar", player, Vector3.zero).AddComponent<HealthBar>();
+		healthBar._regenColor = Color.green;
+		healthBar._regenHealthColorFlashRate = 6;
+		hitPoints._healthBar = healthBar;
+		Make("XPBar", player, Vector3.zero).AddComponent<XPBar>()._verticalOffsetFromPlayerInWorldSpace = 2.5f;
 		player.AddComponent<ActionManager>();
+		// The melee rank scales the hammer.
+		player.AddComponent<BoneScale>()._objectsToScale = new List<Transform> { Make("Hammer", hand, Vector3.zero).transform };
 		return player;
 	}
 
@@ -395,6 +430,7 @@ public static class Scenes
 		for (int i = 0; i < 4; i++)
 		{
 			GameObject sensor = Make("Sensor " + i, block, sides[i] * 0.55f);
+			sensor.layer = IgnoreRaycast;
 			sensor.transform.localRotation = Quaternion.Euler(0, 0, -90 * i);
 			Box(sensor, Vector3.zero, new Vector3(0.5f, 0.2f, 0.5f), true);
 			sensor.AddComponent<MeshRenderer>();
@@ -474,7 +510,7 @@ public static class Scenes
 		Box(below, Vector3.zero, Vector3.one, true);
 		below.AddComponent<CatwalkBelow>();
 
-		GameObject oneWay = Make("One-way wall", null, new Vector3(-8, 1.5f, 0));
+		GameObject oneWay = Make("One-way wall", null, new Vector3(-20, 1.5f, 0));
 		// Its up points left: what comes from the right passes, what comes from the left is stopped.
 		GameObject wall = Make("Wall", oneWay, Vector3.zero);
 		wall.transform.localScale = new Vector3(3, 0.3f, 4);
@@ -496,6 +532,58 @@ public static class Scenes
 		Cube("Peon barrier", new Vector3(20, 4, 0), new Vector3(3, 1, 4), false).AddComponent<PeonBarrier>();
 	}
 
+	//-----------------------------------------------------------------------------------------
+	// what players meet in the level
+	//-----------------------------------------------------------------------------------------
+	static NPCDialogue Dialogue(string name, string tooltip, int experience, params string[] pages)
+	{
+		NPCDialogue dialogue = Prefab(name).AddComponent<NPCDialogue>();
+		dialogue._portraitTexture = new Texture2D(128, 128);
+		dialogue._boxTexture = new Texture2D(512, 128);
+		dialogue._portraitWidth = 128;
+		dialogue._portraitPosition = new Vector2(0.05f, 0.95f);
+		dialogue._stringList = new List<string>(pages);
+		dialogue._textPrefab = TextPrefab(name + " text");
+		dialogue._tooltipText = tooltip;
+		dialogue._experienceToAward = experience;
+		return dialogue;
+	}
+
+	// A block wall to climb, loose blocks, the dynamite and hookshot pickups near the start (both
+	// are locked until picked up), an NPC, a kill volume at the far left and a trap volume that
+	// keeps players within the level.
+	static void PlayerThings(Phase phase)
+	{
+		for (int i = 0; i < 3; i++)
+			PlaceBlock(_blockPrefab, new Vector3(-6.6f, 0.5f + 1.1f * i, 0));
+		PlaceBlock(_blockPrefab, new Vector3(3.3f, 0.5f, 0));
+		PlaceBlock(_blockPrefab, new Vector3(12.1f, 0.5f, 0));
+
+		Cube("Dynamite pickup", new Vector3(1, 1, 0), new Vector3(0.8f, 0.8f, 0.8f), true).AddComponent<UnlockDynamite>()._dialogue =
+			Dialogue("Dynamite dialogue", "", 0, "Hold B to throw dynamite.");
+		Cube("Hookshot pickup", new Vector3(-3, 1, 0), new Vector3(0.8f, 0.8f, 0.8f), true).AddComponent<UnlockHookshot>()._dialogue =
+			Dialogue("Hookshot dialogue", "", 0, "Aim with the right stick and let go to hook.");
+
+		GameObject npcObject = Cube("NPC", new Vector3(9, 1, 0), new Vector3(3, 2, 2), true);
+		npcObject.AddComponent<Animation>();
+		NPC npc = npcObject.AddComponent<NPC>();
+		npc._dialogueList = new List<NPCDialogue> { Dialogue("NPC dialogue", "Build towers to hold them off", 20, "The goblins are coming!", "Stack blocks to stop them.") };
+		// After talking, the NPC walks on to its next stop.
+		npc._destinationList = new List<Transform> { Make("NPC stop", null, new Vector3(15, 1, 0)).transform };
+		npc._worldTextPrefab = TextPrefab("NPC help text");
+
+		GameObject killVolume = Cube("Kill volume", new Vector3(-26.5f, 1.5f, 0), new Vector3(2, 3, 4), true);
+		KillVolume kill = killVolume.AddComponent<KillVolume>();
+		kill._shouldAffectPlayers = kill._shouldAffectEnemies = kill._shouldAffectBlocks = true;
+		kill._deathLocation = new Vector3(-26.5f, 0.5f, 0);
+		phase._killVolumes.Add(killVolume);
+
+		GameObject trap = Cube("Trap volume", new Vector3(0, 6, 0), new Vector3(57, 16, 4), true);
+		trap.AddComponent<TrapVolume>();
+		Make("ResolutionVolume", trap, Vector3.zero);
+		phase._trapVolumes.Add(trap);
+	}
+
 	static Dynamite DynamitePrefab()
 	{
 		GameObject dynamite = Prefab("Dynamite");
@@ -505,6 +593,10 @@ public static class Scenes
 		Dynamite script = dynamite.AddComponent<Dynamite>();
 		script._damage = 20;
 		script._gravity = 20;
+		script._minAOEDamage = 5;
+		script._maxAOEDamage = 30;
+		// Dynamite lies as a mine until something sets it off.
+		script._killAfterLifetime = false;
 		return script;
 	}
 
@@ -527,9 +619,11 @@ public static class Scenes
 		model.AddComponent<FullBodyGlower>();
 		Make("CenterMarker", peon, new Vector3(0, 0.75f, 0)).AddComponent<CenterMarker>();
 		GameObject attack = Make("AttackTrigger", peon, new Vector3(0, 0.75f, 0));
+		attack.layer = IgnoreRaycast;
 		Box(attack, Vector3.zero, new Vector3(2, 1, 1), true);
 		attack.AddComponent<EnemyAttackTriggerVolume>();
 		GameObject hitEffects = Make("HitEffects", peon, new Vector3(0, 0.75f, 0));
+		hitEffects.layer = IgnoreRaycast;
 		Box(hitEffects, Vector3.zero, new Vector3(1, 1.5f, 1), true);
 		EnemyHitEffects effects = hitEffects.AddComponent<EnemyHitEffects>();
 		effects._hitByBlockEffect = Effect("Hit by block");
@@ -537,9 +631,11 @@ public static class Scenes
 		GameObject trigger = Make("PeonTrigger", peon, new Vector3(0, 1.5f, 0));
 		Box(trigger, Vector3.zero, new Vector3(1, 0.5f, 1), true);
 		GameObject floorSensor = Make("FloorSensor", peon, Vector3.zero);
+		floorSensor.layer = IgnoreRaycast;
 		Box(floorSensor, Vector3.zero, new Vector3(0.8f, 0.3f, 0.8f), true);
 		floorSensor.AddComponent<FloorSensor>();
 		GameObject wallSensor = Make("WallSensor", peon, new Vector3(0, 0.75f, 0));
+		wallSensor.layer = IgnoreRaycast;
 		Box(wallSensor, Vector3.zero, new Vector3(1.4f, 0.8f, 1), true);
 		wallSensor.AddComponent<WallSensor>();
 

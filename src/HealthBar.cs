@@ -32,6 +32,14 @@ public class HealthBar : StatusBar
         }
     }
 
+    void Awake()
+    {
+        _player = transform.parent.gameObject.GetComponent<PlayerControls>();
+        _hitPoints = transform.parent.gameObject.GetComponent<HitPoints>();
+        base.Awake();
+        _healthColor = _tex.color;
+    }
+
     // Update is called once per frame
     void Update()
     {

@@ -209,12 +209,11 @@ public class Mover : MonoBehaviour {
 		_isHoppingFromTeeter = _isHoppingFromTeeter && (_isAirborne || Time.fixedTime - _lastTeeterHopTime < _maxTimeBetweenTeeterHopAndAirborn);
 		
 		if(_jumpNextUpdate) {
-			// A wall jump takes priority over a floor jump. ClimbingDirection is read before
-			// IsClimbing is cleared, because clearing drops the climbing object and the direction
-			// would become zero.
+			// A wall jump takes priority over a floor jump. IsClimbing is cleared last, because
+			// clearing drops the climbing object, and the direction, the wall jump's forces and
+			// Jumped all read it.
 			if(IsClimbing && IsAirborne) { //wall jump - preempt normal jumping to wall jump if we are climbing
 				float xdirection = ClimbingDirection.x;
-				IsClimbing = false;
 				_playerMovement.SetFacing( -xdirection );
                 rigidbody.velocity = Vector3.zero;	// zero velocity before wall jump, like with floor jumps
                 // Forces the input away from the wall so the airborne direction cache pushes away
@@ -224,6 +223,7 @@ public class Mover : MonoBehaviour {
 				justJumped = true;
                 SendMessageUpwards("IncrementPlayerStat", Stats.pgwalljumps);
 				Jumped();
+				IsClimbing = false;
 			} else if(!IsAirborne && _floorSensor.JumpOff(groundedObject) && _floorSensor.IsFloorJump(groundedObject)) {	// floor jump	
 			
 				// Negate player's existing velocity

@@ -535,7 +535,7 @@ public class PlayerAttack : MonoBehaviour
         if (Globals.GetStats(Stats.aoesmashability, _playerNumber) != 0) 
         {
             Globals.CreateEffect(_gpUpgrExplosionEffect, transform.position);
-            Gnomath.AOEDamage<Enemy>(gameObject, null, gameObject.transform.position, _gpUpgrMinDamageRadius, _gpUpgrFullDamageRadius, _gpUpgrMinDamage, _gpUpgrMaxDamage, _groundPoundKillsEnemies, isGpImpact);
+            Gnomath.AOEDamage<Enemy>(gameObject, null, gameObject.transform.position, _gpUpgrFullDamageRadius, _gpUpgrMinDamageRadius, _gpUpgrMinDamage, _gpUpgrMaxDamage, _groundPoundKillsEnemies, isGpImpact);
         }
         else
         {

@@ -54,9 +54,9 @@ public class SpecialAttack : MonoBehaviour {
 			SendMessageUpwards( "IncrementPlayerStat", Stats.pgspecials );
 			Globals.CreateEffect( explosionEffect, transform.position );
 			_animations.PlayAnimation( PlayerAnimations._specialAttackAnimationName );
-			// The damage bounds are passed to the radius helper as min first and max second. The
+			// Full damage inside _fullDamageRadius, falling to the least at _minDamageRadius. The
 			// fire flag comes from the player's fire melee stat.
-			Gnomath.AOEDamage<Enemy>(gameObject, null, gameObject.transform.position, _minDamageRadius, _fullDamageRadius,
+			Gnomath.AOEDamage<Enemy>(gameObject, null, gameObject.transform.position, _fullDamageRadius, _minDamageRadius,
 									 _minDamage, _maxDamage, _specialAttackKillsEnemies, (Globals.GetStats(Stats.firemeleeability, _playerNumber) != 0) );
 			_attack.StartCooldown( _normalAttackCooldownTime );
 			_readyToActivate = false;

@@ -162,16 +162,17 @@ public class BlockTests : GameTest
 		Assert.InRange(lying.transform.position.y, 0.4f, 0.6f);
 		Assert.InRange(thrown.transform.position.y, 4.5f, 4.8f);
 
-		// The one-way wall at x = -8 lets player 1 through from the right, then stops it coming
-		// back from the left.
-		Mover one = Globals._players[1]._mover;
-		Host.SetInput("1LStickX", -1);
-		Frames(40);
-		Assert.True(one.transform.position.x < -10, one.transform.position.ToString());
-		Host.SetInput("1LStickX", 1);
-		Frames(100);
-		Host.SetInput("1LStickX", 0);
-		Assert.InRange(one.transform.position.x, -9, -8.6f);
+		// The one-way wall at x = -20 lets a player through from the right, then stops them
+		// coming back from the left.
+		Mover two = Globals._players[2]._mover;
+		MoveTo(two, -18.5f, 0.1f);
+		Host.SetInput("2LStickX", -1);
+		Frames(25);
+		Assert.True(two.transform.position.x < -21, two.transform.position.ToString());
+		Host.SetInput("2LStickX", 1);
+		Frames(60);
+		Host.SetInput("2LStickX", 0);
+		Assert.InRange(two.transform.position.x, -21, -20.6f);
 
 		// Blocks are kept inside the forcefield, removed in the blocking volume and by the peon
 		// barrier.
@@ -238,5 +239,26 @@ public class BlockTests : GameTest
 	static Peon Spawn(float x)
 	{
 		return ((GameObject)Object.Instantiate(Scenes._peonPrefab, new Vector3(x, 0.1f, 0), Quaternion.identity)).GetComponent<Peon>();
+	}
+
+	[Fact]
+	public void APlayerPlacingATurretBlockSeesItsRangeInTheirColour()
+	{
+		LoadLevel();
+		PlayerProfile.DoAction("seenTurret");
+		Block turret = Drop(Scenes._turretPrefab, -1, 3);
+		Frames(2);
+		Mover mover = Globals._players[2]._mover;
+		mover.GetComponent<Hookshot>().PickUpObject(turret.gameObject);
+		Frames(60);
+		Host.SetInput("2B", 1);
+		Frames(3);
+		Host.SetInput("2B", 0);
+		Frames(60);
+		// The directions open around the block are shown.
+		Renderer[] planes = turret.GetComponentsInChildren<MeshRenderer>().Where(r => r.name.StartsWith("TurretPlane")).ToArray();
+		Color colour = Globals._players[2]._color;
+		Assert.NotEmpty(planes);
+		Assert.All(planes, plane => Assert.True(plane.material.color.a > 0.1f && plane.material.color.r == colour.r && plane.material.color.g == colour.g));
 	}
 }

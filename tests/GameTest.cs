@@ -29,6 +29,9 @@ public abstract class GameTest
 		Globals._isGamePaused = false;
 		Time.timeScale = 1;
 		Host.errors = 0;
+		foreach (int i in Menu._controllerNumbers)
+			foreach (string input in new[] { "A", "B", "X", "Y", "Start", "LStickX", "LStickY", "RStickXRaw", "RStickYRaw" })
+				Host.SetInput(i + input, 0);
 		if (Directory.Exists(Globals._gamedataPath))
 			Directory.Delete(Globals._gamedataPath, true);
 	}
@@ -36,6 +39,17 @@ public abstract class GameTest
 	protected static bool OnScreen(string text)
 	{
 		return Host.Objects().Any(go => go.active && go.GetComponent<GUIText>() && go.GetComponent<GUIText>().text == text);
+	}
+
+	// Moves a player in hops short enough not to count as a catapult.
+	protected static void MoveTo(Mover mover, float x, float y)
+	{
+		while (Mathf.Abs(mover.transform.position.x - x) > 0.01f)
+		{
+			float step = Mathf.Clamp(x - mover.transform.position.x, -8, 8);
+			mover.transform.position = new Vector3(mover.transform.position.x + step, y, 0);
+			Frames(2);
+		}
 	}
 
 	protected static void Frames(int count)

@@ -209,10 +209,10 @@ namespace UnityEngine
 		public TextAnchor anchor;
 		public Font font;
 		[NonSerialized] Material _material;
-		// The font's material: one is made on first use.
+		// The font's material, with a blank font texture: one is made on first use.
 		public Material material
 		{
-			get { if (_material == null) _material = new Material((Shader)null); return _material; }
+			get { if (_material == null) _material = new Material((Shader)null) { mainTexture = new Texture2D(256, 256) }; return _material; }
 			set { _material = value; }
 		}
 		// Ten pixels a character and twenty a line: there is no font to measure.
