@@ -19,7 +19,7 @@ public static class Scenes
 		Host.scenes[1] = () => Level(true);
 		Host.scenes[2] = () => Level(false);
 		MakeBlockPrefabs();
-		_peonPrefab = PeonPrefab();
+		MakeEnemyPrefabs();
 	}
 
 	static GameObject Make(string name, GameObject parent, Vector3 localPosition)
@@ -600,56 +600,162 @@ public static class Scenes
 		return script;
 	}
 
-	// A peon walks toward the farther peon target, climbs its fellows and attacks what is in its
-	// way.
-	static GameObject PeonPrefab()
-	{
-		GameObject peon = Prefab("Peon");
-		peon.layer = 11;
-		Rigidbody body = peon.AddComponent<Rigidbody>();
-		body.useGravity = false;
-		body.freezeRotation = true;
-		Box(peon, new Vector3(0, 0.75f, 0), new Vector3(1, 1.5f, 1), false);
-		peon.AddComponent<AudioSource>();
+	//-----------------------------------------------------------------------------------------
+	// the enemies
+	//-----------------------------------------------------------------------------------------
+	public static GameObject _explodingPeonPrefab, _cannonEnemyPrefab, _turretPeonPrefab, _gyrocopterPrefab, _enemyShellPrefab;
 
-		GameObject pivot = Make("Pivot", peon, Vector3.zero);
+	// An enemy on the enemy layer: a light rigidbody its mover pushes (kinematic for a flyer), its
+	// box, a model with its animation and glow, a centre marker, the whole-body trigger that peons
+	// climb, hit effects, sensors, hit points and the blocks it drops by their weights.
+	static T EnemyPrefab<T>(string name, float height, int health, bool flies) where T : Enemy
+	{
+		GameObject enemy = Prefab(name);
+		enemy.layer = 11;
+		Rigidbody body = enemy.AddComponent<Rigidbody>();
+		body.mass = 0.2f;
+		body.useGravity = false;
+		body.isKinematic = flies;
+		body.freezeRotation = true;
+		Box(enemy, new Vector3(0, height / 2, 0), new Vector3(1, height, 1), false);
+		enemy.AddComponent<AudioSource>();
+
+		GameObject pivot = Make("Pivot", enemy, Vector3.zero);
 		GameObject model = Make("Model", pivot, Vector3.zero);
 		model.AddComponent<Animation>();
 		model.AddComponent<SkinnedMeshRenderer>();
 		model.AddComponent<FullBodyGlower>();
-		Make("CenterMarker", peon, new Vector3(0, 0.75f, 0)).AddComponent<CenterMarker>();
-		GameObject attack = Make("AttackTrigger", peon, new Vector3(0, 0.75f, 0));
-		attack.layer = IgnoreRaycast;
-		Box(attack, Vector3.zero, new Vector3(2, 1, 1), true);
-		attack.AddComponent<EnemyAttackTriggerVolume>();
-		GameObject hitEffects = Make("HitEffects", peon, new Vector3(0, 0.75f, 0));
+		GameObject center = Make("CenterMarker", enemy, new Vector3(0, height / 2, 0));
+		center.AddComponent<CenterMarker>();
+		GameObject hitEffects = Make("HitEffects", enemy, new Vector3(0, height / 2, 0));
 		hitEffects.layer = IgnoreRaycast;
-		Box(hitEffects, Vector3.zero, new Vector3(1, 1.5f, 1), true);
+		Box(hitEffects, Vector3.zero, new Vector3(1, height, 1), true);
 		EnemyHitEffects effects = hitEffects.AddComponent<EnemyHitEffects>();
 		effects._hitByBlockEffect = Effect("Hit by block");
 		effects._hitByProjectileEffect = Effect("Hit by projectile");
-		GameObject trigger = Make("PeonTrigger", peon, new Vector3(0, 1.5f, 0));
-		Box(trigger, Vector3.zero, new Vector3(1, 0.5f, 1), true);
-		GameObject floorSensor = Make("FloorSensor", peon, Vector3.zero);
-		floorSensor.layer = IgnoreRaycast;
-		Box(floorSensor, Vector3.zero, new Vector3(0.8f, 0.3f, 0.8f), true);
-		floorSensor.AddComponent<FloorSensor>();
-		GameObject wallSensor = Make("WallSensor", peon, new Vector3(0, 0.75f, 0));
-		wallSensor.layer = IgnoreRaycast;
-		Box(wallSensor, Vector3.zero, new Vector3(1.4f, 0.8f, 1), true);
-		wallSensor.AddComponent<WallSensor>();
+		if (!flies)
+		{
+			GameObject trigger = Make("PeonTrigger", enemy, new Vector3(0, height / 2, 0));
+			Box(trigger, Vector3.zero, new Vector3(1, height, 1), true);
+			trigger.AddComponent<PeonTrigger>();
+			GameObject floorSensor = Make("FloorSensor", enemy, Vector3.zero);
+			floorSensor.layer = IgnoreRaycast;
+			Box(floorSensor, Vector3.zero, new Vector3(0.8f, 0.3f, 0.8f), true);
+			floorSensor.AddComponent<FloorSensor>();
+			GameObject wallSensor = Make("WallSensor", enemy, new Vector3(0, height / 2, 0));
+			wallSensor.layer = IgnoreRaycast;
+			Box(wallSensor, Vector3.zero, new Vector3(1.4f, 0.8f, 1), true);
+			wallSensor.AddComponent<WallSensor>();
+		}
 
-		Peon script = peon.AddComponent<Peon>();
+		T script = enemy.AddComponent<T>();
 		script._model = model;
-		script._myTrigger = trigger.AddComponent<PeonTrigger>();
+		script._center = center;
 		script._spawnObjects = new GameObject[] { _blockPrefab, _generatorPrefab, _turretPrefab };
 		script._percentageChances = new int[] { 70, 15, 15 };
-		script._deathParticleEffect = Effect("Peon death");
-		peon.AddComponent<Hookshotable>();
-		peon.AddComponent<PeonMover>();
-		peon.AddComponent<PeonAnimationManager>();
-		peon.AddComponent<EnemyHitPoints>()._startinghealth = 40;
-		peon.AddComponent<RegisterWithAIDirector>();
-		return peon;
+		script._deathParticleEffect = Effect(name + " death");
+		enemy.AddComponent<Hookshotable>();
+		if (!flies)
+			enemy.AddComponent<PeonMover>();
+		enemy.AddComponent<EnemyHitPoints>()._startinghealth = health;
+		enemy.AddComponent<RegisterWithAIDirector>();
+		return script;
+	}
+
+	// A peon walks toward the farther peon target, climbs its fellows and attacks what is in its
+	// way.
+	static GameObject PeonPrefab()
+	{
+		Peon peon = EnemyPrefab<Peon>("Peon", 1.5f, 40, false);
+		PeonAttack(peon);
+		return peon.gameObject;
+	}
+
+	static void PeonAttack(Peon peon)
+	{
+		GameObject attack = Make("AttackTrigger", peon.gameObject, new Vector3(0, 0.75f, 0));
+		attack.layer = IgnoreRaycast;
+		Box(attack, Vector3.zero, new Vector3(2, 1, 1), true);
+		attack.AddComponent<EnemyAttackTriggerVolume>();
+		peon._myTrigger = peon.GetComponentInChildren<PeonTrigger>();
+		peon.gameObject.AddComponent<PeonAnimationManager>();
+	}
+
+	static GameObject ExplodingPeonPrefab()
+	{
+		ExplodingPeon peon = EnemyPrefab<ExplodingPeon>("Exploding peon", 1.5f, 30, false);
+		PeonAttack(peon);
+		peon._explosionEffect = Effect("Peon explosion");
+		peon._explosionMinRadius = 1.5f;
+		peon._explosionMaxRadius = 3;
+		return peon.gameObject;
+	}
+
+	// An enemy's cannon: not the players', so it fires only the way it faces.
+	static Turret EnemyTurret(GameObject enemy, Vector3 position)
+	{
+		GameObject cannon = Make("Turret", enemy, position);
+		Make("Shot Spawner", cannon, new Vector3(0, 0.8f, 0));
+		cannon.AddComponent<AudioSource>();
+		Turret turret = cannon.AddComponent<Turret>();
+		turret._turretFireEffect = Effect("Enemy turret fire");
+		turret._shotType = _enemyShellPrefab;
+		turret._cooldownTime = 2;
+		return turret;
+	}
+
+	static GameObject CannonEnemyPrefab()
+	{
+		CannonEnemy cannon = EnemyPrefab<CannonEnemy>("Cannon enemy", 2, 80, false);
+		cannon._turret = EnemyTurret(cannon.gameObject, new Vector3(0, 2.2f, 0));
+		cannon._speed = 3;
+		cannon.DEBUG = false;
+		cannon.gameObject.AddComponent<CannonEnemyAnimationManager>()._animation = cannon._model.GetComponent<Animation>();
+		return cannon.gameObject;
+	}
+
+	static GameObject TurretPeonPrefab()
+	{
+		TurretPeon peon = EnemyPrefab<TurretPeon>("Turret peon", 1.5f, 60, false);
+		EnemyTurret(peon.gameObject, new Vector3(-1.6f, 1.2f, 0));
+		peon._animation = peon._model.GetComponent<Animation>();
+		peon._model.AddComponent<TurretPeonAnimations>();
+		return peon.gameObject;
+	}
+
+	// A gyrocopter flies in its lane with a sensor ahead and one beside it, and drops bombs.
+	static GameObject GyrocopterPrefab()
+	{
+		Gyrocopter gyro = EnemyPrefab<Gyrocopter>("Gyrocopter", 1, 40, true);
+		gyro._model.AddComponent<GyrocopterAnimations>();
+		GameObject ahead = Make("Forward sensor", gyro.gameObject, new Vector3(1.5f, 0.5f, 0));
+		ahead.layer = IgnoreRaycast;
+		Box(ahead, Vector3.zero, new Vector3(1, 1, 1), true);
+		gyro._forwardTrigger = ahead.AddComponent<GyrocopterSensor>();
+		GameObject beside = Make("Z sensor", gyro.gameObject, new Vector3(0, 0.5f, 2));
+		beside.layer = IgnoreRaycast;
+		Box(beside, Vector3.zero, new Vector3(1.5f, 1, 1), true);
+		gyro._zTrigger = beside.AddComponent<GyrocopterSensor>();
+		GameObject bomb = Prefab("Gyrocopter bomb");
+		Box(bomb, Vector3.zero, new Vector3(0.4f, 0.4f, 0.4f), true);
+		Projectile projectile = bomb.AddComponent<Projectile>();
+		projectile._gravity = 9.81f;
+		gyro._shotType = bomb;
+		gyro._speed = 3;
+		return gyro.gameObject;
+	}
+
+	static void MakeEnemyPrefabs()
+	{
+		_enemyShellPrefab = Prefab("Enemy cannon ball");
+		Box(_enemyShellPrefab, Vector3.zero, new Vector3(0.4f, 0.4f, 0.4f), true);
+		CannonBall shell = _enemyShellPrefab.AddComponent<CannonBall>();
+		shell._damage = 10;
+		shell._speed = 1;
+		_peonPrefab = PeonPrefab();
+		_explodingPeonPrefab = ExplodingPeonPrefab();
+		_cannonEnemyPrefab = CannonEnemyPrefab();
+		_turretPeonPrefab = TurretPeonPrefab();
+		_gyrocopterPrefab = GyrocopterPrefab();
 	}
 }

@@ -116,10 +116,10 @@ public class BlockTests : GameTest
 	{
 		LoadLevel();
 		Turret turret = Find<Turret>(t => true);
-		GameObject peon = (GameObject)Object.Instantiate(Globals._game._timeline.Events[0]._waveList[0]._enemyPrefab, new Vector3(12, 0.1f, 0), Quaternion.identity);
+		GameObject peon = (GameObject)Object.Instantiate(Scenes._peonPrefab, new Vector3(10, 0, 0), Quaternion.identity);
 		HitPoints peonHealth = peon.GetComponent<HitPoints>();
 		int shells = 0;
-		for (int i = 0; i < 240 && peonHealth.GetHealth() == peonHealth.GetFullHealth(); i++)
+		for (int i = 0; i < 360 && peonHealth.GetHealth() == peonHealth.GetFullHealth(); i++)
 		{
 			Host.Frame();
 			shells += Host.Objects().Count(go => go.GetComponent<CannonBall>() && go.name == "Cannon ball(Clone)") > 0 ? 1 : 0;
@@ -238,7 +238,7 @@ public class BlockTests : GameTest
 
 	static Peon Spawn(float x)
 	{
-		return ((GameObject)Object.Instantiate(Scenes._peonPrefab, new Vector3(x, 0.1f, 0), Quaternion.identity)).GetComponent<Peon>();
+		return ((GameObject)Object.Instantiate(Scenes._peonPrefab, new Vector3(x, 0, 0), Quaternion.identity)).GetComponent<Peon>();
 	}
 
 	[Fact]

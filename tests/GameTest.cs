@@ -29,6 +29,7 @@ public abstract class GameTest
 		Globals._isGamePaused = false;
 		Time.timeScale = 1;
 		Host.errors = 0;
+		Random.seed = 1;
 		foreach (int i in Menu._controllerNumbers)
 			foreach (string input in new[] { "A", "B", "X", "Y", "Start", "LStickX", "LStickY", "RStickXRaw", "RStickYRaw" })
 				Host.SetInput(i + input, 0);

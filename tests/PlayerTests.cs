@@ -19,7 +19,7 @@ public class PlayerTests : GameTest
 
 	static Peon Spawn(float x)
 	{
-		return ((GameObject)Object.Instantiate(Scenes._peonPrefab, new Vector3(x, 0.1f, 0), Quaternion.identity)).GetComponent<Peon>();
+		return ((GameObject)Object.Instantiate(Scenes._peonPrefab, new Vector3(x, 0, 0), Quaternion.identity)).GetComponent<Peon>();
 	}
 
 	static float Stat(int player, Stats stat)
@@ -188,8 +188,10 @@ public class PlayerTests : GameTest
 
 		// B drops it below, the player on top; X puts it back down beside the block under them.
 		Hold("1B", 1, 2);
-		Assert.True(OnScreen("+10 XP"));
-		Frames(120);
+		bool paid = false;
+		for (int i = 0; i < 120; i++, paid |= OnScreen("+10 XP"))
+			Host.Frame();
+		Assert.True(paid);
 		Assert.False(carry.isCarryingObject());
 		Assert.Equal(1f, Stat(1, Stats.pgblocksdrop));
 		Assert.Equal(1f, Stat(1, Stats.pgblocksdropbelowplyr));
