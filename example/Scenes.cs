@@ -9,6 +9,22 @@ using UnityEngine;
 /// </summary>
 public static class Scenes
 {
+	// Shorter names for the timeline's condition kinds.
+	class Subcondition
+	{
+		public const GnomadSubcondition.SubconditionType GAME_STARTED = GnomadSubcondition.SubconditionType.GAME_STARTED,
+			CURRENT_CHECKPOINT = GnomadSubcondition.SubconditionType.CURRENT_CHECKPOINT,
+			TRIGGER_ENTERED = GnomadSubcondition.SubconditionType.TRIGGER_ENTERED,
+			TOWER_HEIGHT = GnomadSubcondition.SubconditionType.TOWER_HEIGHT,
+			ENEMIES_KILLED = GnomadSubcondition.SubconditionType.ENEMIES_KILLED,
+			ENEMIES_ALIVE = GnomadSubcondition.SubconditionType.ENEMIES_ALIVE,
+			ENEMIES_ONSCREEN = GnomadSubcondition.SubconditionType.ENEMIES_ONSCREEN,
+			PREV_WAVE_PERCENT_ALIVE = GnomadSubcondition.SubconditionType.PREV_WAVE_PERCENT_ALIVE,
+			OBJECT_HEALTH_PERCENT = GnomadSubcondition.SubconditionType.OBJECT_HEALTH_PERCENT,
+			CURRENT_PHASE = GnomadSubcondition.SubconditionType.CURRENT_PHASE,
+			BLOCKS_IN_TRIGGER = GnomadSubcondition.SubconditionType.BLOCKS_IN_TRIGGER;
+	}
+
 	public static void Setup(string dataPath)
 	{
 		Application.dataPath = dataPath;
@@ -180,9 +196,44 @@ public static class Scenes
 		return cube;
 	}
 
+	static Phase MakePhase(string name, string objective, List<GameObject> spawners, GameObject winTrigger, PeonTargetPoint left, PeonTargetPoint right)
+	{
+		Phase phase = Make(name, null, Vector3.zero).AddComponent<Phase>();
+		phase._enemySpawners = spawners;
+		phase._killVolumes = new List<GameObject>();
+		phase._trapVolumes = new List<GameObject>();
+		phase._catwalksToLockMoveUp = new List<Catwalk>();
+		phase._catwalksToLockMoveDown = new List<Catwalk>();
+		phase._winTrigger = winTrigger;
+		phase._leftPeonTarget = left;
+		phase._rightPeonTarget = right;
+		phase._cameraY = 4;
+		phase._maxCameraZoom = -12;
+		phase._objective = objective;
+		return phase;
+	}
+
+	// One spawner a controller number, each for its own player.
+	static Checkpoint MakeCheckpoint(string name, Phase phase, GameObject player, float x)
+	{
+		Checkpoint checkpoint = Make(name, null, Vector3.zero).AddComponent<Checkpoint>();
+		checkpoint._phaseToLoad = phase;
+		checkpoint._playerSpawners = new List<GameObject>();
+		foreach (int i in Menu._controllerNumbers)
+		{
+			PlayerSpawner playerSpawner = Make(name + " player spawner " + i, null, new Vector3(x + 2 * i, 1, 0)).AddComponent<PlayerSpawner>();
+			playerSpawner._playerNum = i;
+			playerSpawner._spawnPrefab = player;
+			checkpoint._playerSpawners.Add(playerSpawner.gameObject);
+		}
+		return checkpoint;
+	}
+
 	static void Level(bool tutorial)
 	{
-		Cube("Floor", new Vector3(0, -0.5f, 0), new Vector3(60, 1, 4), false).AddComponent<Wall>();
+		GameObject floor = Cube("Floor", new Vector3(0, -0.5f, 0), new Vector3(60, 1, 4), false);
+		floor.AddComponent<Wall>();
+		floor.AddComponent<MeshRenderer>();
 		if (!tutorial)
 			Buildings();
 
@@ -198,44 +249,29 @@ public static class Scenes
 		GameObject winTrigger = Make("Win trigger", null, new Vector3(28, 1, 0));
 		Box(winTrigger, Vector3.zero, new Vector3(2, 4, 4), true);
 
-		Phase phase = Make("Phase", null, Vector3.zero).AddComponent<Phase>();
-		phase._enemySpawners = new List<GameObject> { spawnerObject };
-		phase._killVolumes = new List<GameObject>();
-		phase._trapVolumes = new List<GameObject>();
-		phase._catwalksToLockMoveUp = new List<Catwalk>();
-		phase._catwalksToLockMoveDown = new List<Catwalk>();
-		phase._winTrigger = winTrigger;
-		phase._leftPeonTarget = left;
-		phase._rightPeonTarget = right;
-		phase._cameraY = 4;
-		phase._maxCameraZoom = -12;
-		phase._objective = "Defend the tower";
-		if (!tutorial)
-			PlayerThings(phase);
-
-		Checkpoint checkpoint = Make("Checkpoint", null, Vector3.zero).AddComponent<Checkpoint>();
-		checkpoint._phaseToLoad = phase;
-		checkpoint._playerSpawners = new List<GameObject>();
+		List<GameObject> spawners = new List<GameObject> { spawnerObject };
 		GameObject player = PlayerPrefab();
-		// One spawner a joined player; with none joined, Game registers two.
-		for (int i = 1; i <= Mathf.Max(Globals._players.Count, 2); i++)
-		{
-			PlayerSpawner playerSpawner = Make("Player spawner " + i, null, new Vector3(2 * i - 6, 1, 0)).AddComponent<PlayerSpawner>();
-			playerSpawner._playerNum = i;
-			playerSpawner._spawnPrefab = player;
-			checkpoint._playerSpawners.Add(playerSpawner.gameObject);
-		}
-
+		List<Phase> phases;
+		List<Checkpoint> checkpoints;
 		TimelineScript timeline = Make("Timeline", null, Vector3.zero).AddComponent<TimelineScript>();
-		GnomadEvent wave = new GnomadEvent("First wave");
-		wave._isWaveEvent = true;
-		wave._waveList.Add(new EnemyWave { _enemyPrefab = _peonPrefab, _enemySpawner = spawner });
-		wave.addInitialCondition();
-		wave.InitialConditions[0].addSubcondition();
-		GnomadSubcondition started = wave.InitialConditions[0].Subconditions[0];
-		started.Type = GnomadSubcondition.SubconditionType.GAME_STARTED;
-		started._minWait = started._maxWait = 3;
-		timeline.Events.Add(wave);
+		List<HitPoints> destructible = new List<HitPoints>();
+		if (tutorial)
+		{
+			Phase phase = MakePhase("Phase", "Defend the tower", spawners, winTrigger, left, right);
+			phases = new List<Phase> { phase };
+			checkpoints = new List<Checkpoint> { MakeCheckpoint("Checkpoint", phase, player, -6) };
+			timeline.Events.Add(When(Condition(Subcondition.GAME_STARTED, 3), Wave("First wave", spawner, _peonPrefab)));
+		}
+		else
+		{
+			phases = new List<Phase> {
+				MakePhase("Phase 0", "Build a tower in the zone", spawners, null, left, right),
+				MakePhase("Phase 1", "Stop the machine", spawners, null, left, right),
+				MakePhase("Phase 2", "Blow up its gears, then escape", new List<GameObject>(), winTrigger, left, right) };
+			PlayerThings(phases);
+			checkpoints = new List<Checkpoint> { MakeCheckpoint("Checkpoint 0", phases[0], player, -6), MakeCheckpoint("Checkpoint 1", phases[1], player, -3) };
+			LevelFlow(timeline, spawner, phases, destructible);
+		}
 
 		Make("AI Director", null, Vector3.zero).AddComponent<AIDirector>();
 		MainCamera(new Vector3(0, 4, -20)).AddComponent<GlowEffect>();
@@ -245,9 +281,9 @@ public static class Scenes
 		game._isTutorial = tutorial;
 		game._dynamiteLocked = game._hookshotLocked = !tutorial;
 		game._levelXP = 100;
-		game._checkpoints = new List<Checkpoint> { checkpoint };
-		game._phases = new List<Phase> { phase };
-		game._destructibleObjects = new List<HitPoints>();
+		game._checkpoints = checkpoints;
+		game._phases = phases;
+		game._destructibleObjects = destructible;
 		game._rightArrowTexture = new Texture2D(32, 32);
 		game._leftArrowTexture = new Texture2D(32, 32);
 		game._rightArrowLocation = new Vector2(0.95f, 0.5f);
@@ -267,6 +303,264 @@ public static class Scenes
 		tooltips._screenPosition = new Vector2(0.5f, 0.2f);
 		tooltips._pausePosition = new Vector2(0.5f, 0.5f);
 		tooltips._fadeTime = 0.5f;
+	}
+
+	//-----------------------------------------------------------------------------------------
+	// the level's timeline
+	//-----------------------------------------------------------------------------------------
+	static GnomadSubcondition Condition(GnomadSubcondition.SubconditionType type, float wait)
+	{
+		GnomadSubcondition condition = new GnomadSubcondition();
+		condition.Type = type;
+		condition._minWait = condition._maxWait = wait;
+		return condition;
+	}
+
+	static GnomadSubcondition Compare(GnomadSubcondition.SubconditionType type, GnomadSubcondition.EqualityType equality, int value, GameObject target)
+	{
+		GnomadSubcondition condition = Condition(type, 0);
+		condition._equalityType = equality;
+		condition._integerValue = value;
+		condition._triggerObject = target;
+		return condition;
+	}
+
+	static GnomadSubcondition Completed(int eventIndex)
+	{
+		GnomadSubcondition condition = Condition(GnomadSubcondition.SubconditionType.EVENT_COMPLETE, 0);
+		condition._eventToCheckIndex = eventIndex;
+		return condition;
+	}
+
+	static GnomadSubcondition ScriptDone(CustomEventScript script)
+	{
+		GnomadSubcondition condition = Condition(GnomadSubcondition.SubconditionType.CUSTOM_SCRIPT_COMPLETE, 0);
+		condition._triggerObject = script.gameObject;
+		return condition;
+	}
+
+	// An event whose one condition group holds all the given subconditions.
+	static GnomadEvent When(GnomadSubcondition condition, GnomadEvent e, params GnomadSubcondition[] more)
+	{
+		e.addInitialCondition();
+		e.InitialConditions[0].Subconditions.Add(condition);
+		e.InitialConditions[0].Subconditions.AddRange(more);
+		return e;
+	}
+
+	static GnomadEvent Wave(string name, EnemySpawner spawner, params GameObject[] enemies)
+	{
+		GnomadEvent wave = new GnomadEvent(name);
+		wave._isWaveEvent = true;
+		foreach (GameObject enemy in enemies)
+			wave._waveList.Add(new EnemyWave { _enemyPrefab = enemy, _enemySpawner = spawner });
+		return wave;
+	}
+
+	static GnomadEvent Tooltip(string name, string text)
+	{
+		GnomadEvent tooltip = new GnomadEvent(name);
+		tooltip._isTooltipEvent = true;
+		tooltip._tooltipText = text;
+		return tooltip;
+	}
+
+	static GnomadEvent Script(string name, CustomEventScript script)
+	{
+		GnomadEvent e = new GnomadEvent(name);
+		e._isCustomScriptEvent = true;
+		e._customScript = script.gameObject;
+		return e;
+	}
+
+	// Goblins come in waves of peons and exploding peons, more of the latter at higher party
+	// levels.
+	static GameObject Goblins()
+	{
+		EnemyLeveledList goblins = Prefab("Goblins").AddComponent<EnemyLeveledList>();
+		goblins._tierList = new GameObject[] { _peonPrefab, _explodingPeonPrefab, null, null, null };
+		goblins._level02Chances = new int[] { 70, 30, 0, 0, 0 };
+		goblins._level03Chances = goblins._level04Chances = goblins._level05Chances = new int[] { 50, 50, 0, 0, 0 };
+		return goblins.gameObject;
+	}
+
+	// The level: build a tower in the zone under the first waves; when it has stood, the second
+	// checkpoint brings the giant machine, which walks until its leg meets the tower; then its gears
+	// must be blown up with dynamite, its heart drops and the players escape before the countdown
+	// ends. Along the way a door, rubble, tooltips and a test script follow the other conditions.
+	static void LevelFlow(TimelineScript timeline, EnemySpawner spawner, List<Phase> phases, List<HitPoints> destructible)
+	{
+		GameObject zone = GameObject.Find("Tower zone");
+		GoblinWalkerAnimations machine = GiantMachine(destructible);
+		foreach (Phase phase in phases)
+			phase._gyrocopterLaneMarker = phases.IndexOf(phase) == 0 ? GyrocopterLanes() : phases[0]._gyrocopterLaneMarker;
+
+		CameraFlyThrough tour = Make("Machine tour", null, Vector3.zero).AddComponent<CameraFlyThrough>();
+		tour._cameraSpeed = 10;
+		tour._fadetextPrefab = TextPrefab("Tour caption");
+		tour._fadetextPrefab.AddComponent<FadingText>();
+		tour._titlePrefab = TextPrefab("Tour title");
+		tour._titlePrefab.AddComponent<FadingText>();
+		tour._shouldUseInitialPositionAsFinalWaypoint = true;
+		tour._waypoints = new List<GameObject> { machine.gameObject };
+		tour._titles = new List<string> { "The Machine" };
+		tour._waypointText = new List<string> { "Stop it with a tall tower" };
+		tour._delayTimes = new List<float> { 2 };
+		tour._functions = new List<string>();
+		GiantMachineFlyIn flyIn = Make("Machine fly-in", null, Vector3.zero).AddComponent<GiantMachineFlyIn>();
+		flyIn._machine = machine.gameObject;
+		GiantMachineWalking walking = Make("Machine walking", null, Vector3.zero).AddComponent<GiantMachineWalking>();
+		walking._machine = machine.gameObject;
+
+		// A gate over the way to the exit, out of the way of what is thrown.
+		Door door = Cube("Exit door", new Vector3(26.5f, 7, 0), new Vector3(0.5f, 4, 4), false).AddComponent<Door>();
+		door._startClosed = true;
+		PlayerCheckTriggerVolume exit = Cube("Exit", new Vector3(27.5f, 2, 0), new Vector3(2, 4, 4), true).AddComponent<PlayerCheckTriggerVolume>();
+		GameObject rubble = Cube("Rubble", new Vector3(0, 12, 0), new Vector3(2, 1, 2), false);
+
+		GnomadEvent checkpoint = new GnomadEvent("Tower stands");
+		checkpoint._isCheckpointEvent = checkpoint._autoIncrementCheckpoint = true;
+		GnomadEvent gears = Tooltip("Machine stopped", "Blow up its gears with dynamite!");
+		gears._isPhaseEvent = gears._autoIncrementPhase = true;
+		GnomadEvent opens = new GnomadEvent("Exit opens");
+		opens._isDoorOpenEvent = true;
+		opens._doorToOpen = door;
+		GnomadEvent closes = new GnomadEvent("Exit closes");
+		closes._isDoorCloseEvent = true;
+		closes._doorToClose = door;
+		GnomadEvent clear = new GnomadEvent("Rubble cleared");
+		clear._isDestroyObjectEvent = true;
+		clear._objectToDestroy = rubble;
+		GnomadEvent heart = Script("Heart drops", machine.GetComponentInChildren<HeartDroppingScript>());
+		heart._delayUntilTriggerAction = 2;
+		GnomadEvent warning = Tooltip("Enemies in sight", "Watch out!");
+		warning._isRepeatable = true;
+		warning._delayUntilRepeatRecheck = 10;
+		warning.addRepeatCondition();
+		warning.RepeatConditions[0].Subconditions.Add(Compare(Subcondition.ENEMIES_ONSCREEN, GnomadSubcondition.EqualityType.GREATER_THAN_OR_EQUAL_TO, 3, null));
+		GnomadSubcondition halfGone = Compare(Subcondition.PREV_WAVE_PERCENT_ALIVE, GnomadSubcondition.EqualityType.LESS_THAN_OR_EQUAL_TO, 50, null);
+		halfGone._spawner = spawner;
+
+		List<GnomadEvent> events = timeline.Events;
+		GnomadEvent first = Wave("First wave", spawner, Goblins());
+		first._waveList[0]._1PlayerEnemyCount = 2;
+		first._waveList[0]._2PlayerEnemyCount = 3;
+		first._waveList[0]._3PlayerEnemyCount = 4;
+		first._waveList[0]._4PlayerEnemyCount = 5;
+		events.Add(When(Condition(Subcondition.GAME_STARTED, 3), first));
+		events.Add(When(Completed(0), Tooltip("Build a tower", "Build a tower in the zone!")));
+		events.Add(When(Compare(Subcondition.TOWER_HEIGHT, 0, 0, zone), checkpoint));
+		events.Add(When(Compare(Subcondition.CURRENT_CHECKPOINT, GnomadSubcondition.EqualityType.EQUAL_TO, 1, null), Wave("Second wave", spawner, _cannonEnemyPrefab, _turretPeonPrefab, _gyrocopterPrefab)));
+		events.Add(When(Compare(Subcondition.CURRENT_CHECKPOINT, GnomadSubcondition.EqualityType.EQUAL_TO, 1, null), Script("Machine tour", tour)));
+		events.Add(When(ScriptDone(tour), Script("Machine flies in", flyIn)));
+		events.Add(When(ScriptDone(flyIn), Script("Machine walks", walking)));
+		events.Add(When(ScriptDone(walking), gears));
+		events.Add(When(Compare(Subcondition.OBJECT_HEALTH_PERCENT, GnomadSubcondition.EqualityType.LESS_THAN_OR_EQUAL_TO, 0, machine._gearLeftObject),
+			Script("Hatch opens", machine.GetComponent<HatchOpenScript>()),
+			Compare(Subcondition.OBJECT_HEALTH_PERCENT, GnomadSubcondition.EqualityType.LESS_THAN_OR_EQUAL_TO, 0, machine._gearRightObject)));
+		events.Add(When(Completed(8), heart));
+		events.Add(When(Compare(Subcondition.CURRENT_PHASE, GnomadSubcondition.EqualityType.EQUAL_TO, 2, null), opens));
+		events.Add(When(Condition(Subcondition.TRIGGER_ENTERED, 0), closes));
+		events[11].InitialConditions[0].Subconditions[0]._triggerObject = exit.gameObject;
+		events[11].InitialConditions[0].Subconditions[0]._triggerVolumeCheckType = GnomadSubcondition.TriggerVolumeCheckType.ANY_PLAYER_IS_INSIDE;
+		events.Add(When(Compare(Subcondition.ENEMIES_KILLED, GnomadSubcondition.EqualityType.GREATER_THAN_OR_EQUAL_TO, 3, null), clear));
+		events.Add(When(halfGone, Tooltip("Wave thinning", "Keep it up!"), Compare(Subcondition.ENEMIES_ALIVE, GnomadSubcondition.EqualityType.LESS_THAN_OR_EQUAL_TO, 2, null),
+			Compare(Subcondition.ENEMIES_KILLED, GnomadSubcondition.EqualityType.GREATER_THAN_OR_EQUAL_TO, 1, null)));
+		events.Add(When(Compare(Subcondition.BLOCKS_IN_TRIGGER, GnomadSubcondition.EqualityType.GREATER_THAN_OR_EQUAL_TO, 3, zone), Tooltip("Tall tower", "What a tower!")));
+		events.Add(When(Compare(Subcondition.ENEMIES_ONSCREEN, GnomadSubcondition.EqualityType.GREATER_THAN_OR_EQUAL_TO, 3, null), warning));
+		events.Add(When(Condition(Subcondition.GAME_STARTED, 0), Script("Test script", Make("Custom script test", null, Vector3.zero).AddComponent<CustomScriptTest>())));
+	}
+
+	// The gyrocopters' three lanes start four above the highest player; they turn at the bounds
+	// near each end of the level.
+	static GyrocopterLaneMarker GyrocopterLanes()
+	{
+		GyrocopterLaneMarker lanes = Make("Gyrocopter lanes", null, new Vector3(0, 16, 0)).AddComponent<GyrocopterLaneMarker>();
+		lanes._numOfLanes = 3;
+		lanes._spaceBetweenLanes = 2;
+		lanes._distanceFromHighestPlayer = 4;
+		Cube("Gyrocopter bounds left", new Vector3(-24, 12, 0), new Vector3(1, 12, 4), true).AddComponent<GyrocopterBounds>();
+		Cube("Gyrocopter bounds right", new Vector3(24, 12, 0), new Vector3(1, 12, 4), true).AddComponent<GyrocopterBounds>();
+		return lanes;
+	}
+
+	// The giant machine walks in from the left behind the play plane: its front leg passes over the
+	// tower zone, its gears (hidden until it stops) hang behind it with the heart between them, and
+	// a rocket at its back sends down a barrier of rocks at the far left.
+	static GoblinWalkerAnimations GiantMachine(List<HitPoints> destructible)
+	{
+		GameObject root = Make("Giant machine", null, new Vector3(-20, 0, 0)), walkerObject = root;
+		walkerObject.AddComponent<Animation>();
+		walkerObject.AddComponent<AudioSource>();
+		GoblinWalkerAnimations walker = walkerObject.AddComponent<GoblinWalkerAnimations>();
+		walker.rootJoint = Make("Root joint", walkerObject, Vector3.zero);
+		walkerObject.GetComponent<Animation>()[GoblinWalkerAnimations.walkName].length = 2;
+		StrideCurve stride = walker.rootJoint.AddComponent<StrideCurve>();
+		stride._animation = walkerObject.GetComponent<Animation>();
+		stride._stride = 2;
+		walker._movingStuff = root;
+		walker._frontLegBone = Make("Front leg bone", walker.rootJoint, new Vector3(14, 6, 0)).transform;
+
+		// High enough that only a tower five blocks tall stops it.
+		GameObject leg = Make("Front leg", walker.rootJoint, new Vector3(14, 6, 0));
+		Box(leg, Vector3.zero, new Vector3(1, 3, 2), true);
+		leg.AddComponent<GiantMachineLegTrigger>()._heightCheckTrigger = GameObject.Find("Tower zone").GetComponent<TriggerVolumeBlock>();
+		leg.AddComponent<WalkerLeg>()._ground = GameObject.Find("Floor").transform;
+
+		walker._gearLeftObject = Gear(root, walker, new Vector3(6, 6, 0), true, destructible);
+		walker._gearRightObject = Gear(root, walker, new Vector3(10, 6, 0), false, destructible);
+
+		GameObject leftMount = Make("Left rocket mount", root, new Vector3(-13, 9, 0));
+		walker._leftRocket = Rocket(leftMount);
+		RockEmitter rocks = Make("Rock emitter", leftMount, Vector3.zero).AddComponent<RockEmitter>();
+		rocks._ground = GameObject.Find("Floor").transform;
+		rocks._spawnDelay = 0.25f;
+		rocks._rockPrefab = Prefab("Barrier rock");
+		rocks._rockPrefab.AddComponent<Rigidbody>();
+		Box(rocks._rockPrefab, Vector3.zero, new Vector3(0.6f, 0.6f, 0.6f), true);
+		rocks._rockPrefab.AddComponent<BarrierRock>()._collisionTypes = new List<string> { "Mover" };
+		walker._rightRocket = Rocket(Make("Right rocket mount", root, new Vector3(-10, 9, 0)));
+
+		HatchOpenScript hatch = walkerObject.AddComponent<HatchOpenScript>();
+		hatch._raysOfGodFadeMaterial = Make("Rays", root, new Vector3(8, 9, 0)).AddComponent<FadeMaterial>();
+		hatch._raysOfGodFadeMaterial._fadeDuration = 1;
+		GameObject rays = Make("Ray", hatch._raysOfGodFadeMaterial.gameObject, Vector3.zero);
+		rays.AddComponent<MeshRenderer>();
+		hatch._raysOfGodFadeMaterial._objectsToFade = new List<GameObject> { rays };
+
+		GameObject heart = Make("Heart", root, new Vector3(8, 9, 0));
+		Rigidbody body = heart.AddComponent<Rigidbody>();
+		body.isKinematic = true;
+		body.useGravity = false;
+		Box(heart, Vector3.zero, new Vector3(1.5f, 1.5f, 1.5f), false);
+		heart.AddComponent<MachineHeart>();
+		heart.AddComponent<HeartDroppingScript>();
+		return walker;
+	}
+
+	static GameObject Gear(GameObject root, GoblinWalkerAnimations walker, Vector3 position, bool left, List<HitPoints> destructible)
+	{
+		GameObject gear = Make(left ? "Left gear" : "Right gear", root, position);
+		Box(gear, Vector3.zero, new Vector3(2, 2, 2), true);
+		gear.AddComponent<MeshRenderer>();
+		gear.AddComponent<BaseMaterialModifier>();
+		SpecialHitPoints hitPoints = gear.AddComponent<SpecialHitPoints>();
+		hitPoints._startinghealth = 40;
+		hitPoints._dynamiteOnly = true;
+		hitPoints.isLeftGear = left;
+		hitPoints._gearDestroyAnimationObj = walker;
+		hitPoints._onDeathParticleEffect = Effect("Gear explosion");
+		destructible.Add(hitPoints);
+		return gear;
+	}
+
+	static MachineRocketSmoke Rocket(GameObject mount)
+	{
+		GameObject rocket = Make("Rocket", mount, Vector3.zero);
+		rocket.AddComponent<ParticleEmitter>();
+		MachineRocketSmoke smoke = rocket.AddComponent<MachineRocketSmoke>();
+		smoke._plane = GameObject.Find("Floor");
+		return smoke;
 	}
 
 	// The player's root holds the controls and hit points; its mover child carries the body,
@@ -552,7 +846,7 @@ public static class Scenes
 	// A block wall to climb, loose blocks, the dynamite and hookshot pickups near the start (both
 	// are locked until picked up), an NPC, a kill volume at the far left and a trap volume that
 	// keeps players within the level.
-	static void PlayerThings(Phase phase)
+	static void PlayerThings(List<Phase> phases)
 	{
 		for (int i = 0; i < 3; i++)
 			PlaceBlock(_blockPrefab, new Vector3(-6.6f, 0.5f + 1.1f * i, 0));
@@ -576,12 +870,14 @@ public static class Scenes
 		KillVolume kill = killVolume.AddComponent<KillVolume>();
 		kill._shouldAffectPlayers = kill._shouldAffectEnemies = kill._shouldAffectBlocks = true;
 		kill._deathLocation = new Vector3(-26.5f, 0.5f, 0);
-		phase._killVolumes.Add(killVolume);
+		foreach (Phase phase in phases)
+			phase._killVolumes.Add(killVolume);
 
 		GameObject trap = Cube("Trap volume", new Vector3(0, 6, 0), new Vector3(57, 16, 4), true);
 		trap.AddComponent<TrapVolume>();
 		Make("ResolutionVolume", trap, Vector3.zero);
-		phase._trapVolumes.Add(trap);
+		foreach (Phase phase in phases)
+			phase._trapVolumes.Add(trap);
 	}
 
 	static Dynamite DynamitePrefab()
@@ -625,6 +921,7 @@ public static class Scenes
 		model.AddComponent<Animation>();
 		model.AddComponent<SkinnedMeshRenderer>();
 		model.AddComponent<FullBodyGlower>();
+		Make("Shadow", pivot, Vector3.zero).AddComponent<MeshRenderer>();
 		GameObject center = Make("CenterMarker", enemy, new Vector3(0, height / 2, 0));
 		center.AddComponent<CenterMarker>();
 		GameObject hitEffects = Make("HitEffects", enemy, new Vector3(0, height / 2, 0));
@@ -757,5 +1054,21 @@ public static class Scenes
 		_cannonEnemyPrefab = CannonEnemyPrefab();
 		_turretPeonPrefab = TurretPeonPrefab();
 		_gyrocopterPrefab = GyrocopterPrefab();
+	}
+}
+
+/// <summary>
+/// The giant machine's walk clip, played as Unity plays a clip's curves, before LateUpdate: while
+/// it plays, the root joint moves one stride forward over the clip's length.
+/// </summary>
+public class StrideCurve : MonoBehaviour
+{
+	public Animation _animation;
+	public float _stride;
+
+	void Update()
+	{
+		if (_animation.IsPlaying(GoblinWalkerAnimations.walkName))
+			transform.localPosition = new Vector3(_stride * Mathf.Min(_animation[GoblinWalkerAnimations.walkName].normalizedTime, 1), 0, 0);
 	}
 }

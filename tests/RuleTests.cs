@@ -132,7 +132,7 @@ public class RuleTests : GameTest
 		Assert.Empty(Globals._game.Director._enemies);
 		Frames(60);
 
-		Peon peon = Globals._game.Director._enemies.OfType<Peon>().Single();
+		Peon peon = Globals._game.Director._enemies.OfType<Peon>().First();
 		Assert.Equal("Left peon target", peon._optimalGoal.name);
 		Assert.True(peon.transform.position.x < 20);
 		Assert.Equal(0, Host.errors);
