@@ -494,10 +494,9 @@ public static class Scenes
 		walkerObject.AddComponent<AudioSource>();
 		GoblinWalkerAnimations walker = walkerObject.AddComponent<GoblinWalkerAnimations>();
 		walker.rootJoint = Make("Root joint", walkerObject, Vector3.zero);
+		// The walk clip moves the root joint a stride of 2 over its 2 seconds.
 		walkerObject.GetComponent<Animation>()[GoblinWalkerAnimations.walkName].length = 2;
-		StrideCurve stride = walker.rootJoint.AddComponent<StrideCurve>();
-		stride._animation = walkerObject.GetComponent<Animation>();
-		stride._stride = 2;
+		Swing(walker.rootJoint, walkerObject.GetComponent<Animation>(), new Vector3(2, 0, 0), 2, GoblinWalkerAnimations.walkName);
 		walker._movingStuff = root;
 		walker._frontLegBone = Make("Front leg bone", walker.rootJoint, new Vector3(14, 6, 0)).transform;
 
@@ -600,7 +599,8 @@ public static class Scenes
 		GameObject teeterSensor = Make("TeeterSensor", mover, new Vector3(0, 0.5f, 0.6f));
 		teeterSensor.layer = IgnoreRaycast;
 		teeterSensor.transform.localRotation = Quaternion.Euler(90, 0, 0);
-		GameObject attackVolume = Make("AttackVolume", mover, new Vector3(0, 1, 1));
+		// The hammer's reach: raised over the head, each swing brings it down in front.
+		GameObject attackVolume = Make("AttackVolume", mover, new Vector3(0, 2.8f, 0.3f));
 		attackVolume.layer = IgnoreRaycast;
 		Box(attackVolume, Vector3.zero, new Vector3(1, 1.5f, 1.5f), true);
 		GameObject carryTrigger = Make("CarryTrigger", mover, new Vector3(0, 2.5f, 0));
@@ -615,7 +615,8 @@ public static class Scenes
 		moverScript._teeterSensor = teeterSensor.AddComponent<TeeterSensor>();
 		attackVolume.AddComponent<AttackTriggerVolume>();
 		mover.AddComponent<PlayerMovement>();
-		mover.AddComponent<Animation>();
+		Swing(attackVolume, mover.AddComponent<Animation>(), new Vector3(0, 1, 1), 0.2f, PlayerAnimations._melee1AttackAnimationName,
+			PlayerAnimations._melee2AttackAnimationName, PlayerAnimations._meleeChargeSwingAnimationName);
 		PlayerAnimations animations = mover.AddComponent<PlayerAnimations>();
 		AudioSource audio = mover.AddComponent<AudioSource>();
 
@@ -968,11 +969,22 @@ public static class Scenes
 		return peon.gameObject;
 	}
 
+	static void Swing(GameObject moving, Animation animation, Vector3 to, float duration, params string[] clips)
+	{
+		ClipCurve curve = moving.AddComponent<ClipCurve>();
+		curve._animation = animation;
+		curve._to = to;
+		curve._duration = duration;
+		curve._clips = clips;
+	}
+
+	// The peon's club: raised over its head, its hit clips swing it down in front of the peon.
 	static void PeonAttack(Peon peon)
 	{
-		GameObject attack = Make("AttackTrigger", peon.gameObject, new Vector3(0, 0.75f, 0));
+		GameObject attack = Make("AttackTrigger", peon._model.transform.parent.gameObject, new Vector3(0, 3.25f, 0.5f));
 		attack.layer = IgnoreRaycast;
-		Box(attack, Vector3.zero, new Vector3(2, 1, 1), true);
+		Box(attack, Vector3.zero, Vector3.one, true);
+		Swing(attack, peon._model.GetComponent<Animation>(), new Vector3(0, 0.75f, 1.2f), 1, "hit", "crouch_hit");
 		attack.AddComponent<EnemyAttackTriggerVolume>();
 		peon._myTrigger = peon.GetComponentInChildren<PeonTrigger>();
 		peon.gameObject.AddComponent<PeonAnimationManager>();
@@ -1017,6 +1029,7 @@ public static class Scenes
 		EnemyTurret(peon.gameObject, new Vector3(-1.6f, 1.2f, 0));
 		peon._animation = peon._model.GetComponent<Animation>();
 		peon._model.AddComponent<TurretPeonAnimations>();
+		peon.GetComponent<PeonMover>()._shouldUpdate = true;
 		return peon.gameObject;
 	}
 
@@ -1058,17 +1071,32 @@ public static class Scenes
 }
 
 /// <summary>
-/// The giant machine's walk clip, played as Unity plays a clip's curves, before LateUpdate: while
-/// it plays, the root joint moves one stride forward over the clip's length.
+/// What a clip's curves do to one transform, played as Unity plays them, before LateUpdate: while
+/// one of the clips plays, the transform moves from where it rests to _to over the clip's first
+/// _duration seconds.
 /// </summary>
-public class StrideCurve : MonoBehaviour
+public class ClipCurve : MonoBehaviour
 {
 	public Animation _animation;
-	public float _stride;
+	public string[] _clips;
+	public Vector3 _to;
+	public float _duration;
+	Vector3 _rest;
+
+	void Awake()
+	{
+		_rest = transform.localPosition;
+	}
 
 	void Update()
 	{
-		if (_animation.IsPlaying(GoblinWalkerAnimations.walkName))
-			transform.localPosition = new Vector3(_stride * Mathf.Min(_animation[GoblinWalkerAnimations.walkName].normalizedTime, 1), 0, 0);
+		foreach (string clip in _clips)
+			if (_animation.IsPlaying(clip))
+			{
+				AnimationState state = _animation[clip];
+				transform.localPosition = _rest + (_to - _rest) * Mathf.Min(state.normalizedTime * state.length / _duration, 1);
+				return;
+			}
+		transform.localPosition = _rest;
 	}
 }

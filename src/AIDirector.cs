@@ -73,7 +73,7 @@ public class AIDirector : MonoBehaviour {
 
 	public bool AssignFartherGoal(Enemy enemy) {
 		GameObject old = GetOldGoal(enemy);
-		// Reassigns when no goal is set or the enemy is within 7 units on x of the opposite point;
+		// Reassigns when no goal is set or the enemy is within 7 units on x of its current goal;
 		// with a goal set, GetOldGoal returns a non-null point, so old is only read when it
 		// exists.
 		if (enemy._optimalGoal == null || Mathf.Abs(old.transform.position.x - enemy.transform.position.x) < _minimumDistanceFromGoal) {
@@ -125,15 +125,13 @@ public class AIDirector : MonoBehaviour {
 	
 
 	/// <summary>
-	/// Returns the point opposite the current optimal goal, or null if there is no goal or it is
-	/// neither target point.
+	/// Returns the goal being replaced: the current optimal goal, or null if there is no goal or it
+	/// is neither target point.
 	/// </summary>
 	GameObject GetOldGoal(Enemy e) {
 		if (e._optimalGoal) {
-			if (e._optimalGoal == _leftTarget.gameObject) {
-				return _rightTarget.gameObject;
-			} else if (e._optimalGoal == _rightTarget.gameObject) {
-				return _leftTarget.gameObject;
+			if (e._optimalGoal == _leftTarget.gameObject || e._optimalGoal == _rightTarget.gameObject) {
+				return e._optimalGoal;
 			}
 		}
 		return null;

@@ -74,6 +74,7 @@ public class TurretPeon : Enemy
 				_animation.transform.localPosition = new Vector3( 0, 0, 0 );
 				_turret.transform.localPosition = new Vector3( -1.6f, _turret.transform.localPosition.y, _turret.transform.localPosition.z );
 			}
+			_turret.ChangeFacingDirection( _moveDirection );
 
 			if ( _myTrigger.TurretCanMove )
 			{
