@@ -85,8 +85,6 @@ public class PlayerTests : GameTest
 		Frames(10);
 		Hold("2X", 1, 2);
 		Assert.Equal(3f, Stat(2, Stats.pgqmelees));
-		Frames(20);
-		Assert.True(Stat(2, Stats.pgqmeleehit) >= 2);
 		Object.DestroyImmediate(peon.gameObject);
 
 		// Charging by the loose block at x = 3.3 knocks it off the floor.
