@@ -486,7 +486,7 @@ public static class Scenes
 
 	// The giant machine walks in from the left behind the play plane: its front leg passes over the
 	// tower zone, its gears (hidden until it stops) hang behind it with the heart between them, and
-	// a rocket at its back sends down a barrier of rocks at the far left.
+	// a rocket at its back sends down a barrier of rocks behind it.
 	static GoblinWalkerAnimations GiantMachine(List<HitPoints> destructible)
 	{
 		GameObject root = Make("Giant machine", null, new Vector3(-20, 0, 0)), walkerObject = root;
@@ -509,7 +509,7 @@ public static class Scenes
 		walker._gearLeftObject = Gear(root, walker, new Vector3(6, 6, 0), true, destructible);
 		walker._gearRightObject = Gear(root, walker, new Vector3(10, 6, 0), false, destructible);
 
-		GameObject leftMount = Make("Left rocket mount", root, new Vector3(-13, 9, 0));
+		GameObject leftMount = Make("Left rocket mount", root, new Vector3(-6, 9, 0));
 		walker._leftRocket = Rocket(leftMount);
 		RockEmitter rocks = Make("Rock emitter", leftMount, Vector3.zero).AddComponent<RockEmitter>();
 		rocks._ground = GameObject.Find("Floor").transform;
@@ -518,7 +518,7 @@ public static class Scenes
 		rocks._rockPrefab.AddComponent<Rigidbody>();
 		Box(rocks._rockPrefab, Vector3.zero, new Vector3(0.6f, 0.6f, 0.6f), true);
 		rocks._rockPrefab.AddComponent<BarrierRock>()._collisionTypes = new List<string> { "Mover" };
-		walker._rightRocket = Rocket(Make("Right rocket mount", root, new Vector3(-10, 9, 0)));
+		walker._rightRocket = Rocket(Make("Right rocket mount", root, new Vector3(-3, 9, 0)));
 
 		HatchOpenScript hatch = walkerObject.AddComponent<HatchOpenScript>();
 		hatch._raysOfGodFadeMaterial = Make("Rays", root, new Vector3(8, 9, 0)).AddComponent<FadeMaterial>();

@@ -33,7 +33,7 @@ public class CameraFlyThrough : CustomEventScript
 
     private GameObject _home;
     private Camera _mainCamera;
-    private int _currentWaypoint = 0;
+    private int _currentWaypoint = -1;
     private float _lastTime;
     private float _delayStartTime;
     private string _previousName;

@@ -190,15 +190,22 @@ namespace UnityEngine
 					long key = Key(a, b);
 					if (_ignored.Contains(key)) continue;
 					now[key] = new KeyValuePair<Collider, Collider>(a, b);
-					if (!trigger) PushApart(a, b, bodies[i], bodies[j], groups);
 				}
+			// The messages see the bodies as they met; then the solid pairs still in touch are
+			// pushed apart.
 			foreach (KeyValuePair<long, KeyValuePair<Collider, Collider>> pair in now)
 				Contact(pair.Value.Key, pair.Value.Value, _touching.ContainsKey(pair.Key) ? "Stay" : "Enter");
 			foreach (KeyValuePair<long, KeyValuePair<Collider, Collider>> pair in _touching)
 				if (!now.ContainsKey(pair.Key) && pair.Value.Key && pair.Value.Value && pair.Value.Key.gameObject.activeInHierarchy && pair.Value.Value.gameObject.activeInHierarchy)
 					Contact(pair.Value.Key, pair.Value.Value, "Exit");
 			_touching.Clear();
-			foreach (KeyValuePair<long, KeyValuePair<Collider, Collider>> pair in now) _touching[pair.Key] = pair.Value;
+			foreach (KeyValuePair<long, KeyValuePair<Collider, Collider>> pair in now)
+			{
+				_touching[pair.Key] = pair.Value;
+				Collider a = pair.Value.Key, b = pair.Value.Value;
+				if (a && b && !a.isTrigger && !b.isTrigger && !_ignored.Contains(pair.Key))
+					PushApart(a, b, a.attachedRigidbody, b.attachedRigidbody, groups);
+			}
 		}
 
 		const float Skin = 0.001f;
