@@ -230,6 +230,78 @@ public class EnemyTests : GameTest
 		Assert.True(OnScreen("Time to escape"));
 	}
 
+	[Fact]
+	public void AGoalIsReplacedOnlyNearItTheFartherOrCloserTargetIsChosenAndANewGoalFlipsSides()
+	{
+		LoadLevel();
+		AIDirector director = Globals._game.Director;
+		Peon peon = Spawn<Peon>(Scenes._peonPrefab, 10, 0);
+		Frames(2);
+		peon._optimalGoal = null;
+		Assert.True(director.AssignFartherGoal(peon));
+		Assert.Equal("Left peon target", peon._optimalGoal.name);
+		Assert.False(director.AssignFartherGoal(peon));
+		Assert.False(director.AssignNewGoal(peon));
+
+		peon.transform.position = new Vector3(-20, 0, 0);
+		Assert.True(director.AssignCloserGoal(peon));
+		Assert.Equal("Left peon target", peon._optimalGoal.name);
+		Assert.True(director.AssignFartherGoal(peon));
+		Assert.Equal("Right peon target", peon._optimalGoal.name);
+		peon.transform.position = new Vector3(20, 0, 0);
+		Assert.True(director.AssignNewGoal(peon));
+		Assert.Equal("Left peon target", peon._currentGoal.name);
+	}
+
+	[Fact]
+	public void APeonIsClimbedOnlyWhenStillAndFacingTheClimbersWayAndNothingMovesIntoABlockOrAClimbedPeon()
+	{
+		LoadLevel();
+		Peon below = Spawn<Peon>(Scenes._peonPrefab, 10, 0), climber = Spawn<Peon>(Scenes._peonPrefab, 14, 0);
+		Peon facingRight = Spawn<Peon>(Scenes._peonPrefab, -14, 0);
+		Frames(2);
+		PeonTrigger trigger = below.GetComponentInChildren<PeonTrigger>();
+		Assert.True(trigger.SafeToTeleportInto && trigger.TurretCanMove);
+		below._myState = Peon.State.MOVING;
+		Assert.False(trigger.BeingClimbed(climber));
+		below._myState = Peon.State.IDLE;
+		Assert.False(trigger.BeingClimbed(facingRight));
+		Assert.True(trigger.BeingClimbed(climber));
+		Assert.True(below.IsCrouching);
+		Assert.Equal(1, below.NumThingsClimbingMe);
+		Assert.False(trigger.TurretCanMove);
+		trigger.DoneClimbing(climber);
+		Assert.Equal(0, below.NumThingsClimbingMe);
+		Assert.False(trigger.IsBeingClimbed);
+
+		Spawn<Block>(Scenes._blockPrefab, 10, 1);
+		Frames(2);
+		Assert.False(trigger.SafeToTeleportInto);
+	}
+
+	[Fact]
+	public void ADropIsPickedByItsWeightsAndNothingDropsWhenTheyFallShort()
+	{
+		LoadLevel();
+		Peon peon = Spawn<Peon>(Scenes._peonPrefab, -8, 4);
+		Frames(2);
+		int[] kinds = new int[3];
+		for (int i = 0; i < 200; i++)
+		{
+			GameObject drop = peon.KillEnemyAndCreateBlock();
+			kinds[drop.GetComponentInChildren<Turret>() ? 2 : drop.GetComponentInChildren<Generator>() ? 1 : 0]++;
+			Object.DestroyImmediate(drop);
+		}
+		Assert.InRange(kinds[0], 120, 160);
+		Assert.InRange(kinds[1], 15, 45);
+		Assert.InRange(kinds[2], 15, 45);
+
+		peon._percentageChances = new[] { 0, 0, 0 };
+		Assert.Null(peon.KillEnemyAndCreateBlock());
+		peon._percentageChances = new[] { 0, 100, 0 };
+		Assert.Null(peon.KillEnemyAndCreateBlock());
+	}
+
 	static T Find<T>() where T : Component
 	{
 		return Host.Objects().Select(go => go.GetComponent<T>()).First(c => c);
