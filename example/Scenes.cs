@@ -142,6 +142,16 @@ public static class Scenes
 		return menu;
 	}
 
+	// A player's model as a menu shows it: its animations and its skin.
+	static GameObject PlayerModel(string name, GameObject parent, Vector3 position)
+	{
+		GameObject model = Make(name, parent, position);
+		model.AddComponent<Animation>();
+		model.AddComponent<PlayerAnimations>();
+		Make("Renderer", model, Vector3.zero).AddComponent<SkinnedMeshRenderer>();
+		return model;
+	}
+
 	static void Shell()
 	{
 		MainCamera(new Vector3(0, 1, -10));
@@ -173,10 +183,7 @@ public static class Scenes
 			Text(Make("Sign out text " + i, slot._signOutText, new Vector3(0.2f * i, 0.6f, 0)), "Press B to leave");
 			slot._playerName = Make("Player name " + i, joinMenu.gameObject, new Vector3(0.2f * i, 0.7f, 0));
 			Text(slot._playerName, "");
-			slot._playerModel = Make("Player model " + i, joinMenu.gameObject, new Vector3(2 * i - 5, 0, 0));
-			slot._playerModel.AddComponent<Animation>();
-			slot._playerModel.AddComponent<PlayerAnimations>();
-			Make("Renderer", slot._playerModel, Vector3.zero).AddComponent<SkinnedMeshRenderer>();
+			slot._playerModel = PlayerModel("Player model " + i, joinMenu.gameObject, new Vector3(2 * i - 5, 0, 0));
 			joinMenu._items.Add(slot);
 		}
 		pressStartEvent._nextMenu = joinMenu.gameObject;
@@ -187,6 +194,80 @@ public static class Scenes
 	//-----------------------------------------------------------------------------------------
 	// scenes 1 and 2: a level
 	//-----------------------------------------------------------------------------------------
+	// The pause menu: only the player who paused steers it and picks its items.
+	static GameObject PauseMenuPrefab()
+	{
+		GameObject resume = MenuItemPrefab("Resume", "Resume");
+		MenuEventOn<SendMessageEvent>(resume, "A", true)._message = "ResumeGame";
+		GameObject colour = MenuItemPrefab("Switch colour", "Switch colour");
+		MenuEventOn<SendMessageEvent>(colour, "A", true)._message = "SwitchColor";
+		colour.GetComponent<MenuItemBase>()._shouldTriggerOutro = false;
+		GameObject quit = MenuItemPrefab("Quit to title", "Quit to title");
+		MenuEventOn<SendMessageEvent>(quit, "A", true)._message = "ReturnToShell";
+		foreach (GameObject item in new[] { resume, colour, quit })
+			item.GetComponent<MenuItemBase>()._pausePlayerOnly = true;
+		return MenuPrefab<PauseMenu>("Pause menu", resume, colour, quit).gameObject;
+	}
+
+	// After a won level: the game's stats; A opens the level-up screen.
+	static Menu PostGameMenu(GameObject player)
+	{
+		GameObject next = MenuItemPrefab("Continue", null);
+		MenuEventOn<NewMenuEvent>(next, "A", false)._nextMenu = LevelUpMenuPrefab(player).gameObject;
+		next.GetComponent<MenuItemBase>()._shouldTriggerOutro = true;
+		StatsMenu stats = MenuPrefab<StatsMenu>("Post-game menu", next);
+		stats._postGame = true;
+		stats._textPrefab = TextPrefab("Stat text").guiText;
+		return stats;
+	}
+
+	// The level-up screen: its texts, prompts and model, a row of rank icons for each meter, and
+	// the player's attack, bow and hookshot for the base values of the bonuses.
+	static LevelUpMenu LevelUpMenuPrefab(GameObject player)
+	{
+		LevelUpMenu menu = Prefab("Level-up menu").AddComponent<LevelUpMenu>();
+		GameObject go = menu.gameObject;
+		menu._backgroundPrefab = Background("Level-up background");
+		GUIText[] texts = new GUIText[9];
+		string[] names = { "Player name", "Skill points", "Level", "Description", "XP", "Health", "Melee bonus", "Ranged bonus", "Build bonus" };
+		for (int i = 0; i < texts.Length; i++)
+			texts[i] = Text(Make(names[i], go, new Vector3(0.1f, 0.9f - 0.05f * i, 0)), "");
+		menu._playerNameText = texts[0];
+		menu._skillPointsRemainingText = texts[1];
+		menu._levelText = texts[2];
+		menu._descriptionText = texts[3];
+		menu._xpText = texts[4];
+		menu._healthText = texts[5];
+		menu._meleeBonusText = texts[6];
+		menu._rangedBonusText = texts[7];
+		menu._buildBonusText = texts[8];
+		menu._purchaseSkill = Make("Purchase skill", go, Vector3.zero);
+		Text(Make("Purchase prompt", menu._purchaseSkill, new Vector3(0.6f, 0.1f, 0)), "A: buy");
+		menu._cancelPurchases = Make("Cancel purchases", go, Vector3.zero);
+		Text(Make("Cancel prompt", menu._cancelPurchases, new Vector3(0.8f, 0.1f, 0)), "B: undo");
+		menu._meters = new List<HorizontalList>();
+		string[] meters = { "melee", "ranged", "build" };
+		int[] ranks = { 7, 9, 5 };
+		for (int i = 0; i < meters.Length; i++)
+		{
+			HorizontalList row = Make(meters[i] + " row", go, Vector3.zero).AddComponent<HorizontalList>();
+			row._definitions = meters[i] + "Meter";
+			row._rank = meters[i] + "Rank";
+			LevelUpIcons icons = row.gameObject.AddComponent<LevelUpIcons>();
+			icons._textures = new List<Texture2D>();
+			for (int rank = 0; rank < ranks[i]; rank++)
+				icons._textures.Add(new Texture2D(64, 64));
+			icons._obtainedTexture = icons._lockedTexture = icons._cursorTexture = new Texture2D(64, 64);
+			icons._startPosition = new Vector2(0.4f, 0.6f - 0.15f * i);
+			menu._meters.Add(row);
+		}
+		menu._model = PlayerModel("Model", go, Vector3.zero);
+		menu._playerAttack = player.GetComponentInChildren<PlayerAttack>();
+		menu._playerBow = player.GetComponentInChildren<Bow>();
+		menu._playerHookshot = player.GetComponentInChildren<Hookshot>();
+		return menu;
+	}
+
 	// A unit cube scaled to size, as the scripts measure boxes by their transforms.
 	static GameObject Cube(string name, Vector3 position, Vector3 scale, bool isTrigger)
 	{
@@ -284,6 +365,10 @@ public static class Scenes
 		game._checkpoints = checkpoints;
 		game._phases = phases;
 		game._destructibleObjects = destructible;
+		game._pauseMenu = PauseMenuPrefab();
+		game._postGameMenu = PostGameMenu(player);
+		// The level-up screen after the tutorial leads to the level, after the level to the title.
+		game._winLevel = tutorial ? 2 : 0;
 		game._rightArrowTexture = new Texture2D(32, 32);
 		game._leftArrowTexture = new Texture2D(32, 32);
 		game._rightArrowLocation = new Vector2(0.95f, 0.5f);
@@ -308,7 +393,7 @@ public static class Scenes
 	//-----------------------------------------------------------------------------------------
 	// the level's timeline
 	//-----------------------------------------------------------------------------------------
-	static GnomadSubcondition Condition(GnomadSubcondition.SubconditionType type, float wait)
+	public static GnomadSubcondition Condition(GnomadSubcondition.SubconditionType type, float wait)
 	{
 		GnomadSubcondition condition = new GnomadSubcondition();
 		condition.Type = type;
@@ -316,7 +401,7 @@ public static class Scenes
 		return condition;
 	}
 
-	static GnomadSubcondition Compare(GnomadSubcondition.SubconditionType type, GnomadSubcondition.EqualityType equality, int value, GameObject target)
+	public static GnomadSubcondition Compare(GnomadSubcondition.SubconditionType type, GnomadSubcondition.EqualityType equality, int value, GameObject target)
 	{
 		GnomadSubcondition condition = Condition(type, 0);
 		condition._equalityType = equality;
@@ -340,7 +425,7 @@ public static class Scenes
 	}
 
 	// An event whose one condition group holds all the given subconditions.
-	static GnomadEvent When(GnomadSubcondition condition, GnomadEvent e, params GnomadSubcondition[] more)
+	public static GnomadEvent When(GnomadSubcondition condition, GnomadEvent e, params GnomadSubcondition[] more)
 	{
 		e.addInitialCondition();
 		e.InitialConditions[0].Subconditions.Add(condition);
@@ -772,9 +857,11 @@ public static class Scenes
 
 	// Players and blocks stand on the floor (a wall, which floor blocks ignore); set in it, a
 	// joint's length apart and a joint's length below a block on the floor, is the row of surface
-	// floor blocks that anchors towers to the ground. Two walls close the ends; there is a small tower of a plain, a generator and a turret block, a
-	// zone for a tower, a catwalk, a one-way wall, a forcefield around the play area, a blocking
-	// volume and a peon barrier over the enemy spawner.
+	// floor blocks that anchors towers to the ground. Two walls close the ends; there is a small
+	// tower of two plain blocks and a turret (generators come later, so that the first sightings
+	// of a turret and a generator, each with its own tour, never fall in one frame), a zone for a
+	// tower, a catwalk, a one-way wall, a forcefield around the play area, a blocking volume and a
+	// peon barrier over the enemy spawner.
 	static void Buildings()
 	{
 		for (int i = 0; i <= 50; i++)
@@ -789,7 +876,7 @@ public static class Scenes
 
 		// On the floor over floor blocks 30 and 31 (x 5.5 and 6.6), with a turret on the first.
 		PlaceBlock(_blockPrefab, new Vector3(5.5f, 0.5f, 0));
-		PlaceBlock(_generatorPrefab, new Vector3(6.6f, 0.5f, 0));
+		PlaceBlock(_blockPrefab, new Vector3(6.6f, 0.5f, 0));
 		PlaceBlock(_turretPrefab, new Vector3(5.5f, 1.6f, 0));
 
 		GameObject zone = Cube("Tower zone", new Vector3(0, 3, 0), new Vector3(4, 6, 4), true);

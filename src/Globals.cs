@@ -407,6 +407,7 @@ public class Globals
 		SetAllStats( Stats.teamstickypeonsdazed, 0.0f ); 
 		SetAllStats( Stats.teamturretemysdazed, 0.0f ); 
 		SetAllStats( Stats.teamflyemysdazed, 0.0f ); 
+		SetAllStats( Stats.teamtowerenemiesdazed, 0.0f ); 
 		SetAllStats( Stats.teamenemieskilled, 0.0f ); 
 		SetAllStats( Stats.teampeonskilled, 0.0f ); 
 		SetAllStats( Stats.teamstickypeonskilled, 0.0f ); 

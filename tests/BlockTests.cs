@@ -59,9 +59,12 @@ public class BlockTests : GameTest
 	public void AHitBlockShakesAndSmokesAJoinedGeneratorHealsItAndAtZeroItExplodesAndLeavesTheDirector()
 	{
 		LoadLevel();
-		Block block = Drop(Scenes._blockPrefab, 6.6f, 3);
+		PlayerProfile.DoAction("seenGenerator");
+		Drop(Scenes._generatorPrefab, 6.6f, 3);
 		Frames(60);
-		Assert.Contains(block, BlockAt(6.6f, 0.5f).Neighbors);
+		Block block = Drop(Scenes._blockPrefab, 6.6f, 4);
+		Frames(60);
+		Assert.Contains(block, BlockAt(6.6f, 1.6f).Neighbors);
 		BlockHitPoints hitPoints = block.GetComponent<BlockHitPoints>();
 
 		Assert.False(block.MonsterAttack(60));

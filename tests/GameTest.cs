@@ -53,6 +53,14 @@ public abstract class GameTest
 		}
 	}
 
+	protected static void Hold(string input, float value, int frames)
+	{
+		Host.SetInput(input, value);
+		Frames(frames);
+		Host.SetInput(input, 0);
+		Host.Frame();
+	}
+
 	protected static void Frames(int count)
 	{
 		for (int i = 0; i < count; i++)

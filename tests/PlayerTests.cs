@@ -9,14 +9,6 @@ using Xunit;
 /// </summary>
 public class PlayerTests : GameTest
 {
-	static void Hold(string input, float value, int frames)
-	{
-		Host.SetInput(input, value);
-		Frames(frames);
-		Host.SetInput(input, 0);
-		Host.Frame();
-	}
-
 	static Peon Spawn(float x)
 	{
 		return ((GameObject)Object.Instantiate(Scenes._peonPrefab, new Vector3(x, 0, 0), Quaternion.identity)).GetComponent<Peon>();

@@ -199,8 +199,10 @@ namespace UnityEngine
 			Component c = obj as Component;
 			if (go != null)
 			{
-				if (go.activeInHierarchy && go._inScene) DisableTree(go);
+				// As in Unity, the object is already inactive when its scripts get OnDisable.
+				bool wasActive = go.activeInHierarchy && go._inScene;
 				go._activeSelf = false;
+				if (wasActive) DisableTree(go);
 				if (go.transform._parent != null) go.transform._parent._children.Remove(go.transform);
 				DestroyTree(go);
 			}
