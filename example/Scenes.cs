@@ -152,6 +152,33 @@ public static class Scenes
 		return model;
 	}
 
+	// An options item that changes a setting on its input, which stays open while it does, with
+	// the setting's value beside its label.
+	static GameObject Setting<T>(string label, string setting, string input) where T : MenuEvent
+	{
+		GameObject item = MenuItemPrefab(label, label);
+		T change = MenuEventOn<T>(item, input, false);
+		if (input.StartsWith("LStick"))
+		{
+			change._activateAxes = change._activateButtons;
+			change._activateButtons = new List<string>();
+		}
+		item.GetComponent<MenuItemBase>()._shouldTriggerOutro = false;
+		Text(Make(label + " value", item, new Vector3(0.2f, 0, 0)), "").gameObject.AddComponent<LinkGlobal>()._globalToLink = setting;
+		return item;
+	}
+
+	// A screen of stats, a line each down most of the screen.
+	static StatsMenu StatsMenuPrefab(string name, bool postGame, params GameObject[] items)
+	{
+		StatsMenu stats = MenuPrefab<StatsMenu>(name, items);
+		stats._postGame = postGame;
+		stats._textPrefab = TextPrefab("Stat text").guiText;
+		stats._startY = 0.9f;
+		stats._padding = 0.05f;
+		return stats;
+	}
+
 	static void Shell()
 	{
 		MainCamera(new Vector3(0, 1, -10));
@@ -165,14 +192,43 @@ public static class Scenes
 		PressStartEvent pressStartEvent = MenuEventOn<PressStartEvent>(pressStart, "Start", true);
 		SelectableMenu title = MenuPrefab<SelectableMenu>("Title menu", pressStart);
 
+		// The options change the settings while the stick is held sideways or A is pressed, and
+		// show each value; the stats screen lists the dominant player's stats; the credits run
+		// their slides. Each goes back to the join menu.
+		GameObject sfx = Setting<IncrementDecrementEvent>("Sound effects", "sfxVolume", "LStickX");
+		sfx.GetComponent<IncrementDecrementEvent>()._varToSet = "sfxVolume";
+		GameObject music = Setting<IncrementDecrementEvent>("Music", "musicVolume", "LStickX");
+		music.GetComponent<IncrementDecrementEvent>()._varToSet = "musicVolume";
+		GameObject rumble = Setting<ToggleEvent>("Rumble", "rumbleEnabled", "A");
+		rumble.GetComponent<ToggleEvent>()._globalToLink = "rumbleEnabled";
+		SelectableMenu options = MenuPrefab<SelectableMenu>("Options", sfx, music, rumble);
+		StatsMenu stats = StatsMenuPrefab("Stats", false);
+		CreditsMenu credits = Prefab("Credits").AddComponent<CreditsMenu>();
+		credits._backgroundPrefab = Background("Credits background");
+		credits._textPrefab = TextPrefab("Credits text");
+		credits._slideText = new List<string> { "Made by the team", "Thanks for playing" };
+		credits._slideDuration = 2;
+		credits._fadeTime = 0.5f;
+
 		GameObject startGame = MenuItemPrefab("Start game", "Start the game");
 		MenuEventOn<StartGameEvent>(startGame, "Start", false);
+		List<GameObject> items = new List<GameObject> { startGame };
+		foreach (Menu menu in new Menu[] { options, stats, credits })
+		{
+			GameObject opener = MenuItemPrefab(menu.name + " item", menu.name);
+			MenuEventOn<NewMenuEvent>(opener, "A", false)._nextMenu = menu.gameObject;
+			items.Add(opener);
+		}
+		GameObject quit = MenuItemPrefab("Quit", "Quit");
+		MenuEventOn<QuitEvent>(quit, "A", false);
 		GameObject join = MenuItemPrefab("Join", null);
 		MenuEventOn<RegisterPlayerEvent>(join, "A", true);
 		GameObject leave = MenuItemPrefab("Leave", null);
 		MenuEventOn<UnregisterPlayerEvent>(leave, "B", true);
-		CharacterMenu joinMenu = MenuPrefab<CharacterMenu>("Join menu", startGame, join, leave);
+		items.AddRange(new[] { quit, join, leave });
+		CharacterMenu joinMenu = MenuPrefab<CharacterMenu>("Join menu", items.ToArray());
 		joinMenu._backMenu = title.gameObject;
+		options._backMenu = stats._backMenu = credits._backMenu = joinMenu.gameObject;
 		joinMenu._items = new List<CharacterMenuItem>();
 		foreach (int i in Menu._controllerNumbers)
 		{
@@ -215,10 +271,7 @@ public static class Scenes
 		GameObject next = MenuItemPrefab("Continue", null);
 		MenuEventOn<NewMenuEvent>(next, "A", false)._nextMenu = LevelUpMenuPrefab(player).gameObject;
 		next.GetComponent<MenuItemBase>()._shouldTriggerOutro = true;
-		StatsMenu stats = MenuPrefab<StatsMenu>("Post-game menu", next);
-		stats._postGame = true;
-		stats._textPrefab = TextPrefab("Stat text").guiText;
-		return stats;
+		return StatsMenuPrefab("Post-game menu", true, next);
 	}
 
 	// The level-up screen: its texts, prompts and model, a row of rank icons for each meter, and

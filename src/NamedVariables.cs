@@ -186,6 +186,12 @@ public class NamedVariableSfxVolume : NamedVariableFloat
 		// Every change also sets the global listener volume. The constructor sets no volume.
 		AudioListener.volume = GetValueFloat();
 	}
+
+	public override void IncValueFloat( float value ){ 
+		base.IncValueFloat (value);
+
+		AudioListener.volume = GetValueFloat();
+	}
 }
 
 public class NamedVariableGameObject : NamedVariable

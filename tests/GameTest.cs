@@ -25,6 +25,7 @@ public abstract class GameTest
 	{
 		Host.LoadLevel(-1);
 		Globals._players.Clear();
+		Globals._dominantPlayer = 1;
 		Globals.ResetColors();
 		Globals._isGamePaused = false;
 		Time.timeScale = 1;
@@ -59,6 +60,15 @@ public abstract class GameTest
 		Frames(frames);
 		Host.SetInput(input, 0);
 		Host.Frame();
+	}
+
+	// A press, then time for the menus' input delay.
+	protected static void Press(string button, float value = 1)
+	{
+		Host.SetInput(button, value);
+		Frames(2);
+		Host.SetInput(button, 0);
+		Frames(40);
 	}
 
 	protected static void Frames(int count)

@@ -328,7 +328,7 @@ public class LevelFlowTests : GameTest
 		Assert.Equal(3, spawned.Count);
 		Assert.Equal(3, spawner._enemiesSpawnedThisWave);
 		Assert.Equal(1, most);
-		Assert.All(spawned, e => Assert.NotNull(e._optimalGoal));
+		Assert.All(spawned, e => Assert.Equal("Left peon target", e._optimalGoal.name));
 	}
 
 	[Fact]

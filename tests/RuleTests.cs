@@ -123,18 +123,4 @@ public class RuleTests : GameTest
 		Assert.Equal(0f, Globals._players[1]._mover.rigidbody.velocity.x);
 		Assert.True(Globals._players[2]._mover.transform.position.x > -1.5f);
 	}
-
-	[Fact]
-	public void TheLevelsWaveSpawnsAPeonThatHeadsForTheFartherTarget()
-	{
-		Host.LoadLevel(2);
-		Frames(170);
-		Assert.Empty(Globals._game.Director._enemies);
-		Frames(60);
-
-		Peon peon = Globals._game.Director._enemies.OfType<Peon>().First();
-		Assert.Equal("Left peon target", peon._optimalGoal.name);
-		Assert.True(peon.transform.position.x < 20);
-		Assert.Equal(0, Host.errors);
-	}
 }

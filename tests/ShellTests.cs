@@ -4,17 +4,15 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The branches of the shell: who may leave the join menu, going back to the title, and which
-/// level the start button loads.
+/// The branches of the shell: who joins and leaves the join menu, going back to the title, and
+/// which level the start button loads.
 /// </summary>
 public class ShellTests : GameTest
 {
-	static void Press(string button)
+	// The players' models the join menu shows.
+	static int Models()
 	{
-		Host.SetInput(button, 1);
-		Frames(2);
-		Host.SetInput(button, 0);
-		Frames(40);
+		return Host.Objects().Count(go => go.GetComponent<SkinnedMeshRenderer>() && go.GetComponent<SkinnedMeshRenderer>().enabled);
 	}
 
 	[Fact]
@@ -26,9 +24,13 @@ public class ShellTests : GameTest
 		Press("1A");
 		Assert.Equal(2, Globals._dominantPlayer);
 		Assert.Equal(new[] { 1, 2 }, Globals._players.Keys.OrderBy(k => k));
+		Assert.True(OnScreen("Player 1") && OnScreen("Player 2"));
+		Assert.Equal(2, Models());
 
 		Press("1B");
 		Assert.Equal(new[] { 2 }, Globals._players.Keys);
+		Assert.False(OnScreen("Player 1"));
+		Assert.Equal(1, Models());
 		Assert.True(OnScreen("> Start the game <"));
 
 		Press("2B");
