@@ -911,10 +911,9 @@ public static class Scenes
 	// Players and blocks stand on the floor (a wall, which floor blocks ignore); set in it, a
 	// joint's length apart and a joint's length below a block on the floor, is the row of surface
 	// floor blocks that anchors towers to the ground. Two walls close the ends; there is a small
-	// tower of two plain blocks and a turret (generators come later, so that the first sightings
-	// of a turret and a generator, each with its own tour, never fall in one frame), a zone for a
-	// tower, a catwalk, a one-way wall, a forcefield around the play area, a blocking volume and a
-	// peon barrier over the enemy spawner.
+	// tower of a plain, a generator and a turret block, a zone for a tower, a catwalk, a one-way
+	// wall, a forcefield around the play area, a blocking volume and a peon barrier over the enemy
+	// spawner.
 	static void Buildings()
 	{
 		for (int i = 0; i <= 50; i++)
@@ -929,7 +928,7 @@ public static class Scenes
 
 		// On the floor over floor blocks 30 and 31 (x 5.5 and 6.6), with a turret on the first.
 		PlaceBlock(_blockPrefab, new Vector3(5.5f, 0.5f, 0));
-		PlaceBlock(_blockPrefab, new Vector3(6.6f, 0.5f, 0));
+		PlaceBlock(_generatorPrefab, new Vector3(6.6f, 0.5f, 0));
 		PlaceBlock(_turretPrefab, new Vector3(5.5f, 1.6f, 0));
 
 		GameObject zone = Cube("Tower zone", new Vector3(0, 3, 0), new Vector3(4, 6, 4), true);

@@ -201,9 +201,11 @@ public class CameraFlyThrough : CustomEventScript
 
     public void StartFlythrough()
     {
+        // The same toggle is called again in FinishFlythrough, so the two calls must stay paired:
+        // a tour started again while it runs keeps the pause it already holds.
+        if (_currentWaypoint < 0)
+            Globals.TogglePaused(-2, true);
         _currentWaypoint = 0;
-        // The same toggle is called again in FinishFlythrough, so the two calls must stay paired.
-        Globals.TogglePaused(-2, true);
         _lastTime = Time.realtimeSinceStartup;
 
         _home = new GameObject("Home");

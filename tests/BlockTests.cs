@@ -59,12 +59,9 @@ public class BlockTests : GameTest
 	public void AHitBlockShakesAndSmokesAJoinedGeneratorHealsItAndAtZeroItExplodesAndLeavesTheDirector()
 	{
 		LoadLevel();
-		PlayerProfile.DoAction("seenGenerator");
-		Drop(Scenes._generatorPrefab, 6.6f, 3);
+		Block block = Drop(Scenes._blockPrefab, 6.6f, 3);
 		Frames(60);
-		Block block = Drop(Scenes._blockPrefab, 6.6f, 4);
-		Frames(60);
-		Assert.Contains(block, BlockAt(6.6f, 1.6f).Neighbors);
+		Assert.Contains(block, BlockAt(6.6f, 0.5f).Neighbors);
 		BlockHitPoints hitPoints = block.GetComponent<BlockHitPoints>();
 
 		Assert.False(block.MonsterAttack(60));

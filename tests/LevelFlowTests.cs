@@ -376,9 +376,13 @@ public class LevelFlowTests : GameTest
 		Globals.RegisterPlayer(2);
 		Globals.RegisterPlayer(3);
 		Host.LoadLevel(2);
-		// The turret's first-sighting tour runs before anyone spawns.
+		// The first sightings of the tower's generator and turret start one tour, which runs
+		// before anyone spawns and then gives control back.
+		Frames(2);
+		Assert.True(Globals._isGamePaused);
 		for (int i = 0; i < 900 && !Mover(2); i++)
 			Host.Frame();
+		Assert.False(Globals._isGamePaused);
 		Assert.NotNull(Mover(2));
 		Assert.NotNull(Mover(3));
 		Assert.NotEqual(Mover(2).transform.position.x, Mover(3).transform.position.x);
