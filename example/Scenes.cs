@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The objects that Unity's scenes would hold, built in code with the scripts' own classes and the
 /// inspector values they need: scene 0 is the shell (title, join and start menus), 1 the tutorial
-/// level and 2 the level. Prefabs the scenes name are built here too; the ones the scripts load
+/// level, 2 the level and 3 a test scene with the debug tools. Prefabs the scenes name are built here too; the ones the scripts load
 /// by path are in Resources/.
 /// </summary>
 public static class Scenes
@@ -34,6 +34,7 @@ public static class Scenes
 		Host.scenes[0] = Shell;
 		Host.scenes[1] = () => Level(true);
 		Host.scenes[2] = () => Level(false);
+		Host.scenes[3] = TestScene;
 		MakeBlockPrefabs();
 		MakeEnemyPrefabs();
 	}
@@ -365,6 +366,7 @@ public static class Scenes
 
 	static void Level(bool tutorial)
 	{
+		MainCamera(new Vector3(0, 4, -20)).AddComponent<GlowEffect>();
 		GameObject floor = Cube("Floor", new Vector3(0, -0.5f, 0), new Vector3(60, 1, 4), false);
 		floor.AddComponent<Wall>();
 		floor.AddComponent<MeshRenderer>();
@@ -408,7 +410,6 @@ public static class Scenes
 		}
 
 		Make("AI Director", null, Vector3.zero).AddComponent<AIDirector>();
-		MainCamera(new Vector3(0, 4, -20)).AddComponent<GlowEffect>();
 
 		GameObject gameObject = Make("Game", null, Vector3.zero);
 		Game game = gameObject.AddComponent<Game>();
@@ -441,6 +442,63 @@ public static class Scenes
 		tooltips._screenPosition = new Vector2(0.5f, 0.2f);
 		tooltips._pausePosition = new Vector2(0.5f, 0.5f);
 		tooltips._fadeTime = 0.5f;
+	}
+
+	// A plain object that is only drawn.
+	static GameObject Decor(string name, Vector3 scale)
+	{
+		GameObject decor = Prefab(name);
+		decor.transform.localScale = scale;
+		decor.AddComponent<MeshRenderer>();
+		return decor;
+	}
+
+	// Behind the play plane: grass and hills that loop past as the camera pans, with dandelions
+	// and dust; clouds that scroll; a waterfall drawn from a sprite sheet; a row of ground tiles;
+	// rocks turned at random; a marker on the tower zone where it is nearest the camera; and a
+	// camera for the far background that copies the main one.
+	static GrassManager Scenery()
+	{
+		GameObject camera = GameObject.Find("Main Camera");
+		GrassManager grass = Make("Grass", null, new Vector3(0, 0, 10)).AddComponent<GrassManager>();
+		grass._superFrontGrassPrefab = Decor("Super front grass", new Vector3(60, 2, 1));
+		grass._frontGrassPrefab = Decor("Front grass", new Vector3(10, 1, 1));
+		grass._frontGrassOffset = 10;
+		grass._backGrassPrefab = Decor("Back grass", new Vector3(12, 2, 1));
+		grass._backGrassOffset = 12;
+		grass._farBackGrassPrefab = Decor("Far back grass", new Vector3(15, 3, 1));
+		grass._farBackGrassOffset = 15;
+		grass._hillPrefab = Decor("Hill", new Vector3(20, 8, 1));
+		grass._hillOffset = 20;
+		grass._hillFarBackPrefab = Decor("Far hills", new Vector3(120, 20, 1));
+		grass._dandelionFrontPrefab = Effect("Dandelions");
+		grass._dandelionMiddlePrefab = Effect("Middle dandelions");
+		grass._dustBackPrefab = Effect("Dust motes");
+		grass._movingStuff = grass._mainCamera = grass._initialCameraWaypoint = camera;
+		grass._plane = GameObject.Find("Floor");
+
+		GameObject clouds = Make("Clouds", null, new Vector3(-30, 16, 40));
+		clouds.transform.localScale = new Vector3(60, 4, 1);
+		clouds.AddComponent<MeshRenderer>();
+		clouds.AddComponent<Scrolling>()._speed = 0.5f;
+		AnimateSpriteSheet waterfall = Make("Waterfall", null, new Vector3(22, 6, 12)).AddComponent<AnimateSpriteSheet>();
+		waterfall.gameObject.AddComponent<MeshRenderer>();
+		waterfall.uvAnimationTileX = 4;
+		waterfall.uvAnimationTileY = 2;
+		waterfall.framesPerSecond = 8;
+		FloorManager ground = Make("Ground", null, new Vector3(-30, -0.5f, 6)).AddComponent<FloorManager>();
+		ground._floorPrefab = Decor("Ground tile", new Vector3(2, 1, 4));
+		ground._floorLength = 30;
+		ground._floorWidth = 2;
+		ground._trackingTarget = camera;
+		for (int i = 0; i < 4; i++)
+			Make("Rock " + i, null, new Vector3(-21 + 14 * i, 0.3f, 3)).AddComponent<RandomizeOrientation>()._maxRotationAxes = new Vector3(0, 0, 25);
+		NearestPoint marker = camera.AddComponent<NearestPoint>();
+		marker._target = GameObject.Find("Tower zone").transform;
+		marker._surface = Make("Zone marker", null, Vector3.zero).transform;
+		Camera background = Make("Background camera", null, Vector3.zero).AddComponent<Camera>();
+		background.gameObject.AddComponent<LinkCamera>()._linkedCamera = camera.GetComponent<Camera>();
+		return grass;
 	}
 
 	//-----------------------------------------------------------------------------------------
@@ -549,6 +607,7 @@ public static class Scenes
 		flyIn._machine = machine.gameObject;
 		GiantMachineWalking walking = Make("Machine walking", null, Vector3.zero).AddComponent<GiantMachineWalking>();
 		walking._machine = machine.gameObject;
+		walking._grassManager = Scenery().gameObject;
 
 		// A gate over the way to the exit, out of the way of what is thrown.
 		Door door = Cube("Exit door", new Vector3(26.5f, 7, 0), new Vector3(0.5f, 4, 4), false).AddComponent<Door>();
@@ -813,7 +872,10 @@ public static class Scenes
 		mover.AddComponent<SpecialAttack>().explosionEffect = Effect("Special attack explosion");
 		mover.AddComponent<Defend>();
 		mover.AddComponent<PlayerParticles>()._dustCloudEffect = Effect("Dust cloud");
-		mover.AddComponent<PlayerName>()._textPrefab = TextPrefab("Player name");
+		PlayerName label = mover.AddComponent<PlayerName>();
+		label._textPrefab = TextPrefab("Player name");
+		label._displayTime = 3;
+		label._fadeTime = 0.5f;
 
 		GameObject deathTrigger = Make("DeathTrigger", player, new Vector3(0, 1, 0));
 		Box(deathTrigger, Vector3.zero, new Vector3(2, 2, 2), true);
@@ -854,6 +916,7 @@ public static class Scenes
 		GameObject block = Prefab(name);
 		block.layer = 9;
 		block.AddComponent<Rigidbody>().freezeRotation = true;
+		block.AddComponent<TwoD>();
 		Box(block, Vector3.zero, Vector3.one, false);
 		Make("Model", block, Vector3.zero).AddComponent<MeshRenderer>();
 		GameObject glow = Make("Glow", block, Vector3.zero);
@@ -1037,6 +1100,38 @@ public static class Scenes
 	}
 
 	//-----------------------------------------------------------------------------------------
+	// scene 3: a test scene
+	//-----------------------------------------------------------------------------------------
+	// The tutorial level with the team's debug tools: a peon that shows its health every four
+	// seconds, blocks dropped at random and blocks kept at three, markers that bob and are added
+	// or taken with the stick buttons, a log of player 1's controls, and an object for the remote
+	// control's movement messages.
+	static void TestScene()
+	{
+		Level(true);
+		DebugSpawner peons = Make("Debug peons", null, new Vector3(15, 1, 0)).AddComponent<DebugSpawner>();
+		peons._spawnPrefab = PeonPrefab("Debug peon", true);
+		peons._delay = 4;
+		BlockSpawner drops = Make("Block drops", null, Vector3.zero).AddComponent<BlockSpawner>();
+		drops._randomlyJump = true;
+		drops._randomBounds = Cube("Drop area", new Vector3(0, 10, 0), new Vector3(20, 2, 1), true).transform;
+		drops._blockPrefab = _blockPrefab;
+		drops._spawnFrameWait = 120;
+		AutoSpawner kept = Make("Kept blocks", null, new Vector3(-10, 3, 0)).AddComponent<AutoSpawner>();
+		kept.gameObject.AddComponent<MeshRenderer>();
+		kept._prefab = _blockPrefab;
+		TestSpawner markers = Make("Markers", null, Vector3.zero).AddComponent<TestSpawner>();
+		markers.spawnObject = Decor("Marker", new Vector3(0.3f, 0.3f, 0.3f));
+		markers.numToSpawn = markers.numPerRow = 4;
+		markers.distanceBetweenObjectsHoriz = markers.distanceBetweenObjectsVert = 1.5f;
+		markers.startSpawnLocation = new Vector3(-8, 8, 2);
+		markers.createButton = "1LStickButton";
+		markers.destroyButton = "1RStickButton";
+		Make("Controls log", null, Vector3.zero).AddComponent<TestControls>();
+		Make("Remote player", null, Vector3.zero).AddComponent<TestPlayerMovement>();
+	}
+
+	//-----------------------------------------------------------------------------------------
 	// the enemies
 	//-----------------------------------------------------------------------------------------
 	public static GameObject _explodingPeonPrefab, _cannonEnemyPrefab, _turretPeonPrefab, _gyrocopterPrefab, _enemyShellPrefab;
@@ -1101,10 +1196,14 @@ public static class Scenes
 
 	// A peon walks toward the farther peon target, climbs its fellows and attacks what is in its
 	// way.
-	static GameObject PeonPrefab()
+	// A peon; in debug mode it shows its health over its head.
+	static GameObject PeonPrefab(string name, bool debug)
 	{
-		Peon peon = EnemyPrefab<Peon>("Peon", 1.5f, 40, false);
+		Peon peon = EnemyPrefab<Peon>(name, 1.5f, 40, false);
 		PeonAttack(peon);
+		peon.DEBUG = debug;
+		Make("Health", peon.gameObject, new Vector3(0, 2, 0)).AddComponent<TextMesh>();
+		peon.gameObject.AddComponent<DisplayHealth>();
 		return peon.gameObject;
 	}
 
@@ -1201,7 +1300,7 @@ public static class Scenes
 		CannonBall shell = _enemyShellPrefab.AddComponent<CannonBall>();
 		shell._damage = 10;
 		shell._speed = 1;
-		_peonPrefab = PeonPrefab();
+		_peonPrefab = PeonPrefab("Peon", false);
 		_explodingPeonPrefab = ExplodingPeonPrefab();
 		_cannonEnemyPrefab = CannonEnemyPrefab();
 		_turretPeonPrefab = TurretPeonPrefab();
