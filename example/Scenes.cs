@@ -746,6 +746,10 @@ public static class Scenes
 		hitPoints.isLeftGear = left;
 		hitPoints._gearDestroyAnimationObj = walker;
 		hitPoints._onDeathParticleEffect = Effect("Gear explosion");
+		// The wreck burns on, its fire dying down.
+		hitPoints._afterDeathParticleEffect = Effect("Gear fire");
+		hitPoints._afterDeathParticleEffect.AddComponent<ParticleAnimator>();
+		hitPoints._afterDeathParticleEffect.AddComponent<ShrinkingFire>();
 		destructible.Add(hitPoints);
 		return gear;
 	}
