@@ -4,8 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The objects that Unity's scenes would hold, built in code with the scripts' own classes and the
 /// inspector values they need: scene 0 is the shell (title, join and start menus), 1 the tutorial
-/// level, 2 the level and 3 a test scene with the debug tools. Prefabs the scenes name are built here too; the ones the scripts load
-/// by path are in Resources/.
+/// level, 2 the level and 3 a test scene with the debug tools. Prefabs the scenes name are built
+/// here too; the ones the scripts load by path are in Resources/.
 /// </summary>
 public static class Scenes
 {
