@@ -14,11 +14,6 @@ public class BlockTests : GameTest
 		return ((GameObject)Object.Instantiate(prefab, new Vector3(x, y, 0), Quaternion.identity)).GetComponent<Block>();
 	}
 
-	static T Find<T>(System.Func<T, bool> which) where T : Component
-	{
-		return Host.Objects().Select(go => go.GetComponent<T>()).First(c => c && which(c));
-	}
-
 	static Block BlockAt(float x, float y)
 	{
 		return Find<Block>(b => !b.IsFloor && (b.transform.position - new Vector3(x, y, 0)).magnitude < 0.2f);
@@ -86,12 +81,7 @@ public class BlockTests : GameTest
 		LoadLevel();
 		Drop(Scenes._generatorPrefab, -17.6f, 3);
 		Frames(2);
-		Assert.True(Globals._isGamePaused);
-		bool captioned = false;
-		for (int i = 0; i < 900 && Globals._isGamePaused; i++, captioned |= OnScreen("Repair Block"))
-			Host.Frame();
-		Assert.True(captioned);
-		Assert.False(Globals._isGamePaused);
+		Assert.True(TourShows("Repair Block"));
 		Assert.True(PlayerProfile.HaveAllDoneAction("seenGenerator"));
 		Frames(60);
 

@@ -22,8 +22,7 @@ public class EnemyTests : GameTest
 		if (!withTimeline)
 			Globals._game._timeline.Events.Clear();
 		Frames(2);
-		foreach (string action in new[] { "seenTurret", "seenGenerator", "dazedGyrocopter" })
-			PlayerProfile.DoAction(action);
+		SeeTours();
 		Frames(58);
 	}
 
@@ -300,10 +299,5 @@ public class EnemyTests : GameTest
 		Assert.Null(peon.KillEnemyAndCreateBlock());
 		peon._percentageChances = new[] { 0, 100, 0 };
 		Assert.Null(peon.KillEnemyAndCreateBlock());
-	}
-
-	static T Find<T>() where T : Component
-	{
-		return Host.Objects().Select(go => go.GetComponent<T>()).First(c => c);
 	}
 }

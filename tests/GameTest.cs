@@ -62,6 +62,31 @@ public abstract class GameTest
 		Host.Frame();
 	}
 
+	// The first object in the scene with a T, of those that match.
+	protected static T Find<T>(System.Func<T, bool> which = null) where T : Component
+	{
+		return Host.Objects().Select(go => go.GetComponent<T>()).First(c => c && (which == null || which(c)));
+	}
+
+	// Every registered player has had each first-sighting tour.
+	protected static void SeeTours()
+	{
+		foreach (string action in new[] { "seenTurret", "seenGenerator", "dazedGyrocopter" })
+			PlayerProfile.DoAction(action);
+	}
+
+	// A tour that has paused the game runs to its end, which gives control back; true when the
+	// caption was shown on the way.
+	protected static bool TourShows(string caption)
+	{
+		Assert.True(Globals._isGamePaused);
+		bool captioned = false;
+		for (int i = 0; i < 900 && Globals._isGamePaused; i++, captioned |= OnScreen(caption))
+			Host.Frame();
+		Assert.False(Globals._isGamePaused);
+		return captioned;
+	}
+
 	// A press, then time for the menus' input delay.
 	protected static void Press(string button, float value = 1)
 	{

@@ -19,12 +19,6 @@ public class LevelFlowTests : GameTest
 		return Game._timeline.EventLog.Count(line => line == "Event [" + name + "] has triggered");
 	}
 
-	static void SeeTours()
-	{
-		foreach (string action in new[] { "seenTurret", "seenGenerator", "dazedGyrocopter" })
-			PlayerProfile.DoAction(action);
-	}
-
 	static Mover Mover(int player)
 	{
 		return Globals._players[player]._mover;
@@ -301,12 +295,7 @@ public class LevelFlowTests : GameTest
 		Frames(2);
 		gyro.TakeDamageFromPlayer(100, Mover(1).gameObject, false, false, null);
 		Frames(2);
-		Assert.True(Globals._isGamePaused);
-		bool captioned = false;
-		for (int i = 0; i < 900 && Globals._isGamePaused; i++, captioned |= OnScreen("Dazed Gyrocopter"))
-			Host.Frame();
-		Assert.True(captioned);
-		Assert.False(Globals._isGamePaused);
+		Assert.True(TourShows("Dazed Gyrocopter"));
 		Assert.True(PlayerProfile.HaveAllDoneAction("dazedGyrocopter"));
 	}
 
