@@ -30,6 +30,7 @@ public static class Program
 			for (; next < changes.Count && changes[next].Key <= frame; next++)
 				Host.SetInput(changes[next].Value.Key, changes[next].Value.Value);
 			Host.Frame();
+			PrintTimelineLog(frame);
 			if (frame % 60 == 59 || frame == lastFrame)
 				PrintScreen(frame);
 		}
@@ -51,10 +52,26 @@ public static class Program
 		return changes;
 	}
 
-	// The screen is its texts: every active GUIText and TextMesh, and where each player stands.
+	// The level's timeline keeps a log of the events it runs: each new line is printed.
+	static TimelineScript _timeline;
+	static int _logged;
+	static void PrintTimelineLog(int frame)
+	{
+		TimelineScript timeline = UnityEngine.Object.FindObjectOfType(typeof(TimelineScript)) as TimelineScript;
+		if (timeline != _timeline)
+		{
+			_timeline = timeline;
+			_logged = 0;
+		}
+		for (; timeline && _logged < timeline.EventLog.Count; _logged++)
+			Console.WriteLine("[frame " + frame + "] timeline: " + timeline.EventLog[_logged]);
+	}
+
+	// The screen is its texts: every active GUIText and TextMesh, and where each player stands,
+	// with the skin on their model and how full their XP bar is.
 	static void PrintScreen(int frame)
 	{
-		StringBuilder screen = new StringBuilder("[frame " + frame + "] screen:");
+		StringBuilder screen = new StringBuilder("[frame " + frame + "] camera at " + Camera.main.transform.position + ", screen:");
 		foreach (GameObject go in Host.Objects())
 		{
 			if (!go.active)
@@ -68,7 +85,12 @@ public static class Program
 		Console.WriteLine(screen);
 		foreach (KeyValuePair<int, Player> pair in Globals._players)
 			if (pair.Value._mover)
+			{
+				Texture skin = pair.Value._gameObject.GetComponent<PlayerControls>()._skinnedMeshRenderer.material.mainTexture;
+				Texture2D bar = (Texture2D)pair.Value._gameObject.GetComponentInChildren<XPBar>().guiTexture.texture;
 				Console.WriteLine("[frame " + frame + "] " + pair.Value._name + " at " + pair.Value._mover.transform.position
-					+ (pair.Value._gameInfo._isDead ? ", dead" : ""));
+					+ (pair.Value._gameInfo._isDead ? ", dead" : "") + (skin ? ", skin " + skin.name : "")
+					+ (bar ? ", XP bar " + System.Array.FindAll(bar.GetPixels(0), c => !c.Equals(Color.black)).Length + "/" + bar.width : ""));
+			}
 	}
 }

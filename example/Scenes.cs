@@ -405,6 +405,8 @@ public static class Scenes
 				MakePhase("Phase 1", "Stop the machine", spawners, null, left, right),
 				MakePhase("Phase 2", "Blow up its gears, then escape", new List<GameObject>(), winTrigger, left, right) };
 			PlayerThings(phases);
+			// While the gears are blown up, players on the catwalk can't drop through it.
+			phases[2]._catwalksToLockMoveDown.Add(GameObject.Find("Walk").GetComponent<Catwalk>());
 			checkpoints = new List<Checkpoint> { MakeCheckpoint("Checkpoint 0", phases[0], player, -6), MakeCheckpoint("Checkpoint 1", phases[1], player, -3) };
 			LevelFlow(timeline, spawner, phases, destructible);
 		}
@@ -603,6 +605,8 @@ public static class Scenes
 		tour._waypointText = new List<string> { "Stop it with a tall tower" };
 		tour._delayTimes = new List<float> { 2 };
 		tour._functions = new List<string>();
+		// The camera stands back from what it shows, as it does in play.
+		tour._perWaypointTransformOffset = new Vector3(0, 4, -20);
 		GiantMachineFlyIn flyIn = Make("Machine fly-in", null, Vector3.zero).AddComponent<GiantMachineFlyIn>();
 		flyIn._machine = machine.gameObject;
 		GiantMachineWalking walking = Make("Machine walking", null, Vector3.zero).AddComponent<GiantMachineWalking>();
@@ -618,7 +622,8 @@ public static class Scenes
 		GnomadEvent checkpoint = new GnomadEvent("Tower stands");
 		checkpoint._isCheckpointEvent = checkpoint._autoIncrementCheckpoint = true;
 		GnomadEvent gears = Tooltip("Machine stopped", "Blow up its gears with dynamite!");
-		gears._isPhaseEvent = gears._autoIncrementPhase = true;
+		gears._isPhaseEvent = true;
+		gears._phaseNumber = 2;
 		GnomadEvent opens = new GnomadEvent("Exit opens");
 		opens._isDoorOpenEvent = true;
 		opens._doorToOpen = door;
@@ -657,9 +662,11 @@ public static class Scenes
 			Compare(Subcondition.OBJECT_HEALTH_PERCENT, GnomadSubcondition.EqualityType.LESS_THAN_OR_EQUAL_TO, 0, machine._gearRightObject)));
 		events.Add(When(Completed(8), heart));
 		events.Add(When(Compare(Subcondition.CURRENT_PHASE, GnomadSubcondition.EqualityType.EQUAL_TO, 2, null), opens));
-		events.Add(When(Condition(Subcondition.TRIGGER_ENTERED, 0), closes));
+		events.Add(When(Condition(Subcondition.TRIGGER_ENTERED, 0), closes, Completed(10)));
 		events[11].InitialConditions[0].Subconditions[0]._triggerObject = exit.gameObject;
 		events[11].InitialConditions[0].Subconditions[0]._triggerVolumeCheckType = GnomadSubcondition.TriggerVolumeCheckType.ANY_PLAYER_IS_INSIDE;
+		// A player inside the exit closes it only once it is open: both must hold together.
+		events[11].InitialConditions[0]._concurrentActivation = true;
 		events.Add(When(Compare(Subcondition.ENEMIES_KILLED, GnomadSubcondition.EqualityType.GREATER_THAN_OR_EQUAL_TO, 3, null), clear));
 		events.Add(When(halfGone, Tooltip("Wave thinning", "Keep it up!"), Compare(Subcondition.ENEMIES_ALIVE, GnomadSubcondition.EqualityType.LESS_THAN_OR_EQUAL_TO, 2, null),
 			Compare(Subcondition.ENEMIES_KILLED, GnomadSubcondition.EqualityType.GREATER_THAN_OR_EQUAL_TO, 1, null)));
@@ -850,6 +857,8 @@ public static class Scenes
 		attack._gpUpgrMaxDamage = 40;
 		attack._gpUpgrMinDamage = 10;
 		attack._gpUpgrExplosionEffect = Effect("Ground pound explosion");
+		// The strong attacks finish a dazed enemy.
+		attack._chargeAttackKillsEnemies = attack._groundPoundKillsEnemies = true;
 
 		Bow bow = mover.AddComponent<Bow>();
 		bow._ammoPrefab = DynamitePrefab();
@@ -978,9 +987,10 @@ public static class Scenes
 	// Players and blocks stand on the floor (a wall, which floor blocks ignore); set in it, a
 	// joint's length apart and a joint's length below a block on the floor, is the row of surface
 	// floor blocks that anchors towers to the ground. Two walls close the ends; there is a small
-	// tower of a plain, a generator and a turret block, a zone for a tower, a catwalk, a one-way
-	// wall, a forcefield around the play area, a blocking volume and a peon barrier over the enemy
-	// spawner.
+	// tower of two plain blocks and a turret block (a generator is first met when an enemy drops
+	// one, so its first sighting never comes with the turret's), a zone for a tower, a catwalk, a
+	// one-way wall, a forcefield around the play area, a blocking volume and a peon barrier over
+	// the enemy spawner.
 	static void Buildings()
 	{
 		for (int i = 0; i <= 50; i++)
@@ -995,7 +1005,7 @@ public static class Scenes
 
 		// On the floor over floor blocks 30 and 31 (x 5.5 and 6.6), with a turret on the first.
 		PlaceBlock(_blockPrefab, new Vector3(5.5f, 0.5f, 0));
-		PlaceBlock(_generatorPrefab, new Vector3(6.6f, 0.5f, 0));
+		PlaceBlock(_blockPrefab, new Vector3(6.6f, 0.5f, 0));
 		PlaceBlock(_turretPrefab, new Vector3(5.5f, 1.6f, 0));
 
 		GameObject zone = Cube("Tower zone", new Vector3(0, 3, 0), new Vector3(4, 6, 4), true);
@@ -1098,6 +1108,7 @@ public static class Scenes
 		script._gravity = 20;
 		script._minAOEDamage = 5;
 		script._maxAOEDamage = 30;
+		script._canKillEnemies = true;
 		// Dynamite lies as a mine until something sets it off.
 		script._killAfterLifetime = false;
 		return script;

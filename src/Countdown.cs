@@ -113,8 +113,11 @@ public class Countdown : MonoBehaviour
                 }
                 else
                 {
-                    SendMessageUpwards( "TriggerGameOver" );
+                    // When the last player died, Game.KillPlayer has already started game over.
+                    if( !PlayerProfile.RemainingPlayersAreDead() )
+                    { SendMessageUpwards( "TriggerGameOver" ); }
                     _countdownStartTime = 0;
+                    _text.guiText.text = _timer.guiText.text = "";
                     return;
                 }
             }

@@ -520,13 +520,16 @@ public class Game:MonoBehaviour{
 		}
 	}
 	
+	// Key-down is a per-frame input, so the debug keys are read once a frame.
+	public void Update(){
+		//DEBUG
+		HandleDebugInput();
+	}
+	
 	/**
 	 * A method that adjusts various in-game objects and checks for defeat/level complete.
 	 **/
 	public void FixedUpdate(){
-		//DEBUG
-		HandleDebugInput();
-	
 		// Do we need to tweak the values on these arrows?
 		if(_director){
 			int numRight = 0;
@@ -872,8 +875,30 @@ public class Game:MonoBehaviour{
 			Debug.Break();
 		}
 		
+		if(Input.GetKeyDown(KeyCode.LeftBracket)) {
+			Globals._game._currentCheckpointNumber = Globals._game._currentCheckpointNumber+1;
+		}	
+		
+		if(Input.GetKeyDown(KeyCode.RightBracket)) {
+			Globals._game._currentPhaseNumber = Globals._game._currentPhaseNumber+1;
+		}
+		
+		if(Input.GetKeyDown(KeyCode.P)) {
+			if(Globals._isGamePaused){
+				Globals.ForceUnpause();
+			}
+			Globals._game.Win();
+		}
+		
+		if(Input.GetKeyDown(KeyCode.O)) {
+			if(Globals._isGamePaused){
+				Globals.ForceUnpause();
+			}
+			Globals._game.WinPlayer(1);
+		}
+		
 		// These keys are checked inside the per-player loop, so one press acts once per registered
-		// player. Checkpoint and phase steps advance by the player count.
+		// player.
 		foreach(KeyValuePair<int, Player> kvp in Globals._players) {
 
 			Player player = kvp.Value;
@@ -901,32 +926,11 @@ public class Game:MonoBehaviour{
 			if(Input.GetKeyDown(KeyCode.Z)) {
 				player._profile.BuyRank("buildRank", "buildMeter");
 			}
-			
-			if(Input.GetKeyDown(KeyCode.LeftBracket)) {
-				Globals._game._currentCheckpointNumber = Globals._game._currentCheckpointNumber+1;
-			}	
-			
-			if(Input.GetKeyDown(KeyCode.RightBracket)) {
-				Globals._game._currentPhaseNumber = Globals._game._currentPhaseNumber+1;
-			}
-			
-			if(Input.GetKeyDown(KeyCode.P)) {
-				if(Globals._isGamePaused){
-					Globals.ForceUnpause();
-				}
-				Globals._game.Win();
-			}
-			
-			if(Input.GetKeyDown(KeyCode.O)) {
-				if(Globals._isGamePaused){
-					Globals.ForceUnpause();
-				}
-				Globals._game.WinPlayer(1);
-			}
 		}
 	}
 	
 	public void SwitchColor(int playernum){
 		Globals.SwitchColor(playernum);
+		Globals._players[playernum]._controls._skinnedMeshRenderer.material.SetTexture("_MainTex", Globals._players[playernum]._texture._modelTexture);
 	}
 }

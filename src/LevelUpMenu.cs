@@ -378,6 +378,7 @@ public class LevelUpMenu : Menu
         _meters[_currentMeter].GetComponent<LevelUpIcons>().Deactivate();
         // Up raises the row index, clamped to the last row; MoveDown lowers it, clamped at 0.
         _currentMeter = Mathf.Min( _currentMeter + 1, _meters.Count - 1 );
+        _currentHorizPosition = Mathf.Min( LastPosition(), _currentHorizPosition );
         _meters[_currentMeter].GetComponent<LevelUpIcons>().Activate();
         _meters[_currentMeter].GetComponent<LevelUpIcons>().SetCursor( _currentHorizPosition );
         UpdateAbilityText();
@@ -389,6 +390,7 @@ public class LevelUpMenu : Menu
     {
         _meters[_currentMeter].GetComponent<LevelUpIcons>().Deactivate();
         _currentMeter = Mathf.Max( 0, _currentMeter - 1 );
+        _currentHorizPosition = Mathf.Min( LastPosition(), _currentHorizPosition );
         _meters[_currentMeter].GetComponent<LevelUpIcons>().Activate();
         _meters[_currentMeter].GetComponent<LevelUpIcons>().SetCursor( _currentHorizPosition );
         UpdateAbilityText();
@@ -427,8 +429,7 @@ public class LevelUpMenu : Menu
 
     protected void MoveRight()
     {
-        // The right limit is one less than the melee tick count.
-        _currentHorizPosition = Mathf.Min( PlayerProfile._meleeMeterDefinitions.GetValueMeterTickList().Count - 1, _currentHorizPosition + 1 );
+        _currentHorizPosition = Mathf.Min( LastPosition(), _currentHorizPosition + 1 );
         _meters[_currentMeter].GetComponent<LevelUpIcons>().SetCursor( _currentHorizPosition );
         UpdateAbilityText();
 
@@ -437,6 +438,12 @@ public class LevelUpMenu : Menu
         _purchaseSkill.active = true;
         _purchaseSkill.transform.GetChild( 0 ).gameObject.active = true;
         CheckPurchaseSkillStatus();
+    }
+
+    // The right limit is one less than the current row's tick count.
+    int LastPosition()
+    {
+        return Globals._namedVariables[_meters[_currentMeter]._definitions].GetValueMeterTickList().Count - 1;
     }
 
     private void UpdateAbilityText()

@@ -666,13 +666,17 @@ public class PlayerProfile
     }
 
     /// <summary>
-    /// The next level must exist. At the last level, playerLevel + 1 is out of range and throws.
+    /// At the last level there is no next level, and this returns 0.
     /// For example, a threshold of 250 with 180 XP returns 70. The result is zero or negative when
     /// CheckLevel has not yet applied a reached level.
     /// </summary>
     public int GetXPToNextLevel()
     {
         int playerLevel = (int)GetStat(Stats.level);
+        if((playerLevel + 1) >= _levelDefinitions.Count)
+        {
+            return 0;
+        }
         int playerXP = (int)GetStat(Stats.totalexp) + ((int)GetStat(Stats.pgexpearned));
         int result = _levelDefinitions[playerLevel + 1]._xp.GetValueInt() - playerXP;
         return result;

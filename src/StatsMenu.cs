@@ -147,7 +147,7 @@ public class StatsMenu : SelectableMenu
 		// Position the items.
 		for ( int i = 0; i < _statNames.Count; i++ )
 		{
-			if ( yPos > _startY - 0.01f || yPos < _endY + 0.01f )
+			if ( yPos > _startY + 0.01f || yPos < _endY + 0.01f )
 			{
 				_statNames[i].active = false;
 				_statValues[i].active = false;

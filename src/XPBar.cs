@@ -29,15 +29,15 @@ public class XPBar : StatusBar {
 		int currentXP = (int)_playerProfile.GetStat(Stats.totalexp) + (int)_playerProfile.GetStat(Stats.pgexpearned);
 
 		int currentLevelMin = PlayerProfile._levelDefinitions[currentLevel]._xp.GetValueInt();
-		// Needs a level definition above the current level. At the top level this index is out of
-		// range.
-		int nextLevelMin = PlayerProfile._levelDefinitions[currentLevel + 1]._xp.GetValueInt();
 	
 		int xp = currentXP - currentLevelMin;
 		
 		// _maxValue changes with each level, so textures already cached were cut for the old
-		// range.
-		_maxValue = nextLevelMin - currentLevelMin;
+		// range. At the last level the bar shows full.
+		if (currentLevel + 1 < PlayerProfile._levelDefinitions.Count)
+			_maxValue = PlayerProfile._levelDefinitions[currentLevel + 1]._xp.GetValueInt() - currentLevelMin;
+		else
+			xp = _maxValue;
 		
 		if( xp != _lastValue )
 		{

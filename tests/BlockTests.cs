@@ -54,9 +54,13 @@ public class BlockTests : GameTest
 	public void AHitBlockShakesAndSmokesAJoinedGeneratorHealsItAndAtZeroItExplodesAndLeavesTheDirector()
 	{
 		LoadLevel();
-		Block block = Drop(Scenes._blockPrefab, 6.6f, 3);
+		SeeTours();
+		// A generator beside the tower, and a block dropped on it.
+		Drop(Scenes._generatorPrefab, 7.7f, 0.5f);
 		Frames(60);
-		Assert.Contains(block, BlockAt(6.6f, 0.5f).Neighbors);
+		Block block = Drop(Scenes._blockPrefab, 7.7f, 3);
+		Frames(60);
+		Assert.Contains(block, BlockAt(7.7f, 0.5f).Neighbors);
 		BlockHitPoints hitPoints = block.GetComponent<BlockHitPoints>();
 
 		Assert.False(block.MonsterAttack(60));
@@ -140,6 +144,7 @@ public class BlockTests : GameTest
 	public void CatwalksOneWayWallsTheForcefieldBlockingVolumesAndThePeonBarrierActOnWhatReachesThem()
 	{
 		LoadLevel();
+		SeeTours();
 		// A block lying on the catwalk drops through after its delay; one thrown up from below
 		// passes through and lands on it.
 		Block lying = Drop(Scenes._blockPrefab, -13.5f, 6);
@@ -173,6 +178,15 @@ public class BlockTests : GameTest
 		Assert.True(outside && outside.transform.position.y <= 22.01f);
 		Assert.True(blocked == null);
 		Assert.True(barred == null);
+
+		// While the gears are blown up, a player on the catwalk can't drop through it.
+		Globals._game._currentPhaseNumber = 2;
+		Mover one = Globals._players[1]._mover;
+		MoveTo(one, -12, 4.3f);
+		Frames(30);
+		Hold("1LStickY", 1, 30);
+		Frames(30);
+		Assert.True(one.transform.position.y > 4, one.transform.position.ToString());
 	}
 
 	[Fact]

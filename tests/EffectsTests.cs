@@ -159,26 +159,20 @@ public class EffectsTests : GameTest
 	public void TheDebugKeysLevelUpProtectStepThroughPhasesAndLetAPlayerEscape()
 	{
 		LoadLevel(2);
-		// The keys are read in FixedUpdate, so a frame that presses one is one fixed step long, and
-		// each press acts once for each of the two players.
-		Host.frameLength = Time.fixedDeltaTime;
-		foreach (string key in new[] { "L", "I", "RightBracket" })
+		// Frames run at 60 a second and fixed steps at 50, so presses seven frames apart land on
+		// frames with and without a fixed step; each acts once, the player keys once for each
+		// player.
+		foreach (string key in new[] { "L", "L", "L", "L", "L", "L", "I", "RightBracket" })
 		{
-			Host.SetInput(key, 1);
-			Host.Frame();
-			Host.SetInput(key, 0);
-			Host.Frame();
+			Hold(key, 1, 1);
+			Frames(5);
 		}
-		Host.frameLength = 1f / 60f;
-		Assert.Equal(1f, One._profile.GetStat(Stats.level));
+		Assert.Equal(6f, One._profile.GetStat(Stats.level));
+		Assert.Equal(6f, Globals._players[2]._profile.GetStat(Stats.level));
 		Assert.True(One._gameObject.GetComponent<PlayerHitPoints>().DEBUG_INVINCIBILITY);
-		Assert.Equal(2, Globals._game._currentPhaseNumber);
+		Assert.Equal(1, Globals._game._currentPhaseNumber);
 
-		Host.frameLength = Time.fixedDeltaTime;
-		Host.SetInput("O", 1);
-		Host.Frame();
-		Host.SetInput("O", 0);
-		Host.frameLength = 1f / 60f;
+		Hold("O", 1, 1);
 		Frames(2);
 		Assert.True(One._gameInfo._hasWon);
 		Assert.True(OnScreen("Time to escape"));
@@ -206,7 +200,10 @@ public class EffectsTests : GameTest
 		}
 		Assert.Contains(Host.Objects(), go => go.GetComponent<TextMesh>() && go.GetComponent<TextMesh>().text == "40");
 		Assert.Equal(5, Host.Objects().Count(go => go.name == "Marker(Clone)"));
-		Assert.Equal(5, Host.Objects().Count(go => go.name == "Block(Clone)"));
+		// Three blocks are kept at x = -10; the others drop at random, on frames that depend on the
+		// frame count.
+		Assert.Equal(3, Host.Objects().Count(go => go.name == "Block(Clone)" && Mathf.Abs(go.transform.position.x + 10) < 0.1f));
+		Assert.Contains(Host.Objects(), go => go.name == "Block(Clone)" && Mathf.Abs(go.transform.position.x + 10) > 0.1f);
 		Assert.Contains("Player 1 just pressed LStickButton", log.ToString());
 		Assert.Contains("Jumping!", log.ToString());
 	}

@@ -50,6 +50,26 @@ public class LevelFlowTests : GameTest
 	}
 
 	[Fact]
+	public void TheLevelOpensOnItsTurretsTourStandingBackFromItAndAGeneratorIsFirstMetLaterOnItsOwn()
+	{
+		// Players join in the shell, before the level's blocks are first seen.
+		Host.LoadLevel(0);
+		Host.Frame();
+		Globals.RegisterPlayer(1);
+		Globals.RegisterPlayer(2);
+		Host.LoadLevel(2);
+		Frames(2);
+		for (int i = 0; i < 300 && !OnScreen("Turret Block"); i++)
+			Host.Frame();
+		Assert.True(Camera.main.transform.position.z < -10, Camera.main.transform.position.ToString());
+		Assert.True(TourShows("Turret Block"));
+		Assert.False(PlayerProfile.HaveAllDoneAction("seenGenerator"));
+		Object.Instantiate(Scenes._generatorPrefab, new Vector3(-17.6f, 3, 0), Quaternion.identity);
+		Frames(2);
+		Assert.True(TourShows("Repair Block"));
+	}
+
+	[Fact]
 	public void TheTimelineRunsEachEventWhenItsConditionsHoldSpawningDestroyingOpeningAndClosing()
 	{
 		Host.LoadLevel(2);
@@ -76,8 +96,12 @@ public class LevelFlowTests : GameTest
 		Assert.Equal(1, Triggered("Build a tower"));
 		Assert.Equal(1, Triggered("Wave thinning"));
 
-		// The last phase opens the exit; a player inside it closes it again.
+		// The last phase opens the exit; a player inside it closes it again, but not one who was
+		// inside before it opened.
 		Door door = Object.FindObjectOfType(typeof(Door)) as Door;
+		MoveTo(Mover(2), 27.5f, 0.1f);
+		Frames(30);
+		MoveTo(Mover(2), 20, 0.1f);
 		Game._currentPhaseNumber = 2;
 		Frames(90);
 		Assert.True(door.IsOpen);
@@ -87,6 +111,27 @@ public class LevelFlowTests : GameTest
 		Game._currentCheckpointNumber = 1;
 		Frames(600);
 		Assert.Contains("Custom script detected a checkpoint change!", Game._timeline.EventLog);
+	}
+
+	[Fact]
+	public void TheDebugKeysStepTheCheckpointOnceAndStopTheWalkInTheLastPhaseAfterATourStandingBack()
+	{
+		Host.LoadLevel(2);
+		Frames(2);
+		SeeTours();
+		Frames(2);
+		Hold("LeftBracket", 1, 1);
+		Assert.Equal(1, Game._currentCheckpointNumber);
+		for (int i = 0; i < 900 && !OnScreen("The Machine"); i++)
+			Host.Frame();
+		Assert.Equal(-20, Camera.main.transform.position.z, 1);
+		for (int i = 0; i < 900 && Triggered("Machine walks") == 0; i++)
+			Host.Frame();
+		Hold("RightBracket", 1, 1);
+		Frames(60);
+		Assert.Equal(2, Game._currentPhaseNumber);
+		Assert.Equal(1, Triggered("Machine stopped"));
+		Assert.Equal(0, Host.errors);
 	}
 
 	[Fact]
@@ -150,7 +195,7 @@ public class LevelFlowTests : GameTest
 		Assert.Equal(110f, Globals.GetStats(Stats.pgexpearned, 1));
 		Assert.True(Globals._players[2]._profile._playedTutorial.GetValueBool());
 		Assert.True(File.Exists(Path.Combine(Globals._gamedataPath, "player2.xml")));
-		Assert.True(OnScreen("Escaping Experience Bonus"));
+		Assert.True(OnScreen("Gnomes Escaped") && OnScreen("Escaping Experience Bonus"));
 		Assert.NotNull(Object.FindObjectOfType(typeof(FireworksLauncher)));
 
 		Hold("1A", 1, 1);
@@ -180,6 +225,21 @@ public class LevelFlowTests : GameTest
 		Frames(130);
 		Assert.True(OnScreen("Game Over"));
 		Assert.False(Game.IsGameOver());
+	}
+
+	[Fact]
+	public void TheLastDeathInTheCountdownBringsOneGameOverWhichEndsTheCountdown()
+	{
+		Host.LoadLevel(1);
+		Frames(60);
+		Game.StartFinalCountdown(60);
+		foreach (int player in new[] { 1, 2 })
+			Globals._players[player]._controls.MonsterAttack(1000, Vector3.zero, null);
+		for (int i = 0; i < 120 && !OnScreen("Game Over"); i++)
+			Host.Frame();
+		Frames(10);
+		Assert.True(OnScreen("Game Over") && Globals._isGamePaused);
+		Assert.False(OnScreen("Time to escape"));
 	}
 
 	[Fact]
@@ -219,6 +279,7 @@ public class LevelFlowTests : GameTest
 		Hold("2LStickY", 1, 1);
 		Hold("2A", 1, 1);
 		Assert.NotEqual(colour, Globals._players[2]._color);
+		Assert.Same(Globals._players[2]._texture._modelTexture, Globals._players[2]._controls._skinnedMeshRenderer.material.mainTexture);
 		Assert.True(OnScreen("> Switch colour <"));
 		Frames(30);
 		Hold("2LStickY", -1, 1);

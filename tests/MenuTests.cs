@@ -137,6 +137,31 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void AtTheTopLevelTheXPBarIsFullAndOnTheLevelUpScreenTheCursorKeepsWithinEachRow()
+	{
+		Host.LoadLevel(1);
+		Frames(60);
+		Profile(1).SetStat(Stats.totalexp, 100000);
+		Profile(1).CheckLevel();
+		Frames(2);
+		Texture2D bar = (Texture2D)Globals._players[1]._gameObject.GetComponentInChildren<XPBar>().guiTexture.texture;
+		Assert.DoesNotContain(Color.black, bar.GetPixels(0));
+		Globals._game.Win();
+		Frames(150);
+		Press("1A");
+		Assert.True(OnScreen("Level 10") && OnScreen("XP to next level: 0"));
+
+		// The ranged row's last rank is past the melee row's; the build row is shorter.
+		Press("1LStickY", 1);
+		for (int i = 0; i < 9; i++)
+			Press("1LStickX", 1);
+		Assert.True(OnScreen("threerateability"));
+		Press("1LStickY", 1);
+		Assert.True(OnScreen("fireturretability"));
+		Assert.Equal(0, Host.errors);
+	}
+
+	[Fact]
 	public void TeamStatsSumThePlayersOnceHowEverOftenTheyAreCountedAndRatiosDivideHitsByTries()
 	{
 		Host.LoadLevel(2);

@@ -154,6 +154,35 @@ public class PlayerTests : GameTest
 	}
 
 	[Fact]
+	public void AChargedSwingOrDynamiteFinishesADazedEnemyCountingTheKillAndLeavingABlock()
+	{
+		LoadLevel();
+		Globals._game._timeline.Events.Clear();
+		PlayerProfile profile = Globals._players[2]._profile;
+		profile.BuyRank("meleeRank", "meleeMeter");
+		profile.BuyRank("meleeRank", "meleeMeter");
+		Peon struck = Spawn(-0.6f), blown = Spawn(10);
+		Frames(2);
+		foreach (Peon peon in new[] { struck, blown })
+			peon.TakeDamageFromPlayer(40, Globals._players[1]._mover.gameObject, false, false, null);
+		Assert.True(struck.IsDazed && blown.IsDazed);
+		int blocks = Globals._game.Director._blocks.Count;
+		Hold("2X", 1, 70);
+		Frames(20);
+		Assert.True(struck == null);
+		Assert.Equal(1f, Stat(2, Stats.pgpeonskilled));
+		Assert.Equal(blocks + 1, Globals._game.Director._blocks.Count);
+
+		Dynamite stick = (Dynamite)Object.Instantiate(Globals._players[2]._mover.GetComponent<Bow>()._ammoPrefab, blown.transform.position + Vector3.up, Quaternion.identity);
+		// The ranged rank with area damage makes a stick's blast finish what it reaches.
+		stick.SetShooter(2, null);
+		stick.SetAOEStatus(true);
+		Frames(20);
+		Assert.True(blown == null);
+		Assert.Equal(2f, Stat(2, Stats.pgpeonskilled));
+	}
+
+	[Fact]
 	public void TheHookshotIsLockedUntilItsPickupThenHooksAHighlightedBlockToCarryAndEachDropPaysLess()
 	{
 		LoadLevel();

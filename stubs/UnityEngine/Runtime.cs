@@ -124,7 +124,7 @@ namespace UnityEngine
 		static int BigEndian(byte[] b, int at) { return b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3]; }
 
 		// One component type name a line; an indented "field = value" line sets a public field of
-		// the component above it.
+		// the component above it (a vector is written "x, y, z").
 		static GameObject LoadPrefab(string name, string[] lines)
 		{
 			GameObject go = new GameObject(name, false);
@@ -150,6 +150,11 @@ namespace UnityEngine
 				{
 					Object loaded = Load(text);
 					value = typeof(Component).IsAssignableFrom(target) ? ((GameObject)loaded).GetComponent(target) : loaded;
+				}
+				else if (target == typeof(Vector3))
+				{
+					float[] v = Array.ConvertAll(text.Split(','), x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture));
+					value = new Vector3(v[0], v[1], v[2]);
 				}
 				else value = Convert.ChangeType(text, target, System.Globalization.CultureInfo.InvariantCulture);
 				if (member is FieldInfo) ((FieldInfo)member).SetValue(current, value);
