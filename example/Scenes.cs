@@ -789,7 +789,10 @@ public static class Scenes
 		SkinnedMeshRenderer skin = model.AddComponent<SkinnedMeshRenderer>();
 		PlayerMaterialModifier materialModifier = model.AddComponent<PlayerMaterialModifier>();
 		model.AddComponent<FullBodyGlower>();
-		mover.AddComponent<Hookshotable>().myCanBeHitBy = Hookshotable.CanBeHitBy.UPGRADED_GRAB_PLAYERS;
+		Hookshotable hookshotable = mover.AddComponent<Hookshotable>();
+		hookshotable.myCanBeHitBy = Hookshotable.CanBeHitBy.UPGRADED_GRAB_PLAYERS;
+		// A hooked teammate is pulled back, not carried.
+		hookshotable.canBeCarried = false;
 		GameObject center = Make("CenterMarker", mover, new Vector3(0, 1, 0));
 		center.AddComponent<CenterMarker>();
 		GameObject hand = Make("Hand", mover, new Vector3(0, 1, 0.5f));
@@ -890,7 +893,8 @@ public static class Scenes
 		label._displayTime = 3;
 		label._fadeTime = 0.5f;
 
-		GameObject deathTrigger = Make("DeathTrigger", player, new Vector3(0, 1, 0));
+		// On the mover, so it stays with the body.
+		GameObject deathTrigger = Make("DeathTrigger", mover, new Vector3(0, 1, 0));
 		Box(deathTrigger, Vector3.zero, new Vector3(2, 2, 2), true);
 		deathTrigger.AddComponent<DeathTrigger>();
 
@@ -1231,13 +1235,15 @@ public static class Scenes
 		curve._clips = clips;
 	}
 
-	// The peon's club: raised over its head, its hit clips swing it down in front of the peon.
+	// The peon's club: raised high over its head, its hit clips swing it down in front of the peon.
+	// A hit deals damage to what the club meets 0.3 to 0.5 s into the swing: it meets a player
+	// and then a block's height in that time.
 	static void PeonAttack(Peon peon)
 	{
-		GameObject attack = Make("AttackTrigger", peon._model.transform.parent.gameObject, new Vector3(0, 3.25f, 0.5f));
+		GameObject attack = Make("AttackTrigger", peon._model.transform.parent.gameObject, new Vector3(0, 5, 0.5f));
 		attack.layer = IgnoreRaycast;
 		Box(attack, Vector3.zero, Vector3.one, true);
-		Swing(attack, peon._model.GetComponent<Animation>(), new Vector3(0, 0.75f, 1.2f), 1, "hit", "crouch_hit");
+		Swing(attack, peon._model.GetComponent<Animation>(), new Vector3(0, 0.75f, 1.2f), 0.55f, "hit", "crouch_hit");
 		attack.AddComponent<EnemyAttackTriggerVolume>();
 		peon._myTrigger = peon.GetComponentInChildren<PeonTrigger>();
 		peon.gameObject.AddComponent<PeonAnimationManager>();

@@ -82,12 +82,12 @@ public class AudioController : MonoBehaviour
 			if(shouldLoop)
 			{
 				// Looping requests are idempotent: a matching clip already on the source is only
-				// restarted if stopped. Switching to a new clip sets it but does not call Play
-				// here.
+				// restarted if stopped. Switching to a new clip sets it and plays it.
 				if(source.clip != clip)
 				{
 					source.clip = clip;
 					source.loop = true;
+					source.Play();
 				}
 				else if (!source.isPlaying)
 				{

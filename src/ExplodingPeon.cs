@@ -12,6 +12,7 @@ public class ExplodingPeon : Peon
 	public float _explosionMaxRadius = 1.5f;
 	public int _explosionMinDamage = 10;
 	public int _explosionMaxDamage = 50;
+	bool _exploded;
 	protected override void FixedUpdate()
 	{
 		base.FixedUpdate();
@@ -27,6 +28,10 @@ public class ExplodingPeon : Peon
 	
 	public override void OnDeath()
 	{
+		// Its own blast reaches it too, and its zero health must not set it off again.
+		if(_exploded)
+			return;
+		_exploded = true;
 		Vector3 explodeHere = transform.position;
 		CenterMarker center = GetComponentInChildren<CenterMarker>();
 		if(center)

@@ -80,7 +80,7 @@ public class FlyingText : DynamicText
             transform.position = finalPosition;
             _flyStartPosition = finalPosition;
         }
-        else if( _spawnTime + _riseTime < Time.time && Time.time < _spawnTime+_riseTime+flyTime )
+        else if( _spawnTime + _riseTime <= Time.time && Time.time < _spawnTime+_riseTime+flyTime )
         {
             // Goes from 1 down to 0 over the whole flight, and drives the shrinking scale.
             overallInterpValue = ( _spawnTime + _riseTime + flyTime - Time.time ) / flyTime;

@@ -100,7 +100,8 @@ public class Turret : MonoBehaviour
 				}
 			}
 
-			if ( possibleTarget )
+			// A hidden target, such as a gear while the machine walks, is not picked.
+			if ( possibleTarget && possibleTarget.gameObject.active )
 			{	
 				Ray ray = new Ray();
 				ray.origin = transform.position;

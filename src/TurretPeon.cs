@@ -99,6 +99,20 @@ public class TurretPeon : Enemy
 		}
 	}
 
+	public override void OnZeroHealth()
+	{
+		// The first time health reaches zero, the enemy is only dazed; reaching zero again while
+		// dazed destroys it and leaves a block.
+		if( IsDazed )
+		{
+			KillEnemyAndCreateBlock();
+		}
+		else
+		{
+			OnDaze( 0 );
+		}
+	}
+
 	protected void OnDeath()
 	{
 		// AI Director

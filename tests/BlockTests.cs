@@ -232,6 +232,10 @@ public class BlockTests : GameTest
 		Assert.True(near.IsDazed);
 		turret.SelectBestTarget(new List<Peon> { near, next, behind }, 2147470075);
 		Assert.Same(next.gameObject, turret.Target);
+		// The machine's gears are hidden while it walks, so neither is picked as it comes near.
+		Find<GoblinWalkerAnimations>().transform.position += new Vector3(16, 0, 0);
+		turret.SelectBestTarget(Globals._game._destructibleObjects, 2147470075);
+		Assert.Null(turret.Target);
 
 		turret._isOwnedByPlayer = false;
 		turret.ChangeFacingDirection(-1);

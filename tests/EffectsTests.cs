@@ -86,6 +86,7 @@ public class EffectsTests : GameTest
 	public void DamageOverTimeTicksAtItsIntervalAndARefreshOnlyExtendsIt()
 	{
 		LoadLevel(2);
+		Globals._game._timeline.Events.Clear();
 		Block block = Globals._game.Director._blocks.First(b => Mathf.Abs(b.transform.position.x - 12.1f) < 0.1f);
 		FireDamage fire = block.gameObject.AddComponent<FireDamage>();
 		Frames(2);

@@ -63,6 +63,18 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
+	public void APeonsClubReachesABlockInItsWayWhileTheHitDealsDamage()
+	{
+		Host.LoadLevel(1);
+		Globals._game._timeline.Events.Clear();
+		Frames(2);
+		Block block = Spawn<Block>(Scenes._blockPrefab, 8, 0.5f);
+		Spawn<Peon>(Scenes._peonPrefab, 10, 0);
+		Frames(240);
+		Assert.True(Health(block) < 100);
+	}
+
+	[Fact]
 	public void APeonLandingOnAPlayerBouncesOffAndAFastThrownBlockKnocksAPeonIntoABlock()
 	{
 		LoadLevel();
@@ -122,7 +134,7 @@ public class EnemyTests : GameTest
 		ExplodingPeon bomber = Spawn<ExplodingPeon>(Scenes._explodingPeonPrefab, 0.5f, 0);
 		Frames(120);
 		Assert.True(bomber == null);
-		Assert.Contains(Host.Objects(), go => go.name == "Peon explosion(Clone)");
+		Assert.Single(Host.Objects(), go => go.name == "Peon explosion(Clone)");
 		Assert.True(Globals._players[2]._controls.GetHitPoints() < 100);
 		Assert.True(!neighbour || Health(neighbour) < 40);
 		Assert.True(!block || Health(block) < 100);
@@ -153,6 +165,8 @@ public class EnemyTests : GameTest
 		for (int i = 0; i < 300; i++, fired |= Host.Objects().Any(go => go.name == "Enemy cannon ball(Clone)"))
 			Host.Frame();
 		Assert.True(fired);
+		walker.GetComponent<HitPoints>().Kill();
+		Assert.True(walker.IsDazed);
 	}
 
 	[Fact]

@@ -93,10 +93,16 @@ public class MenuTests : GameTest
 		PlayerHitPoints hitPoints = player._gameObject.GetComponent<PlayerHitPoints>();
 		player._controls.MonsterAttack(30, Vector3.zero, null);
 		Texture bar = player._gameObject.GetComponentInChildren<XPBar>().guiTexture.texture;
-		Globals._game.CreateFlyingText<ExperienceText>("ExperienceText", player._mover.transform.position, new List<GameObject> { player._mover.gameObject }, "300", 1);
-		Frames(30);
+		// Texts made on ten frames in a row each rise for a second, then fly for half a second
+		// before they pay.
+		for (int i = 0; i < 10; i++)
+		{
+			Globals._game.CreateFlyingText<ExperienceText>("ExperienceText", player._mover.transform.position, new List<GameObject> { player._mover.gameObject }, "30", 1);
+			Host.Frame();
+		}
+		Frames(75);
 		Assert.Equal(0f, Globals.GetStats(Stats.pgexpearned, 1));
-		Frames(90);
+		Frames(45);
 
 		Assert.Equal(300f, Globals.GetStats(Stats.pgexpearned, 1));
 		Assert.Equal(2f, player._profile.GetStat(Stats.level));

@@ -132,8 +132,13 @@ public class PlayerTests : GameTest
 		// The ranged ranks give the arc, bouncing, three sticks, area damage and fire.
 		for (int i = 0; i < 7; i++)
 			profile.BuyRank("rangedRank", "rangedMeter");
+		// The charge sound loops from the press.
+		AudioSource audio = Globals._players[2]._mover.GetComponent<AudioSource>();
+		audio.Stop();
 		Host.SetInput("2B", 1);
-		Frames(30);
+		Frames(5);
+		Assert.True(audio.isPlaying && audio.loop);
+		Frames(25);
 		Host.SetInput("2LStickX", 0.5f);
 		Host.SetInput("2LStickY", -1);
 		Frames(10);
@@ -260,11 +265,13 @@ public class PlayerTests : GameTest
 		Assert.InRange(health.GetHealth(), 31, 40);
 		Assert.True(health._healthBar.IsFlashing);
 
+		// Player 1 dies away from where they spawned; player 2 revives them at the body.
+		MoveTo(Globals._players[1]._mover, 0, 0.1f);
 		one.MonsterAttack(100, Vector3.zero, null);
 		Assert.True(Globals._players[1]._gameInfo._isDead);
 		Assert.Equal(PlayerKillableControls.PlayerStatus.DEAD, one.playerStatus);
 		Frames(30);
-		Hold("2LStickX", -1, 10);
+		Hold("2LStickX", 1, 10);
 		Host.SetInput("2B", 1);
 		Frames(120);
 		Assert.Equal(PlayerKillableControls.PlayerStatus.REVIVING, one.playerStatus);
@@ -424,11 +431,11 @@ public class PlayerTests : GameTest
 		PlayerCarryManager carry = Globals._players[2]._mover.GetComponent<PlayerCarryManager>();
 		Hold("2RStickXRaw", -1, 10);
 		Frames(60);
-		Assert.Same(Globals._players[1]._mover.gameObject, carry._carriedObject);
-		Assert.Equal(1f, Stat(2, Stats.pgplayersshot));
-		Hold("2X", 1, 2);
-		Frames(60);
+		// A hooked teammate is pulled back to the hooker and let go at once.
 		Assert.False(carry.isCarryingObject());
+		Assert.Equal(Globals._players[2]._mover.transform.position.x, Globals._players[1]._mover.transform.position.x, 1);
+		Assert.Equal(1f, Stat(2, Stats.pgplayersshot));
+		Assert.Equal(0, Host.errors);
 
 		// The block it drops may be of any kind, so no first-sight tour pauses the game.
 		PlayerProfile.DoAction("seenTurret");
