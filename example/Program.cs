@@ -67,8 +67,9 @@ public static class Program
 			Console.WriteLine("[frame " + frame + "] timeline: " + timeline.EventLog[_logged]);
 	}
 
-	// The screen is its texts: every active GUIText and TextMesh, and where each player stands,
-	// with the skin on their model and how full their XP bar is.
+	// The screen is its texts: every active GUIText and TextMesh, what is hurt, and where each
+	// player stands, with their health, the skin on their model, how full their XP bar is and the
+	// sound they play.
 	static void PrintScreen(int frame)
 	{
 		StringBuilder screen = new StringBuilder("[frame " + frame + "] camera at " + Camera.main.transform.position + ", screen:");
@@ -83,14 +84,27 @@ public static class Program
 				screen.Append(" \"" + text.Replace("\n", " ") + "\"");
 		}
 		Console.WriteLine(screen);
+		// What is hurt shows it on screen (smoke, a flash, a health bar): its health.
+		StringBuilder hurt = new StringBuilder();
+		foreach (GameObject go in Host.Objects())
+		{
+			HitPoints hitPoints = go.GetComponent<HitPoints>();
+			if (go.active && hitPoints && !(hitPoints is PlayerHitPoints) && hitPoints.GetHealth() < hitPoints.GetFullHealth())
+				hurt.Append(" " + go.name + " " + go.transform.position + " " + hitPoints.GetHealth() + "/" + hitPoints.GetFullHealth());
+		}
+		if (hurt.Length > 0)
+			Console.WriteLine("[frame " + frame + "] hurt:" + hurt);
 		foreach (KeyValuePair<int, Player> pair in Globals._players)
 			if (pair.Value._mover)
 			{
 				Texture skin = pair.Value._gameObject.GetComponent<PlayerControls>()._skinnedMeshRenderer.material.mainTexture;
 				Texture2D bar = (Texture2D)pair.Value._gameObject.GetComponentInChildren<XPBar>().guiTexture.texture;
+				AudioSource sound = pair.Value._mover.GetComponent<AudioSource>();
 				Console.WriteLine("[frame " + frame + "] " + pair.Value._name + " at " + pair.Value._mover.transform.position
-					+ (pair.Value._gameInfo._isDead ? ", dead" : "") + (skin ? ", skin " + skin.name : "")
-					+ (bar ? ", XP bar " + System.Array.FindAll(bar.GetPixels(0), c => !c.Equals(Color.black)).Length + "/" + bar.width : ""));
+					+ (pair.Value._gameInfo._isDead ? ", dead" : "") + ", hp " + pair.Value._gameObject.GetComponent<PlayerHitPoints>().GetHealth()
+					+ (skin ? ", skin " + skin.name : "")
+					+ (bar ? ", XP bar " + System.Array.FindAll(bar.GetPixels(0), c => !c.Equals(Color.black)).Length + "/" + bar.width : "")
+					+ (sound.isPlaying ? ", playing " + sound.clip.name + (sound.loop ? " (loop)" : "") : ""));
 			}
 	}
 }

@@ -271,7 +271,7 @@ public class PlayerTests : GameTest
 		Assert.True(Globals._players[1]._gameInfo._isDead);
 		Assert.Equal(PlayerKillableControls.PlayerStatus.DEAD, one.playerStatus);
 		Frames(30);
-		Hold("2LStickX", 1, 10);
+		MoveTo(Globals._players[2]._mover, -1.3f, 0.1f);
 		Host.SetInput("2B", 1);
 		Frames(120);
 		Assert.Equal(PlayerKillableControls.PlayerStatus.REVIVING, one.playerStatus);
