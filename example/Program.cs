@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 
 /// <summary>
-/// Runs the game from its first scene. Input comes from a text file, one change a line:
+/// Runs the game from its first scene, or the scene whose index is given after the input file, as
+/// Unity's editor opens the scene in hand. Input comes from a text file, one change a line:
 /// "frame name value", e.g. "10 1Start 1" holds player 1's Start from frame 10 and "12 1Start 0"
 /// lets it go; an axis such as "1LStickX" takes the value as it is. The run ends after the last
 /// frame the file names, or at Application.Quit.
@@ -14,16 +16,16 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
-		if (args.Length != 1)
+		if (args.Length < 1 || args.Length > 2)
 		{
-			Console.Error.WriteLine("usage: dotnet run --project example -- <input file>");
+			Console.Error.WriteLine("usage: dotnet run --project example -- <input file> [scene]");
 			return 2;
 		}
 		List<KeyValuePair<int, KeyValuePair<string, float>>> changes = ReadInput(args[0]);
 		int lastFrame = changes.Count > 0 ? changes[changes.Count - 1].Key : 0;
 
 		Scenes.Setup(Directory.GetCurrentDirectory());
-		Host.LoadLevel(0);
+		Host.LoadLevel(args.Length > 1 ? int.Parse(args[1]) : 0);
 		int next = 0;
 		for (int frame = 0; frame <= lastFrame && !Host.quit; frame++)
 		{
@@ -67,9 +69,9 @@ public static class Program
 			Console.WriteLine("[frame " + frame + "] timeline: " + timeline.EventLog[_logged]);
 	}
 
-	// The screen is its texts: every active GUIText and TextMesh, what is hurt, and where each
-	// player stands, with their health, the skin on their model, how full their XP bar is and the
-	// sound they play.
+	// The screen is its texts: every active GUIText and TextMesh, what is hurt, how many of each
+	// thing have been made in play, and where each player stands, with their health, the skin on
+	// their model, how full their XP bar is and the sound they play.
 	static void PrintScreen(int frame)
 	{
 		StringBuilder screen = new StringBuilder("[frame " + frame + "] camera at " + Camera.main.transform.position + ", screen:");
@@ -94,6 +96,13 @@ public static class Program
 		}
 		if (hurt.Length > 0)
 			Console.WriteLine("[frame " + frame + "] hurt:" + hurt);
+		// What has been made in play: how many of each.
+		SortedDictionary<string, int> made = new SortedDictionary<string, int>();
+		foreach (GameObject go in Host.Objects())
+			if (go.active && go.transform.parent == null && go.name.EndsWith("(Clone)"))
+				made[go.name] = made.ContainsKey(go.name) ? made[go.name] + 1 : 1;
+		if (made.Count > 0)
+			Console.WriteLine("[frame " + frame + "] made: " + string.Join(", ", made.Select(pair => pair.Value + " " + pair.Key)));
 		foreach (KeyValuePair<int, Player> pair in Globals._players)
 			if (pair.Value._mover)
 			{

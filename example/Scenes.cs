@@ -1123,8 +1123,9 @@ public static class Scenes
 	//-----------------------------------------------------------------------------------------
 	// The tutorial level with the team's debug tools: a peon that shows its health every four
 	// seconds, blocks dropped at random and blocks kept at three, markers that bob and are added
-	// or taken with the stick buttons, a log of player 1's controls, and an object for the remote
-	// control's movement messages.
+	// or taken with the stick buttons, a log of player 1's controls, an object for the remote
+	// control's movement messages (the remote's stand-in sends them from player 1's controls), and
+	// a block spawner that holds still with its buttons on screen.
 	static void TestScene()
 	{
 		Level(true);
@@ -1136,6 +1137,10 @@ public static class Scenes
 		drops._randomBounds = Cube("Drop area", new Vector3(0, 10, 0), new Vector3(20, 2, 1), true).transform;
 		drops._blockPrefab = _blockPrefab;
 		drops._spawnFrameWait = 120;
+		BlockSpawner buttons = Make("Block buttons", null, new Vector3(4, 8, 0)).AddComponent<BlockSpawner>();
+		buttons._randomBounds = drops._randomBounds;
+		buttons._blockPrefab = _blockPrefab;
+		buttons._spawnFrameWait = 120;
 		AutoSpawner kept = Make("Kept blocks", null, new Vector3(-10, 3, 0)).AddComponent<AutoSpawner>();
 		kept.gameObject.AddComponent<MeshRenderer>();
 		kept._prefab = _blockPrefab;
@@ -1147,7 +1152,9 @@ public static class Scenes
 		markers.createButton = "1LStickButton";
 		markers.destroyButton = "1RStickButton";
 		Make("Controls log", null, Vector3.zero).AddComponent<TestControls>();
-		Make("Remote player", null, Vector3.zero).AddComponent<TestPlayerMovement>();
+		GameObject remote = Make("Remote player", null, Vector3.zero);
+		remote.AddComponent<TestPlayerMovement>();
+		remote.AddComponent<RemoteControl>();
 	}
 
 	//-----------------------------------------------------------------------------------------

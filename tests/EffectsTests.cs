@@ -192,8 +192,13 @@ public class EffectsTests : GameTest
 			Host.SetInput("1LStickButton", 1);
 			Host.Frame();
 			Host.SetInput("1LStickButton", 0);
-			Named("Remote player").SendMessage("Jump");
-			Frames(2);
+			// The remote's messages come from player 1's controls.
+			Hold("1A", 1, 1);
+			// A click on the block spawner's first button drops a block where it stands.
+			Vector3 button = Camera.main.WorldToScreenPoint(Named("Block buttons").transform.position);
+			Host.SetInput("MouseX", button.x);
+			Host.SetInput("MouseY", Screen.height - button.y);
+			Hold("Mouse0", 1, 1);
 		}
 		finally
 		{
@@ -207,5 +212,6 @@ public class EffectsTests : GameTest
 		Assert.Contains(Host.Objects(), go => go.name == "Block(Clone)" && Mathf.Abs(go.transform.position.x + 10) > 0.1f);
 		Assert.Contains("Player 1 just pressed LStickButton", log.ToString());
 		Assert.Contains("Jumping!", log.ToString());
+		Assert.Contains(Host.Objects(), go => go.name == "Block(Clone)" && (go.transform.position - Named("Block buttons").transform.position).magnitude < 0.5f);
 	}
 }

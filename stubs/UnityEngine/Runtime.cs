@@ -81,7 +81,13 @@ namespace UnityEngine
 
 	public static class GUI
 	{
-		public static bool Button(Rect position, string text) { return false; }
+		// True on the frame the host clicks (Mouse0) inside the rectangle, at MouseX, MouseY in GUI
+		// pixels (y counted from the top).
+		public static bool Button(Rect position, string text)
+		{
+			float x = Input.GetAxis("MouseX"), y = Input.GetAxis("MouseY");
+			return Input.GetButtonDown("Mouse0") && x >= position.xMin && x < position.xMax && y >= position.yMin && y < position.yMax;
+		}
 	}
 
 	public class TextAsset : Object
