@@ -139,7 +139,8 @@ public class PlayerTests : GameTest
 		Frames(5);
 		Assert.True(audio.isPlaying && audio.loop);
 		Frames(25);
-		Host.SetInput("2LStickX", 0.5f);
+		// Aimed high to the left, the sticks fly over the block wall and settle beyond it.
+		Host.SetInput("2LStickX", -0.5f);
 		Host.SetInput("2LStickY", -1);
 		Frames(10);
 		Assert.Contains(Host.Objects(), go => go.name == "Parabola Renderer" && go.renderer.enabled);
@@ -367,7 +368,7 @@ public class PlayerTests : GameTest
 			// A high throw to the right, over the tower.
 			Host.SetInput("2B", 1);
 			Frames(30);
-			Host.SetInput("2LStickX", 0.5f);
+			Host.SetInput("2LStickX", -0.5f);
 			Host.SetInput("2LStickY", -1);
 			Frames(10);
 			Host.SetInput("2LStickX", 0);
