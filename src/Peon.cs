@@ -1029,11 +1029,12 @@ public class Peon : Enemy
 			}
 			else if (_proximity[climbingPointToLookAt1] && _proximity[climbingPointToLookAt1].GetComponent<PeonTrigger>() && _proximity[climbingPointToLookAt1].GetComponent<PeonTrigger>() != _climbTarget || (_proximity[climbingPointToLookAt2] && _proximity[climbingPointToLookAt2].GetComponent<PeonTrigger>() && _proximity[climbingPointToLookAt2].GetComponent<PeonTrigger>() != _climbTarget || _proximity[climbingPointToLookAt3] && _proximity[climbingPointToLookAt3].GetComponent<PeonTrigger>() && _proximity[climbingPointToLookAt3].GetComponent<PeonTrigger>() != _climbTarget))
 			{
-				if (_proximity[climbingPointToLookAt2])
+				// Only a point with another peon's trigger is climbed.
+				if (_proximity[climbingPointToLookAt2] && _proximity[climbingPointToLookAt2].GetComponent<PeonTrigger>())
 				{
 					AttemptToClimb(_proximity[climbingPointToLookAt2].GetComponent<PeonTrigger>());
 				}
-				else if (_proximity[climbingPointToLookAt1])
+				else if (_proximity[climbingPointToLookAt1] && _proximity[climbingPointToLookAt1].GetComponent<PeonTrigger>())
 				{
 					AttemptToClimb(_proximity[climbingPointToLookAt1].GetComponent<PeonTrigger>());
 				}
