@@ -75,6 +75,10 @@ public static class Program
 	static void PrintScreen(int frame)
 	{
 		StringBuilder screen = new StringBuilder("[frame " + frame + "] camera at " + Camera.main.transform.position + ", screen:");
+		// What is hurt shows it on screen (smoke, a flash, a health bar): its health.
+		StringBuilder hurt = new StringBuilder();
+		// What has been made in play: how many of each.
+		SortedDictionary<string, int> made = new SortedDictionary<string, int>();
 		foreach (GameObject go in Host.Objects())
 		{
 			if (!go.active)
@@ -84,23 +88,15 @@ public static class Program
 			string text = guiText && guiText.enabled ? guiText.text : textMesh ? textMesh.text : null;
 			if (!string.IsNullOrEmpty(text))
 				screen.Append(" \"" + text.Replace("\n", " ") + "\"");
+			HitPoints hitPoints = go.GetComponent<HitPoints>();
+			if (hitPoints && !(hitPoints is PlayerHitPoints) && hitPoints.GetHealth() < hitPoints.GetFullHealth())
+				hurt.Append(" " + go.name + " " + go.transform.position + " " + hitPoints.GetHealth() + "/" + hitPoints.GetFullHealth());
+			if (go.transform.parent == null && go.name.EndsWith("(Clone)"))
+				made[go.name] = made.ContainsKey(go.name) ? made[go.name] + 1 : 1;
 		}
 		Console.WriteLine(screen);
-		// What is hurt shows it on screen (smoke, a flash, a health bar): its health.
-		StringBuilder hurt = new StringBuilder();
-		foreach (GameObject go in Host.Objects())
-		{
-			HitPoints hitPoints = go.GetComponent<HitPoints>();
-			if (go.active && hitPoints && !(hitPoints is PlayerHitPoints) && hitPoints.GetHealth() < hitPoints.GetFullHealth())
-				hurt.Append(" " + go.name + " " + go.transform.position + " " + hitPoints.GetHealth() + "/" + hitPoints.GetFullHealth());
-		}
 		if (hurt.Length > 0)
 			Console.WriteLine("[frame " + frame + "] hurt:" + hurt);
-		// What has been made in play: how many of each.
-		SortedDictionary<string, int> made = new SortedDictionary<string, int>();
-		foreach (GameObject go in Host.Objects())
-			if (go.active && go.transform.parent == null && go.name.EndsWith("(Clone)"))
-				made[go.name] = made.ContainsKey(go.name) ? made[go.name] + 1 : 1;
 		if (made.Count > 0)
 			Console.WriteLine("[frame " + frame + "] made: " + string.Join(", ", made.Select(pair => pair.Value + " " + pair.Key)));
 		foreach (KeyValuePair<int, Player> pair in Globals._players)
