@@ -59,14 +59,14 @@ public static class Program
 	static int _logged;
 	static void PrintTimelineLog(int frame)
 	{
-		TimelineScript timeline = UnityEngine.Object.FindObjectOfType(typeof(TimelineScript)) as TimelineScript;
-		if (timeline != _timeline)
+		// A level load destroys the old timeline; the new one is looked up once.
+		if (!_timeline)
 		{
-			_timeline = timeline;
+			_timeline = UnityEngine.Object.FindObjectOfType(typeof(TimelineScript)) as TimelineScript;
 			_logged = 0;
 		}
-		for (; timeline && _logged < timeline.EventLog.Count; _logged++)
-			Console.WriteLine("[frame " + frame + "] timeline: " + timeline.EventLog[_logged]);
+		for (; _timeline && _logged < _timeline.EventLog.Count; _logged++)
+			Console.WriteLine("[frame " + frame + "] timeline: " + _timeline.EventLog[_logged]);
 	}
 
 	// The screen is its texts: every active GUIText and TextMesh, what is hurt, how many of each
