@@ -55,6 +55,9 @@ public static class Scenes
 
 	// Sensors and other helper triggers lie on Unity's Ignore Raycast layer.
 	const int IgnoreRaycast = 2;
+	// Peons' triggers and the enemy spawner lie where enemies' probes see them and turrets'
+	// sights do not.
+	const int ProbeOnlyLayer = 12;
 
 	static BoxCollider Box(GameObject go, Vector3 center, Vector3 size, bool isTrigger)
 	{
@@ -322,12 +325,15 @@ public static class Scenes
 		return menu;
 	}
 
-	// A unit cube scaled to size, as the scripts measure boxes by their transforms.
+	// A unit cube scaled to size, as the scripts measure boxes by their transforms. A trigger cube
+	// is a helper volume, out of sight lines.
 	static GameObject Cube(string name, Vector3 position, Vector3 scale, bool isTrigger)
 	{
 		GameObject cube = Make(name, null, position);
 		cube.transform.localScale = scale;
 		Box(cube, Vector3.zero, Vector3.one, isTrigger);
+		if (isTrigger)
+			cube.layer = IgnoreRaycast;
 		return cube;
 	}
 
@@ -377,6 +383,7 @@ public static class Scenes
 		PeonTargetPoint right = Make("Right peon target", null, new Vector3(25, 1, 0)).AddComponent<PeonTargetPoint>();
 
 		GameObject spawnerObject = Make("Enemy spawner", null, new Vector3(20, 1, 0));
+		spawnerObject.layer = ProbeOnlyLayer;
 		Box(spawnerObject, Vector3.zero, new Vector3(2, 2, 2), true);
 		EnemySpawner spawner = spawnerObject.AddComponent<EnemySpawner>();
 		spawner._thingsToSpawn = new List<GameObject>();
@@ -807,7 +814,8 @@ public static class Scenes
 		GameObject climbSensor = Make("ClimbSensor", mover, new Vector3(0, 1.2f, 0));
 		climbSensor.layer = IgnoreRaycast;
 		Box(climbSensor, Vector3.zero, new Vector3(1, 1, 1.6f), true);
-		GameObject teeterSensor = Make("TeeterSensor", mover, new Vector3(0, 0.5f, 0.6f));
+		// The teeter sensor's half-unit ray, ahead of the feet, reaches 0.2 below them.
+		GameObject teeterSensor = Make("TeeterSensor", mover, new Vector3(0, 0.3f, 0.6f));
 		teeterSensor.layer = IgnoreRaycast;
 		teeterSensor.transform.localRotation = Quaternion.Euler(90, 0, 0);
 		// The hammer's reach: raised over the head, each swing brings it down in front.
@@ -993,7 +1001,7 @@ public static class Scenes
 	// floor blocks that anchors towers to the ground. Two walls close the ends; there is a small
 	// tower of two plain blocks and a turret block (a generator is first met when an enemy drops
 	// one, so its first sighting never comes with the turret's), a zone for a tower, a catwalk, a
-	// one-way wall, a forcefield around the play area, a blocking volume and a peon barrier over
+	// one-way wall, a forcefield by the exit, a blocking volume and a peon barrier over
 	// the enemy spawner.
 	static void Buildings()
 	{
@@ -1037,7 +1045,8 @@ public static class Scenes
 		Box(outside, Vector3.zero, Vector3.one, true);
 		outside.AddComponent<OneWayWallOutside>();
 
-		Cube("Forcefield", new Vector3(0, 10, 0), new Vector3(56, 24, 4), true).AddComponent<BlockForcefield>();
+		// A forcefield keeps blocks, and players carrying them, out of the way to the exit.
+		Cube("Forcefield", new Vector3(27.5f, 1.5f, 0), new Vector3(3, 5, 4), true).AddComponent<BlockForcefield>();
 
 		BlockingVolume blocking = Cube("Blocking volume", new Vector3(-24, 3, 0), new Vector3(1, 6, 4), false).AddComponent<BlockingVolume>();
 		blocking._collideWithEnemies = true;
@@ -1088,6 +1097,8 @@ public static class Scenes
 		npc._worldTextPrefab = TextPrefab("NPC help text");
 
 		GameObject killVolume = Cube("Kill volume", new Vector3(-26.5f, 1.5f, 0), new Vector3(2, 3, 4), true);
+		// Enemies' probes look for it.
+		killVolume.layer = 0;
 		KillVolume kill = killVolume.AddComponent<KillVolume>();
 		kill._shouldAffectPlayers = kill._shouldAffectEnemies = kill._shouldAffectBlocks = true;
 		kill._deathLocation = new Vector3(-26.5f, 0.5f, 0);
@@ -1194,6 +1205,7 @@ public static class Scenes
 		if (!flies)
 		{
 			GameObject trigger = Make("PeonTrigger", enemy, new Vector3(0, height / 2, 0));
+			trigger.layer = ProbeOnlyLayer;
 			Box(trigger, Vector3.zero, new Vector3(1, height, 1), true);
 			trigger.AddComponent<PeonTrigger>();
 			GameObject floorSensor = Make("FloorSensor", enemy, Vector3.zero);

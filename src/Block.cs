@@ -351,12 +351,12 @@ public class Block : MonoBehaviour
 						physicalRotation = bySideA ? 0 : 3;
 					}
 					int otherIndex = (sensor.Index + 2) % 4;
-					_neighbors[sensor.Index] = otherBlock;
-					// This side is recorded even when the other block's opposite slot is taken,
-					// and then no connection is formed.
+					// Nothing is recorded when the other block's opposite slot is taken, so
+					// neighbors stay two-sided.
 					if (otherBlock._neighbors[otherIndex] != null) {
 						return;
 					}
+					_neighbors[sensor.Index] = otherBlock;
 					otherBlock._neighbors[otherIndex] = this;
 					FormConnection(otherBlock, physicalRotation);
 				}

@@ -60,8 +60,6 @@ public class BlockingVolumeKillTrigger : MonoBehaviour {
             }
         }
 
-        // When enemies are killable this returns even for non-enemies, so projectiles are only
-        // checked when _killEnemies is off.
         if(_parent._killEnemies)
         {
             Enemy enemy = other.GetComponent<Enemy>();
@@ -70,8 +68,8 @@ public class BlockingVolumeKillTrigger : MonoBehaviour {
                 // Zero experience is set before the kill so the death produces no pickup.
                 enemy.CalculatePreDeathExperience(0); // don't leave chalice dust
                 enemy.KillEnemyAndCreateBlock();
+                return;
             }
-            return;
         }
 
         Projectile proj = other.GetComponent<Projectile>();

@@ -80,9 +80,10 @@ public class ButtonImage : MonoBehaviour
         return image;
     }
 
-    // Show it (after snapped)
+    // Show it (after snapped); the pulse stops so Update does not put the offset back.
     public void RemoveOffset()
     {
+        enabled = false;
         // Centres the image on the starting position with no offset; a 100 px texture at scale 1
         // starting at x 200 spans 150 to 250.
         guiTexture.pixelInset = new Rect( _startingPos.x - ( _texture.width * _scale / 2 ),

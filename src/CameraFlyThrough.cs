@@ -186,9 +186,8 @@ public class CameraFlyThrough : CustomEventScript
                         _spawnedTitle.guiText.text = _titles[_currentWaypoint];
                         _spawnedTitle.GetComponent<FadingText>()._displayTime = _delayTimes[_currentWaypoint];
                     }
-                    // Only sends when a later function entry exists, so the last waypoint's
-                    // function is never sent.
-                    if(_functions.Count > _currentWaypoint + 1 && _functions[_currentWaypoint] != "")
+                    // Sends the waypoint's function when it has one.
+                    if(_functions.Count > _currentWaypoint && _functions[_currentWaypoint] != "")
                     {
                         Globals._game.SendMessage(_functions[_currentWaypoint]);
                     }
@@ -254,21 +253,23 @@ public class CameraFlyThrough : CustomEventScript
         {
             Destroy(_home);
         }
+        if (_objectToRename)
+        {
+            _objectToRename.gameObject.name = _previousName;
+        }
         if (_objectToKill)
         {
             _objectToKill.Kill();
         }
     }
 
-    /// <summary>
-    /// _functions is not cleared, so it can keep stale entries for later waypoints.
-    /// </summary>
     public void ClearWaypoints()
     {
         _waypoints.Clear();
         _delayTimes.Clear();
         _waypointText.Clear();
         _titles.Clear();
+        _functions.Clear();
     }
 
     /// <summary>

@@ -160,6 +160,7 @@ public class CannonEnemy : Enemy
 				_mover.HorizontalInput = MoveDirection;
 				break;
 			case State.IDLE:
+				_mover.HorizontalInput = 0;
 				_animationManager.PlayAnimation("idle");
 				break;
 			}
@@ -287,9 +288,8 @@ public class CannonEnemy : Enemy
 		myRay.origin = rayStart;
 		Debug.DrawRay(myRay.origin, myRay.direction * _proximityDistance,Globals.sBlue);
 		
-		// The ray length is already limited to _proximityDistance, so the KillVolume branch here
-		// only fires for a KillVolume within that short range, unlike the left side.
-		if(Physics.Raycast(myRay, out hit, _proximityDistance, layermask))
+		// Unlimited like the left side, so a KillVolume far below is seen too.
+		if(Physics.Raycast(myRay, out hit, Mathf.Infinity, layermask))
 		{
 			if(hit.distance <= _proximityDistance && (!hit.collider.gameObject.GetComponent<KillVolume>()))
 			{

@@ -37,9 +37,9 @@ public class CannonEnemyAnimationManager : MonoBehaviour
     {
         _cannonEnemy = this.GetComponent<CannonEnemy>(); // This is used to determine what direction the cannon enemy is facing and that it is facing the correct direction
 
-        // Awake runs before Start, so an unassigned _animation throws here before Start can log
-        // its warning.
-        _model = _animation.GetComponentInChildren<SkinnedMeshRenderer>(); // This is used for invincibility frames
+        // An unassigned _animation is left to Start's warning.
+        if (_animation)
+            _model = _animation.GetComponentInChildren<SkinnedMeshRenderer>(); // This is used for invincibility frames
     }
 	
 	void FixedUpdate() 
@@ -151,7 +151,7 @@ public class CannonEnemyAnimationManager : MonoBehaviour
     {
         // The counter isn't reset here, so the next flash picks up from the frame count it stopped
         // at.
-        _model.renderer.material.SetColor("_Color", new Color(_model.renderer.material.color.r, _model.renderer.material.color.g, _model.renderer.material.color.b, 0));
+        _model.renderer.material.SetColor("_Color", new Color(_model.renderer.material.color.r, _model.renderer.material.color.g, _model.renderer.material.color.b, 255));
         _invincibilityFlash = false;
     }
 }

@@ -37,7 +37,6 @@ public class Coordinate
 	//Overloaded so that OrderedDict can perform equality checks using generics
 	public bool Equals(Coordinate other) 
 	{
-		//This code not safe when equals null
 		return this == other;
     }
 	
@@ -73,13 +72,14 @@ public class Coordinate
 	
 	public static bool operator== (Coordinate a, Coordinate b)
 	{
-		// Field comparison dereferences both sides, so comparing with null throws rather than
-		// returning false, including through Equals.
+		// Null equals only null.
+		if ((object)a == null || (object)b == null)
+			return (object)a == (object)b;
 		return (a._x == b._x) && (a._y == b._y);
 	}
 	
 	public static bool operator!= (Coordinate a, Coordinate b)
 	{
-		return (a._x != b._x) || (a._y != b._y);
+		return !(a == b);
 	}
 }

@@ -35,6 +35,7 @@ public class Door : MonoBehaviour {
 		_movementRange = _closedPosition - _openPosition;
 
 
+		_isOpen = !_startClosed;
 		if(_startClosed){
 			transform.position = _closedPosition;
 			_percentClosed = 1f;

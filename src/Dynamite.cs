@@ -51,7 +51,8 @@ public class Dynamite : Projectile
 	
 	protected void OnTriggerEnter(Collider other)
 	{		
-		if (ignoredObjectCheck(other))
+		// A stick that has gone off does not blow up again on a second contact in the same step.
+		if (_hasHit || ignoredObjectCheck(other))
 		{
 			return;
 		}

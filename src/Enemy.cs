@@ -381,7 +381,7 @@ public abstract class Enemy : MonoBehaviour
 				{
 					// Share of total experience by damage fraction; 50 damage on 200 full health
 					// with 100 awarded gives 25.
-					int personalExperience = Mathf.Min(_hitPoints.GetFullHealth(), (int)(((float)_attackerTurrets[obj][turret]/(float)_hitPoints.GetFullHealth()) * _totalExperienceAwarded));
+					int personalExperience = Mathf.Min(_totalExperienceAwarded, (int)(((float)_attackerTurrets[obj][turret]/(float)_hitPoints.GetFullHealth()) * _totalExperienceAwarded));
 					if (personalExperience > 0)
 					{
 						//  The player gets some experience for doing damage to the enemy.
@@ -418,7 +418,7 @@ public abstract class Enemy : MonoBehaviour
 			{
 				// Experience is computed after the turret totals have been merged in, and extraXP
 				// is added once per player.
-				int giveToBarrel = Mathf.Min(_hitPoints.GetFullHealth(), (int)(((float)_attackers[player]/(float)_hitPoints.GetFullHealth()) * _totalExperienceAwarded));
+				int giveToBarrel = Mathf.Min(_totalExperienceAwarded, (int)(((float)_attackers[player]/(float)_hitPoints.GetFullHealth()) * _totalExperienceAwarded));
 				if (player && !player.GetComponent<Enemy>())
 				{
 					GenerateExperience(player, giveToBarrel + extraXP);

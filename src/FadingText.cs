@@ -29,14 +29,13 @@ public class FadingText : FadingObject
         }
         else if( Time.realtimeSinceStartup > _lastUpdateTime + _displayTime - _fadeTime ) //fade out
         {
-            float interpValue = ( _lastUpdateTime + _displayTime - Time.realtimeSinceStartup ) / _fadeTime;
+            float interpValue = Mathf.Max( 0.0f, ( _lastUpdateTime + _displayTime - Time.realtimeSinceStartup ) / _fadeTime );
 
             SetAlpha( interpValue * _maxAlpha + ( 1.0f - interpValue ) * _minAlpha );
 
             if( interpValue <= 0.0f )
             {
-                // Zeroing the time leaves both fade branches false, so the text stays at whatever
-                // alpha it reached.
+                // Zeroing the time keeps this branch running, which holds the text at _minAlpha.
                 _lastUpdateTime = 0.0f;
             }
         }

@@ -28,22 +28,26 @@ public class FloorManager : MonoBehaviour {
 		// Written as a negated test so a NaN delta also enters the loop body.
 		while(!(Mathf.Abs(delta) <= _floorWidth))
 		{
-	        GameObject bottom = _floorBlocks[0];
+			// Moving along _direction takes the tile at the back; moving against it, the one ahead.
+			int back = delta > 0 ? 0 : _floorBlocks.Count - 1;
+	        GameObject bottom = _floorBlocks[back];
 			Block b = bottom.GetComponentInChildren<Block>();
-			// A tile with no Block is not recycled, but the target position is still reset.
+			// A tile with no Block is not recycled, but the target position still moves on.
 			if(b) {
 				b.DestroyBlock();
 
-				Vector3 lastPosition = _floorBlocks[_floorBlocks.Count - 1].transform.position;
+				Vector3 lastPosition = _floorBlocks[_floorBlocks.Count - 1 - back].transform.position;
 				Destroy(bottom);
-				_floorBlocks.RemoveAt(0);
-	            // The oldest tile moves to the far end, keeping _floorLength tiles in a row.
-	            GameObject newObject = Instantiate(_floorPrefab, lastPosition + _direction * _floorWidth, Quaternion.identity) as GameObject;
-		        _floorBlocks.Add(newObject);
+				_floorBlocks.RemoveAt(back);
+	            // The tile moves to the far end the target moves toward, keeping _floorLength tiles
+	            // in a row.
+	            GameObject newObject = Instantiate(_floorPrefab, lastPosition + _direction * Mathf.Sign(delta) * _floorWidth, Quaternion.identity) as GameObject;
+		        _floorBlocks.Insert(delta > 0 ? _floorBlocks.Count : 0, newObject);
 				newObject.transform.parent = transform;
 			}
 
-			_trackingTargetPosition = _trackingTarget.transform.position;
+			// The reference moves on by the one width handled, so the rest of the offset is kept.
+			_trackingTargetPosition += _direction * Mathf.Sign(delta) * _floorWidth;
             // Steps one tile width per pass until the remaining offset fits within one width.
             delta -= Mathf.Sign(delta) * _floorWidth;
         }

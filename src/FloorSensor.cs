@@ -41,10 +41,11 @@ public class FloorSensor : MonoBehaviour
                 float sqrMag = (g.transform.position - transform.position).sqrMagnitude;
                 bool isFloorJump = IsFloorJump(g);
                 // Once a standing contact has been chosen, side contacts are ignored even if
-                // closer. Before that, any closer contact wins.
+                // closer. Before that, any closer contact wins, and the first standing contact
+                // wins over a side one.
                 if (isFloorJump || !isFloorStanding)
                 {
-                    if (sqrMag < closestDistance)
+                    if (sqrMag < closestDistance || (isFloorJump && !isFloorStanding))
                     {
                         closestDistance = sqrMag;
                         closestGameObject = g;

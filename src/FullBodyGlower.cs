@@ -37,8 +37,7 @@ public class FullBodyGlower : Glower
 	public override void ApplyRampColor(float ramp)
 	{
 		float amountOriginal = 1.0f - ramp;
-		// Ramp 0.25 gives channels 0.75 + 0.25*ideal, fading from white, not from the original
-		// colour, toward the glow colour.
-		_glowRenderer.material.SetColor(colorName, new Color(amountOriginal + ramp * _idealColor.r, amountOriginal + ramp * _idealColor.g, amountOriginal + ramp * _idealColor.b, _alpha * ramp));
+		// Ramp 0.25 gives 0.75 of the original colour plus 0.25 of the glow colour.
+		_glowRenderer.material.SetColor(colorName, _originalColor * amountOriginal + new Color(_idealColor.r, _idealColor.g, _idealColor.b, _alpha) * ramp);
 	}
 }

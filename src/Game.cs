@@ -325,7 +325,7 @@ public class Game:MonoBehaviour{
 	 * interpolation. 
 	 **/
 	private void SwitchPhase(){
-		if(_phases.Count > 0 && _currentPhaseNumber < _phases.Count){
+		if(_phases.Count > 0 && _currentPhaseNumber >= 0 && _currentPhaseNumber < _phases.Count){
 			Phase temp = _phases[_currentPhaseNumber];
 			if(temp != null){
 				temp.Activate();

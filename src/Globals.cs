@@ -578,7 +578,7 @@ public class Globals
 	{ 
 		// This pauses when not yet paused, or when the game has asked to unpause but the flag is
 		// still set. Otherwise only the player who paused can unpause.
-		if( !_isGamePaused || _game.DoesWantToUnpause() ) 
+		if( !_isGamePaused || ( _game && _game.DoesWantToUnpause() ) ) 
 		{ 
 			_isGamePaused = true; 
 			_pausedPlayerNumber = playerNumber; 
@@ -599,9 +599,15 @@ public class Globals
 					} 
 				} 
 			} 
-			_game.GetTooltips().HideAllTooltips(); 
+			if( _game ) 
+			{ 
+				_game.GetTooltips().HideAllTooltips(); 
+			} 
 			CalculateTeamStats(); 
-			_game.SetWantToUnpause( false ); 
+			if( _game ) 
+			{ 
+				_game.SetWantToUnpause( false ); 
+			} 
 		} 	
 		else if( _pausedPlayerNumber == playerNumber ) 
 		{ 

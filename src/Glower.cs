@@ -58,6 +58,8 @@ public class Glower : MonoBehaviour
 
 	public void StopGlow()
 	{
+		// Nothing glows, so there is nothing to cool down.
+		if(_myState == GlowState.NO_GLOW) return;
 		_myState = GlowState.COOL_DOWN;
 		// Cool-down always starts from full, so stopping mid ramp-up jumps to full strength before
 		// fading.

@@ -56,10 +56,11 @@ public class GyrocopterSensor : MonoBehaviour {
 			|| other.GetComponent<MachineHeart>() 
 			|| other.GetComponent<SpecialHitPoints>())
 		{
-			// Decrements even if the object was never recorded, so the count can fall below the
-			// list size.
-			_numColliding--;
-			_collidingWith.Remove(other.gameObject);
+			// Only a recorded object counts down, once, however many of its colliders leave.
+			if(_collidingWith.Remove(other.gameObject))
+			{
+				_numColliding--;
+			}
 		}
 		if(other.GetComponent<GyrocopterBounds>())
 		{

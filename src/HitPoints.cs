@@ -98,6 +98,9 @@ public class HitPoints : MonoBehaviour
 				}
 
 				_timeOfLastHit = Time.time;
+				// The window starts at the hit, so another hit before the next physics step is
+				// ignored too.
+				_invulnerable = _invulnerabilityTime > 0;
 			}
 		}
 	}

@@ -330,7 +330,7 @@ public class Hookshot : MonoBehaviour {
 				}
 				hookshotEnd.transform.position += (GetPositionOf(_bestTarget.gameObject) - hookshotEnd.transform.position).normalized * distance ;
 
-				distanceFromSelectedTargetLeft = _bestTarget.transform.position - hookshotEnd.transform.position;
+				distanceFromSelectedTargetLeft = GetPositionOf(_bestTarget.gameObject) - hookshotEnd.transform.position;
 				// If the gap grew since last frame while the target has barely moved (under 0.01
 				// units), the hook is circling rather than closing, so the catch is forced.
 				if (distanceFromSelectedTargetLeft.magnitude > lastFrameDistFromTarget)
@@ -643,11 +643,13 @@ public class Hookshot : MonoBehaviour {
 		if (_playerCarryManager.isCarryingObject()) {
 			_playerCarryManager.ReleaseObject (false);
 		}
-		// Releasing the button while the object is still on the hook stops and removes its
-		// CarriedObjectManager before making it solid and dynamic again.
+		// Releasing the button while the object is still on the hook stops and removes any
+		// CarriedObjectManager before making it solid and dynamic again, and lets it go.
 		if (_carriedObject) {
-			_carriedObject.GetComponent<CarriedObjectManager>().Stop();
-			Destroy(_carriedObject.GetComponent<CarriedObjectManager>());
+			if (_carriedObject.GetComponent<CarriedObjectManager>()) {
+				_carriedObject.GetComponent<CarriedObjectManager>().Stop();
+				Destroy(_carriedObject.GetComponent<CarriedObjectManager>());
+			}
 			if (_carriedObject.rigidbody) {
 				_carriedObject.rigidbody.isKinematic = false;
 			}
@@ -657,6 +659,7 @@ public class Hookshot : MonoBehaviour {
 			if (block) {
 				block.Sticky = true;
 			}
+			ReleaseObject();
 		}
 
 		_isCarryingObject = false;

@@ -255,8 +255,9 @@ public class LevelUpMenu : Menu
             }
         }
 
-        // Start ends the turn only inside a level; the flag makes later player changes use a fade.
-        if ( Input.GetButtonDown( "" + _currentPlayer + "Start" ) && Globals._game._isLevel )
+        // Start ends the turn only inside a level, and not while a player-change fade runs; the
+        // flag makes later player changes use a fade.
+        if ( _fade == null && Input.GetButtonDown( "" + _currentPlayer + "Start" ) && Globals._game._isLevel )
         {
             _meters[_currentMeter].GetComponent<LevelUpIcons>().Deactivate();
 

@@ -27,8 +27,8 @@ public class MenuItemBase : MonoBehaviour
 	// Has the player select this item.
 	public void Fire( int playerNum )
 	{
-		// While paused, only the pausing player may select an item.
-		if ( Globals._isGamePaused && playerNum != Globals._pausedPlayerNumber )
+		// While paused, only the pausing player may select an item that is for them alone.
+		if ( _pausePlayerOnly && Globals._isGamePaused && playerNum != Globals._pausedPlayerNumber )
 			return;
 		
 		// Pull up the next menu!

@@ -240,9 +240,8 @@ public class Mover : MonoBehaviour {
 				float targetXVelocity = 0;
 			
 				GameObject obstacle = _wallSensor.NearestCollidingObject;
-				// targetXVelocity is still zero here, so this dot product is always zero and the
-				// test only passes when no obstacle is sensed.
-				if(obstacle == null || Vector3.Dot(obstacle.transform.position - transform.position, new Vector3(targetXVelocity, 0, 0)) < 0) {
+				// Ordinary movement runs with no obstacle, or while moving away from it.
+				if(obstacle == null || Vector3.Dot(obstacle.transform.position - transform.position, new Vector3(DesiredMovementDirection.x, 0, 0)) < 0) {
 					if(IsAirborne) {
 						targetXVelocity = OrdinaryMovement();
 					} else {

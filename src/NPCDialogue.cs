@@ -117,7 +117,9 @@ public class NPCDialogue : MonoBehaviour {
 		foreach (int k in Globals._players.Keys){
 			// Button names are the player key followed by "Y", e.g. "1Y"; any player can advance.
 			if (Input.GetButtonDown(k + "Y")){
+				// One advance a frame, however many players press.
 				NextSlide(tmp);
+				break;
 			}
 		}
 

@@ -174,11 +174,7 @@ public class NamedVariableStatDisplayType : NamedVariableInt
 
 public class NamedVariableSfxVolume : NamedVariableFloat
 {
-	/// <summary>
-	/// Arguments are passed on in a different order from this constructor's parameter names:
-	/// minValue goes to the base default, maxValue to its min and defaultValue to its max.
-	/// </summary>
-	public NamedVariableSfxVolume( string name, Dictionary<string, NamedVariable> dictionary, float minValue, float maxValue, float defaultValue ) : base(name, dictionary, minValue, maxValue, defaultValue) {}
+	public NamedVariableSfxVolume( string name, Dictionary<string, NamedVariable> dictionary, float defaultValue, float minValue, float maxValue ) : base(name, dictionary, defaultValue, minValue, maxValue) {}
 	
 	public override void SetValueFloat( float value ){ 
 		base.SetValueFloat (value);

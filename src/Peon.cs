@@ -91,7 +91,7 @@ public class Peon : Enemy
 		get
 		{
 			// Returns null unless the trigger has a parent.
-			if (_climbTarget != null && _climbTarget._parent != null) return _climbTarget.GetComponent<Peon>();
+			if (_climbTarget != null && _climbTarget._parent != null) return _climbTarget._parent.GetComponent<Peon>();
 			else return null;
 		}
 	}
@@ -560,8 +560,8 @@ public class Peon : Enemy
 		ray.origin = rayPosition;
 		ray.direction = -transform.up;
 		Debug.DrawRay(ray.origin, ray.direction * _proximityDistance, Color.blue);
-		// Only this bottom-left ray has no length limit, so it can see a KillVolume far below. It
-		// stores a hit only within _proximityDistance. A KillVolume below the leading edge while
+		// The bottom rays at the edges have no length limit, so they can see a KillVolume far
+		// below. They store a hit only within _proximityDistance. A KillVolume below the leading edge while
 		// moving left asks the director for a new goal, which makes the peon turn back at a drop.
 		if (Physics.Raycast(ray, out hitInfo, Mathf.Infinity, mask))
 		{
@@ -593,9 +593,9 @@ public class Peon : Enemy
 		ray.origin = rayPosition;
 		ray.direction = -transform.up;
 		Debug.DrawRay(ray.origin, ray.direction * _proximityDistance, Color.blue);
-		// The bottom-right ray is limited to _proximityDistance, so the KillVolume branch below it
-		// can only catch a KillVolume within that short distance.
-		if (Physics.Raycast(ray, out hitInfo, _proximityDistance, mask))
+		// Unlimited like the bottom-left ray, so a KillVolume far below turns the peon back
+		// moving right too.
+		if (Physics.Raycast(ray, out hitInfo, Mathf.Infinity, mask))
 		{
 			if (hitInfo.distance <= _proximityDistance && !hitInfo.collider.gameObject.GetComponent<KillVolume>())
 			{
@@ -983,16 +983,17 @@ public class Peon : Enemy
 					  (_proximity[climbingPointToLookAt3] && _proximity[climbingPointToLookAt3].GetComponent<PeonTrigger>() && _proximity[climbingPointToLookAt3].GetComponent<PeonTrigger>() != _climbTarget)))
 				{
 					// When a different trigger shows up ahead, the middle probe is preferred, then
-					// the top, then the bottom.
-					if (_proximity[climbingPointToLookAt2])
+					// the top, then the bottom; only a point with another peon's trigger is
+					// climbed.
+					if (_proximity[climbingPointToLookAt2] && _proximity[climbingPointToLookAt2].GetComponent<PeonTrigger>())
 					{
 						AttemptToClimb(_proximity[climbingPointToLookAt2].GetComponent<PeonTrigger>());
 					}
-					else if (_proximity[climbingPointToLookAt1])
+					else if (_proximity[climbingPointToLookAt1] && _proximity[climbingPointToLookAt1].GetComponent<PeonTrigger>())
 					{
 						AttemptToClimb(_proximity[climbingPointToLookAt1].GetComponent<PeonTrigger>());
 					}
-					else if (_proximity[climbingPointToLookAt3])
+					else if (_proximity[climbingPointToLookAt3] && _proximity[climbingPointToLookAt3].GetComponent<PeonTrigger>())
 					{
 						AttemptToClimb(_proximity[climbingPointToLookAt3].GetComponent<PeonTrigger>());
 					}
@@ -1038,7 +1039,7 @@ public class Peon : Enemy
 				{
 					AttemptToClimb(_proximity[climbingPointToLookAt1].GetComponent<PeonTrigger>());
 				}
-				else if (_proximity[climbingPointToLookAt3])
+				else if (_proximity[climbingPointToLookAt3] && _proximity[climbingPointToLookAt3].GetComponent<PeonTrigger>())
 				{
 					AttemptToClimb(_proximity[climbingPointToLookAt3].GetComponent<PeonTrigger>());
 				}

@@ -47,9 +47,8 @@ public class PeonMover : MonoBehaviour
 		{
 			GameObject nearestObject = _wallSensor.NearestCollidingObject;
 			float desiredXVelocity = 0;
-			// desiredXVelocity is still 0 here, so the dot product is 0 and this branch runs only
-			// when nothing is near the wall sensor.
-			if ( nearestObject == null || Vector3.Dot( nearestObject.transform.position - transform.position, new Vector3( desiredXVelocity, 0, 0 ) ) < 0 )
+			// The input is followed with nothing near the wall sensor, or while moving away from it.
+			if ( nearestObject == null || Vector3.Dot( nearestObject.transform.position - transform.position, new Vector3( _desiredHorizontalVelocity, 0, 0 ) ) < 0 )
 			{
 				desiredXVelocity = _desiredHorizontalVelocity * _velocityMultiplier;
 			}
@@ -64,7 +63,8 @@ public class PeonMover : MonoBehaviour
 			rigidbody.AddForce(	new Vector3( xVelocityChange  * Time.fixedDeltaTime * _forceMultiplier, 0, 0 ) );
 
 			float desiredYVelocity = 0;
-			if ( nearestObject == null || Vector3.Dot( nearestObject.transform.position - transform.position, new Vector3( 0, desiredYVelocity, 0 ) ) < 0 )
+			// Vertically, only moving toward the object pushes away from it.
+			if ( nearestObject == null || Vector3.Dot( nearestObject.transform.position - transform.position, new Vector3( 0, _desiredVerticalVelocity, 0 ) ) <= 0 )
 			{
 				desiredYVelocity = _desiredVerticalVelocity * _velocityMultiplier;
 			}
@@ -134,7 +134,6 @@ public class PeonMover : MonoBehaviour
 		{
 			rigidbody.velocity = new Vector3( 0, rigidbody.velocity.y, 0 );
 			_desiredHorizontalVelocity = 0;
-			_desiredVerticalVelocity = 0;
 		}
 	}
 

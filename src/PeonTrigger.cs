@@ -183,11 +183,14 @@ public class PeonTrigger : MonoBehaviour
 		if ( peonParent )
 		{
 			peonParent.RaycastNextFrame();
-			peonParent.IsCrouching = false;
-			peonParent.WaitingForClimbingClearance = null;
 			// Undoes the count added in BeingClimbed, so each DoneClimbing should match one
-			// successful BeingClimbed.
+			// successful BeingClimbed; the parent crouches until the last climber is done.
 			peonParent.NumThingsClimbingMe--;
+			if ( peonParent.NumThingsClimbingMe <= 0 )
+			{
+				peonParent.IsCrouching = false;
+				peonParent.WaitingForClimbingClearance = null;
+			}
 			peonParent.RaycastNextFrame();
 		}
 
@@ -196,7 +199,11 @@ public class PeonTrigger : MonoBehaviour
 		{
 		}
 
-		_peonClimbingMe = null;
+		// A climber still on the way stays known, so it can be told to fall.
+		if ( _peonClimbingMe == climber )
+		{
+			_peonClimbingMe = null;
+		}
 		return true;
 	}
 

@@ -82,9 +82,8 @@ public class Period {
 	public void Update()
 	{
 		// The callback fires on the first Update after the span ends, then is cleared so it runs
-		// only once. Update is also inactive before the span begins, so a callback queued on a
-		// future period fires early. A period ended by Expire never fires its callback.
-		if (!_manuallyExpired && !IsActive && _queuedCallback != null)
+		// only once. A period ended by Expire never fires its callback.
+		if (!_manuallyExpired && _timeGetter() > _lifetime.Max && _queuedCallback != null)
 		{
 			_queuedCallback();
 			_queuedCallback = null;

@@ -342,12 +342,13 @@ public class PlayerAnimations : MonoBehaviour
             }
         }
 
+        // The fire clip is the straight-ahead aim pose, so it holds its last frame as they do.
         AnimationState hookshotFireAnimation = _animationComponent[_hookshotFireAnimationName];
         if (hookshotFireAnimation)
         {
             hookshotFireAnimation.layer = meleeWeaponLayer;
             hookshotFireAnimation.speed *= _hookshotFireAnimationSpeedModifier;
-            hookshotFireAnimation.wrapMode = WrapMode.Default;
+            hookshotFireAnimation.wrapMode = WrapMode.ClampForever;
         }
 
         AnimationState startBlockAnimation = _animationComponent[_startBlockAnimationName];
@@ -800,11 +801,11 @@ public class PlayerAnimations : MonoBehaviour
             _timeSincePullUp += Time.deltaTime;
 
             bool isCarryingObject = _playerCarry.isCarryingObject();
-            // The carry case is also gated on _stopPullUpNextUpdate, so it fires only once before
-            // FixedUpdate clears _isPullingUp. The carry state is read again every frame, so which
-            // clip length applies can change mid-pull.
-            if ((!_stopPullUpNextUpdate && isCarryingObject && _timeSincePullUp >= _carryPullUpTime) ||
-                (!isCarryingObject && _timeSincePullUp >= _noCarryPullUpTime))
+            // Gated on _stopPullUpNextUpdate, so it fires only once before FixedUpdate clears
+            // _isPullingUp. The carry state is read again every frame, so which clip length
+            // applies can change mid-pull.
+            if (!_stopPullUpNextUpdate && ((isCarryingObject && _timeSincePullUp >= _carryPullUpTime) ||
+                (!isCarryingObject && _timeSincePullUp >= _noCarryPullUpTime)))
             {
                 StopAnimation(_pullUpCarryAnimationName);
                 StopAnimation(_pullUpNoCarryAnimationName);

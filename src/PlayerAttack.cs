@@ -371,9 +371,9 @@ public class PlayerAttack : MonoBehaviour
         _mover.StopFloatAttack(false);
         _isPressingAttack = false;
         _isAttackQueued = false;
-        // IDLE means the press was never accepted, e.g. it was queued or a ground pound already
-        // fired, so there is nothing to release.
-        if (_chargeState == AttackState.IDLE)
+        // IDLE means the press was never accepted, e.g. it was queued, so there is nothing to
+        // release; a ground pound under way is finished on landing.
+        if (_chargeState == AttackState.IDLE || _chargeState == AttackState.GROUND_POUND)
 			return;
 		
         if (_chargeState == AttackState.NOT_YET_CHARGING)

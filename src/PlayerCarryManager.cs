@@ -81,8 +81,9 @@ public class PlayerCarryManager : MonoBehaviour
 					if (!DropToSide())
 					{
 						// A failed side drop has already switched _shouldDrop to BELOW through
-						// PrepDropBelow, so returning here keeps that state and the next step
-						// drops below instead of marking the drop done.
+						// PrepDropBelow, or to NONE when that fails too, so returning here keeps
+						// that state and the next step drops below or carries on instead of
+						// marking the drop done.
 						return;
 					}
 				}
@@ -111,7 +112,10 @@ public class PlayerCarryManager : MonoBehaviour
 		// compare against it exactly.
 		if (dropLoc == new Vector3(-1, -1, -1))
 		{//can't drop to the side, drop below instead
-			PrepDropBelow();
+			if (!PrepDropBelow())
+			{
+				_shouldDrop = DropBlockLocation.NONE;//means we slipped
+			}
 			return false;
 		}
 		_playerAnimations.PlayAnimation(PlayerAnimations._dropFrontAnimationName);
@@ -418,7 +422,10 @@ public class PlayerCarryManager : MonoBehaviour
 		{
 			if (!PrepDropBelow())
 				if (!PrepDropToSide())
+				{
+					_shouldDrop = DropBlockLocation.NONE;//means we slipped
 					return;
+				}
 		}
 		else
 		{

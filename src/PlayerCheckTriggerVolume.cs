@@ -42,10 +42,10 @@ public class PlayerCheckTriggerVolume : TriggerVolume
 	
 	private void PlayerInsideVolume(Collider playerCollider, int index)
 	{
-		// A player on a catwalk inside the bounds is not marked inside, and a flag already set
-		// stays as it was.
+		// A player on a catwalk inside the bounds is not inside.
 		if (playerIsInAnyCatwalk(playerCollider.gameObject) == true)
 		{
+			PlayerOutsideVolume(index);
 			return;
 		}
 		

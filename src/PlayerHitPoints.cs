@@ -111,6 +111,7 @@ public class PlayerHitPoints : HitPoints {
 			}
 			_timeOfLastHit = Time.time;
 			_timeSinceLastHit = 0;
+			_invulnerable = _invulnerabilityTime > 0;
 		}
 	}
 	
@@ -230,14 +231,13 @@ public class PlayerHitPoints : HitPoints {
 	
 	private void SetFlashFrequency() {
 		if(_materialModifier) {
-			// Flash period moves from 1 s at 10% health to 0.2 s at 40%. Clamp with min above max
-			// clamps to 0.2 s whenever that range is wrong way round.
+			// Flash period moves from 1 s at 10% health to 0.2 s at 40%, and stays within that range.
 			_materialModifier.Period = Mathf.Clamp( 
 				Mathf.Lerp(
 					1.0f/_minFlashFrequency,
 					1.0f/_maxFlashFrequency, 
 					( _health-_criticalHealthAmount*_maxHealth)/(_warningHealthAmount*_maxHealth - _criticalHealthAmount*_maxHealth)			
-				), 1.0f/_minFlashFrequency, 1.0f/_maxFlashFrequency);
+				), 1.0f/_maxFlashFrequency, 1.0f/_minFlashFrequency);
 		}
 
 	}

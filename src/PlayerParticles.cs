@@ -23,9 +23,8 @@ public class PlayerParticles : MonoBehaviour {
         {
             if (hit.controller.velocity.y < -_speedToSpawnDust)
             {
-                // The angle is mapped linearly to a dot cutoff, not a cosine; 45 degrees gives
-                // 0.25, which is a wider cone than 45 degrees.
-                float normalCutoff = _angleFromNormal / 180.0f;
+                // Hits within _angleFromNormal of the normal: 45 degrees gives a cutoff of 0.71.
+                float normalCutoff = Mathf.Cos(_angleFromNormal * Mathf.Deg2Rad);
                 // Only the x and y of velocity and normal are compared, so depth motion is
                 // ignored.
                 float dotProd = Mathf.Abs(Vector2.Dot(hit.controller.velocity.normalized, hit.normal));

@@ -150,7 +150,8 @@ public class Projectile : MonoBehaviour
 
     protected virtual void OnTriggerEnter(Collider other)
     {
-        if (ignoredObjectCheck(other))
+        // A spent shot does nothing more, so a second contact in the same step splashes no more.
+        if (_hasHit || ignoredObjectCheck(other))
         {
             return;
         }
@@ -341,9 +342,11 @@ public class Projectile : MonoBehaviour
                 }
 
 
+                // As with player shots, a splash shot leaves the struck target to its splash.
                 if (pkc)
                 {
-                    pkc.MonsterAttack(_damage, transform.position, null);
+                    if (!_doesAOE)
+                        pkc.MonsterAttack(_damage, transform.position, null);
                     return true;
                 }
                 else
@@ -351,7 +354,8 @@ public class Projectile : MonoBehaviour
                     Block block = other.gameObject.GetComponent<Block>();
                     if (block)
                     {
-                        block.MonsterAttack(_damage);
+                        if (!_doesAOE)
+                            block.MonsterAttack(_damage);
                         return true;
                     }
                 }

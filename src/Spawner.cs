@@ -589,13 +589,16 @@ public class TestSpawner : MonoBehaviour
         // wave across the grid.
         for (int i = 0; i <= currentIndex; ++i)
         {
+            // With nothing spawned at Start, slot 0 stays empty.
+            if (!spawnedStuff[i])
+                continue;
             Transform t = spawnedStuff[i].transform;
             t.position = t.position + new Vector3(0, 0.02f * Mathf.Sin(Time.time + 0.1f * i), 0);
         }
 
         // GetButton is true on every frame the button is held, so one object is created per frame
-        // while it is pressed. The index must stay below maxNumToSpawn.
-        if (Input.GetButton(createButton))
+        // while it is pressed, until maxNumToSpawn are out.
+        if (Input.GetButton(createButton) && currentIndex + 1 < maxNumToSpawn)
         {
             currentIndex++;
 

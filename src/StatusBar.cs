@@ -98,9 +98,9 @@ public class StatusBar : FadingObject {
 	
 	protected void UpdateTexture( int currentValue, int maxValue )
 	{
-		// Multiplying by _numTextures and then clamping means only a full value reaches the last
+		// Texture i shows i/(_numTextures-1) of the bar, so only a full value reaches the last
 		// texture. A maxValue of zero yields NaN or infinity before the clamp.
-		int currentTexNumber = Mathf.Clamp( (int)((float)(currentValue) / (float)(maxValue) * _numTextures), 0, _numTextures - 1 );
+		int currentTexNumber = Mathf.Clamp( (int)((float)(currentValue) / (float)(maxValue) * (_numTextures - 1)), 0, _numTextures - 1 );
 		if (!_barTex[currentTexNumber])
 		{
 			_barTex[currentTexNumber] = CreateBarTex(currentTexNumber, Color.black);

@@ -27,9 +27,9 @@ public class TeeterSensor : MonoBehaviour {
 	{
 		get{
 			Ray direction = Direction;
-			// The ray length is the direction's own length, so it reaches the wall or block layers
-			// within about half a unit.
-			return Physics.Raycast( direction, direction.direction.magnitude, _selectionMask );
+			// The ray reaches the wall or block layers within the half unit of _direction; the
+			// ray's own direction is normalized.
+			return Physics.Raycast( direction, _direction.magnitude, _selectionMask );
 			}
 	}
 

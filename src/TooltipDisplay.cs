@@ -154,14 +154,17 @@ public class TooltipDisplay : MonoBehaviour
             }
         }
 
-        if( shouldDisplayImmediately )
+        // A tooltip still showing, let through by force or after game over, is taken down first.
+        if( shouldDisplayImmediately || _currentTooltip != null )
         {
             HideAllTooltips();
         }
 
         if( status == TooltipStatus.Twice )
         {
-            Globals.TogglePaused(-1, true );
+            // An already paused game stays paused; toggling would unpause it.
+            if( !Globals._isGamePaused || Globals._game.DoesWantToUnpause() )
+            { Globals.TogglePaused(-1, true ); }
 
             _currentTooltip = Instantiate( _pauseTextPrefab ) as GameObject;
             // The large z draws the pause tooltip in front of other GUI elements.

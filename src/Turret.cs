@@ -134,16 +134,14 @@ public class Turret : MonoBehaviour
 				{
 					for ( int j = 0; j < hit_list.Length; ++j )
 					{
-						// Any hit other than the candidate blocks the shot, unless a later hit
-						// belongs to the target list; that hit then replaces the candidate, uses
-						// its own distance, and ends the scan.
+						// Any hit other than the candidate before the candidate's own hit blocks the
+						// shot; the candidate's hit gives its distance and ends the scan.
 						if ( hit_list[j].collider != possibleTarget.collider )
 						{
 							is_clear = false;
 						}
 						else if ( targets.Contains ( hit_list[j].collider.gameObject.GetComponent<T>() ) )
 						{
-							is_clear = true;
 							ray_length = ( hit_list[j].point - transform.position ).magnitude;
 							possibleTarget = hit_list[j].collider.gameObject.GetComponent<T>();
 							j = hit_list.Length;

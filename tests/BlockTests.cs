@@ -110,7 +110,9 @@ public class BlockTests : GameTest
 	{
 		LoadLevel();
 		Turret turret = Find<Turret>(t => true);
-		GameObject peon = (GameObject)Object.Instantiate(Scenes._peonPrefab, new Vector3(10, 0, 0), Quaternion.identity);
+		// Held still on the floor where the turret sees it over the block beside it.
+		GameObject peon = (GameObject)Object.Instantiate(Scenes._peonPrefab, new Vector3(11, 0, 0), Quaternion.identity);
+		peon.GetComponent<PeonMover>().enabled = false;
 		HitPoints peonHealth = peon.GetComponent<HitPoints>();
 		int shells = 0;
 		for (int i = 0; i < 360 && peonHealth.GetHealth() == peonHealth.GetFullHealth(); i++)
@@ -169,13 +171,23 @@ public class BlockTests : GameTest
 		Host.SetInput("2LStickX", 0);
 		Assert.InRange(two.transform.position.x, -21, -20.6f);
 
-		// Blocks are kept inside the forcefield, removed in the blocking volume and by the peon
-		// barrier.
-		Block outside = Drop(Scenes._blockPrefab, 0, 40);
+		// The forcefield by the exit pushes out a block dropped in it, and a player carrying one
+		// who steps in, and leaves alone a block away from it; the blocking volume and the peon
+		// barrier remove blocks.
+		Transform field = GameObject.Find("Forcefield").transform;
+		Block pushed = Drop(Scenes._blockPrefab, 27, 0.5f);
+		Block away = Drop(Scenes._blockPrefab, 0, 40);
 		Block blocked = Drop(Scenes._blockPrefab, -24, 3);
 		Block barred = Drop(Scenes._blockPrefab, 20, 6);
+		MoveTo(two, 24, 0.1f);
+		two.GetComponent<Hookshot>().PickUpObject(Drop(Scenes._blockPrefab, 22, 0.5f).gameObject);
 		Frames(60);
-		Assert.True(outside && outside.transform.position.y <= 22.01f);
+		Assert.True(two.GetComponent<PlayerCarryManager>().isCarryingObject());
+		two.transform.position = new Vector3(26.5f, 0.1f, 0);
+		Frames(2);
+		Assert.False(Gnomath.IsPointInsideOOBBExclusive(field, pushed.transform.position), pushed.transform.position.ToString());
+		Assert.False(Gnomath.IsPointInsideOOBBExclusive(field, two.transform.position), two.transform.position.ToString());
+		Assert.Equal(0, away.transform.position.x, 2);
 		Assert.True(blocked == null);
 		Assert.True(barred == null);
 
@@ -214,15 +226,20 @@ public class BlockTests : GameTest
 		List<Block> inRange = new List<Block>();
 		row[0].getConnectedBlocksInRange(2, inRange, new Queue<Block>());
 		Assert.Equal(row.Take(3).OrderBy(b => b.name).ToList(), inRange.OrderBy(b => b.name).ToList());
+		// A grid coordinate is never equal to null.
+		Assert.False(Coordinate.zero == null);
+		Assert.True(Coordinate.zero != null);
+		Assert.False(Coordinate.zero.Equals((Coordinate)null));
 	}
 
 	[Fact]
-	public void ATurretPicksTheNearestUndazedTargetAimsAtItsSideAndAnEnemyTurretOnlyLooksAhead()
+	public void ATurretPicksTheNearestUndazedTargetInSightAimsAtItsSideAndAnEnemyTurretOnlyLooksAhead()
 	{
 		LoadLevel();
 		Turret turret = Find<Turret>(t => true);
 		float x = turret.transform.position.x;
-		Peon near = Spawn(x + 5), next = Spawn(x + 8), behind = Spawn(x - 8);
+		// Over the blocks on the floor, in the turret's sight.
+		Peon near = Spawn(x + 5, 3), next = Spawn(x + 8, 3), behind = Spawn(x - 8, 3);
 		Host.Frame();
 
 		turret.SelectBestTarget(new List<Peon> { next, near, behind }, 2147470075);
@@ -232,6 +249,9 @@ public class BlockTests : GameTest
 		Assert.True(near.IsDazed);
 		turret.SelectBestTarget(new List<Peon> { near, next, behind }, 2147470075);
 		Assert.Same(next.gameObject, turret.Target);
+		// One on the floor behind the loose block at x = 12.1 is out of sight.
+		turret.SelectBestTarget(new List<Peon> { Spawn(x + 8, 0) }, 2147470075);
+		Assert.Null(turret.Target);
 		// The machine's gears are hidden while it walks, so neither is picked as it comes near.
 		Find<GoblinWalkerAnimations>().transform.position += new Vector3(16, 0, 0);
 		turret.SelectBestTarget(Globals._game._destructibleObjects, 2147470075);
@@ -244,9 +264,12 @@ public class BlockTests : GameTest
 		Assert.InRange(turret.IntendedAngle, 0, 90);
 	}
 
-	static Peon Spawn(float x)
+	// A peon held where it is put.
+	static Peon Spawn(float x, float y)
 	{
-		return ((GameObject)Object.Instantiate(Scenes._peonPrefab, new Vector3(x, 0, 0), Quaternion.identity)).GetComponent<Peon>();
+		Peon peon = ((GameObject)Object.Instantiate(Scenes._peonPrefab, new Vector3(x, y, 0), Quaternion.identity)).GetComponent<Peon>();
+		peon.GetComponent<PeonMover>().enabled = false;
+		return peon;
 	}
 
 	[Fact]

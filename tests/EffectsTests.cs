@@ -213,5 +213,13 @@ public class EffectsTests : GameTest
 		Assert.Contains("Player 1 just pressed LStickButton", log.ToString());
 		Assert.Contains("Jumping!", log.ToString());
 		Assert.Contains(Host.Objects(), go => go.name == "Block(Clone)" && (go.transform.position - Named("Block buttons").transform.position).magnitude < 0.5f);
+
+		// Held down, the stick button adds a marker a frame until the spawner's 999 are out.
+		int errors = Host.errors;
+		Host.SetInput("1LStickButton", 1);
+		Frames(1000);
+		Host.SetInput("1LStickButton", 0);
+		Assert.Equal(999, Host.Objects().Count(go => go.name == "Marker(Clone)"));
+		Assert.Equal(errors, Host.errors);
 	}
 }

@@ -107,8 +107,9 @@ public class EnemyTests : GameTest
 		Assert.Equal(Hookshotable.CanBeHitBy.UPGRADED_GRAB_ENEMIES, peon.GetComponent<Hookshotable>().myCanBeHitBy);
 		Assert.Equal(1f, Globals.GetStats(Stats.pgplayerpeonsdazed, 2));
 		Frames(180);
-		// Each share is the damage dealt over full health, at most the enemy's full health.
-		Assert.Equal(40f, Globals.GetStats(Stats.pgexpearned, 1));
+		// Each share is the damage dealt over full health of the experience awarded, at most all
+		// of it.
+		Assert.Equal(75f, Globals.GetStats(Stats.pgexpearned, 1));
 		Assert.Equal(25f, Globals.GetStats(Stats.pgexpearned, 2));
 		Assert.False(peon.IsDazed);
 		Assert.Equal(10, Health(peon));

@@ -202,6 +202,8 @@ public class LevelFlowTests : GameTest
 		Frames(10);
 		Assert.True(OnScreen("Skill points: 1") && OnScreen(Globals._players[1]._name));
 		Hold("1Start", 1, 1);
+		// Player 2's Start during the change-over fade does not skip their turn.
+		Hold("2Start", 1, 1);
 		Frames(30);
 		Assert.True(OnScreen(Globals._players[2]._name));
 		Hold("2Start", 1, 1);

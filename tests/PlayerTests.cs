@@ -93,7 +93,7 @@ public class PlayerTests : GameTest
 		Assert.True(block.transform.position.x > 3.6f, block.transform.position.ToString());
 
 		// Landing on an enemy hurts it and bounces off; holding X in the air with the smash rank
-		// pounds the ground.
+		// pounds the ground, even with a pause during the dive.
 		Hold("2A", 1, 3);
 		Peon under = Spawn(mover.transform.position.x);
 		Frames(60);
@@ -104,7 +104,10 @@ public class PlayerTests : GameTest
 		profile.BuyRank("meleeRank", "meleeMeter");
 		Hold("2A", 1, 3);
 		Frames(10);
-		Hold("2X", 1, 30);
+		Hold("2X", 1, 13);
+		Press("2Start");
+		Assert.True(Globals._isGamePaused && mover.IsAirborne);
+		Press("2A");
 		Frames(60);
 		Assert.Equal(1f, Stat(2, Stats.pgsmelees));
 	}
@@ -252,6 +255,8 @@ public class PlayerTests : GameTest
 		Globals._game._timeline.Events.Clear();
 		PlayerControls one = Globals._players[1]._controls;
 		PlayerHitPoints health = one.GetComponent<PlayerHitPoints>();
+		// A second hit in the same frame, or soon after, does nothing.
+		one.MonsterAttack(30, Vector3.zero, null);
 		one.MonsterAttack(30, Vector3.zero, null);
 		Frames(2);
 		one.MonsterAttack(30, Vector3.zero, null);
@@ -330,6 +335,16 @@ public class PlayerTests : GameTest
 		Assert.Equal(10, inner.GetComponent<HitPoints>().GetHealth());
 		Assert.Equal(20, between.GetComponent<HitPoints>().GetHealth());
 		Assert.Equal(40, beyond.GetComponent<HitPoints>().GetHealth());
+
+		// A stick that touches two enemies in the same step goes off once.
+		Peon left = Spawn(-10), right = Spawn(-9.4f);
+		Frames(2);
+		Dynamite stick = (Dynamite)Object.Instantiate(Globals._players[2]._mover.GetComponent<Bow>()._ammoPrefab, (left.transform.position + right.transform.position) / 2 + Vector3.up, Quaternion.identity);
+		stick.SetShooter(2, null);
+		stick.SetAOEStatus(true);
+		Frames(5);
+		Assert.True(stick == null);
+		Assert.Equal(10, left.GetComponent<HitPoints>().GetHealth());
 	}
 
 	[Fact]

@@ -37,6 +37,11 @@ public class RuleTests : GameTest
 		Period expired = Period.TimePeriod(10f);
 		expired.QueueCallbackOnComplete(() => runs += 100);
 		expired.Expire();
+		// A period queued after the first does not run its callback before it has even begun.
+		Period queued = Period.TimePeriod(0);
+		ending.QueuePeriodOnComplete(queued, 0.1f);
+		queued.QueueCallbackOnComplete(() => runs += 10);
+		queued.Update();
 		Assert.True(ending.IsActive);
 		Assert.False(expired.IsActive);
 
@@ -44,7 +49,11 @@ public class RuleTests : GameTest
 		ending.Update();
 		ending.Update();
 		expired.Update();
+		queued.Update();
 		Assert.Equal(1, runs);
+		Frames(10);
+		queued.Update();
+		Assert.Equal(11, runs);
 	}
 
 	[Fact]
@@ -84,6 +93,17 @@ public class RuleTests : GameTest
 		glower.InstantGlow(Color.blue, 0.5f);
 		Host.Frame();
 		Assert.Equal(new Color(0, 0, 1, 0.5f), renderer.material.GetColor("_TintColor"));
+
+		// A whole-body glow ramps from the model's own colour.
+		GameObject model = new GameObject("Model");
+		MeshRenderer body = model.AddComponent<MeshRenderer>();
+		body.material.color = Color.red;
+		FullBodyGlower whole = model.AddComponent<FullBodyGlower>();
+		Host.Frame();
+		whole.Glow(Color.blue, 1);
+		Host.Frame();
+		Color ramped = body.material.GetColor("_Color");
+		Assert.True(ramped.r > 0.8f && ramped.g < 0.01f && ramped.b > 0.01f && ramped.a > 0.99f, ramped.ToString());
 	}
 
 	[Fact]
