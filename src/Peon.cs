@@ -561,8 +561,9 @@ public class Peon : Enemy
 		ray.direction = -transform.up;
 		Debug.DrawRay(ray.origin, ray.direction * _proximityDistance, Color.blue);
 		// The bottom rays at the edges have no length limit, so they can see a KillVolume far
-		// below. They store a hit only within _proximityDistance. A KillVolume below the leading edge while
-		// moving left asks the director for a new goal, which makes the peon turn back at a drop.
+		// below. They store a hit only within _proximityDistance. A KillVolume below the leading
+		// edge while moving left asks the director for a new goal, which makes the peon turn back
+		// at a drop.
 		if (Physics.Raycast(ray, out hitInfo, Mathf.Infinity, mask))
 		{
 			if (hitInfo.distance <= _proximityDistance && !hitInfo.collider.gameObject.GetComponent<KillVolume>())
