@@ -602,12 +602,9 @@ public class Globals
 			if( _game ) 
 			{ 
 				_game.GetTooltips().HideAllTooltips(); 
-			} 
-			CalculateTeamStats(); 
-			if( _game ) 
-			{ 
 				_game.SetWantToUnpause( false ); 
 			} 
+			CalculateTeamStats(); 
 		} 	
 		else if( _pausedPlayerNumber == playerNumber ) 
 		{ 

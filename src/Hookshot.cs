@@ -644,20 +644,13 @@ public class Hookshot : MonoBehaviour {
 			_playerCarryManager.ReleaseObject (false);
 		}
 		// Releasing the button while the object is still on the hook stops and removes any
-		// CarriedObjectManager before making it solid and dynamic again, and lets it go.
+		// CarriedObjectManager, then lets the object go: ReleaseObject makes it solid, sticky and
+		// dynamic again.
 		if (_carriedObject) {
-			if (_carriedObject.GetComponent<CarriedObjectManager>()) {
-				_carriedObject.GetComponent<CarriedObjectManager>().Stop();
-				Destroy(_carriedObject.GetComponent<CarriedObjectManager>());
-			}
-			if (_carriedObject.rigidbody) {
-				_carriedObject.rigidbody.isKinematic = false;
-			}
-			_carriedObject.collider.isTrigger = false;
-			
-			Block block = _carriedObject.GetComponentInChildren<Block>();
-			if (block) {
-				block.Sticky = true;
+			CarriedObjectManager manager = _carriedObject.GetComponent<CarriedObjectManager>();
+			if (manager) {
+				manager.Stop();
+				Destroy(manager);
 			}
 			ReleaseObject();
 		}

@@ -111,8 +111,7 @@ public class BlockTests : GameTest
 		LoadLevel();
 		Turret turret = Find<Turret>(t => true);
 		// Held still on the floor where the turret sees it over the block beside it.
-		GameObject peon = (GameObject)Object.Instantiate(Scenes._peonPrefab, new Vector3(11, 0, 0), Quaternion.identity);
-		peon.GetComponent<PeonMover>().enabled = false;
+		GameObject peon = Spawn(11, 0).gameObject;
 		HitPoints peonHealth = peon.GetComponent<HitPoints>();
 		int shells = 0;
 		for (int i = 0; i < 360 && peonHealth.GetHealth() == peonHealth.GetFullHealth(); i++)
