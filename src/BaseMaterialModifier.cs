@@ -84,8 +84,8 @@ public class BaseMaterialModifier : MonoBehaviour {
 			// calculate the bloom pattern
 			float bloomRampPercentage = Mathf.Sin(_flashingTimeDelta/_flashingPeriodHalfLength * Mathf.PI/2);
 			// Power over 1 saturates early; the clamp keeps the blend in 0..1.
-			float cal = Mathf.Clamp01(_flashingPower * bloomRampPercentage);
-			ApplyGlow(cal);
+			float ramp = Mathf.Clamp01(_flashingPower * bloomRampPercentage);
+			ApplyGlow(ramp);
 
 			// if we are hitting the max length change
 			if (_flashingTimeDelta >= _flashingPeriodHalfLength){

@@ -13,7 +13,7 @@ public class FireDamage : DamageOverTime
 	{
 		// The effect is made as a child so it follows the burning object; emission is stopped on
 		// teardown rather than the effect being destroyed outright.
-		_fireEffect = (GameObject)Globals.CreateEffect((GameObject)Resources.Load("Effects/FIRE"), Vector3.zero);
+		_fireEffect = Globals.CreateEffect((GameObject)Resources.Load("Effects/FIRE"), Vector3.zero);
 		_fireEffect.transform.parent = gameObject.transform;
 		_fireEffect.transform.position = gameObject.transform.position;
 		base.Start();

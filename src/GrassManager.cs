@@ -140,7 +140,7 @@ public class GrassManager : MonoBehaviour {
 
             foreach (GameObject grass in grassGroup)
             {
-                grass.transform.Translate(Vector3.right * (float)scrollAmt * offset);
+                grass.transform.Translate(Vector3.right * scrollAmt * offset);
             }
 
             // prevX jumps to the current x, so any remainder past the whole multiples is dropped

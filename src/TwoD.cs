@@ -34,7 +34,7 @@ public class TwoD : MonoBehaviour
 			newv.z = 0;
 			_rigidbody.velocity = newv;
 
-			//don't allow angular movement around z-axis
+			//only allow angular movement around the z-axis
 			Vector3 newav = new Vector3();
 			newav.z = _rigidbody.angularVelocity.z;
 			_rigidbody.angularVelocity = newav;
