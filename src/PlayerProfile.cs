@@ -49,7 +49,7 @@ public class MeterTick : DataCollection
     public MeterTick()
     {
         _ability = new NamedVariableInt("ability", _dataItems, 0, 0, 300);
-        _scale = new NamedVariableFloat("scale", _dataItems, 00f, 0f, 100f);
+        _scale = new NamedVariableFloat("scale", _dataItems, 0f, 0f, 100f);
         _bonus = new NamedVariableFloat("bonus", _dataItems, 0f, 0f, 100f);
         _animationName = new NamedVariableString("animation", _dataItems, "");
     }
@@ -252,7 +252,7 @@ public class PlayerProfile
 
         var textSet = Resources.Load("XML/" + path);
         string output = textSet.ToString();
-        XmlDocument statDoc = new System.Xml.XmlDocument();
+        XmlDocument statDoc = new XmlDocument();
         statDoc.LoadXml(output);
         int highestStatID = 0;
 
@@ -297,7 +297,7 @@ public class PlayerProfile
     {
         // Always reallocated, so any stats not present in the file stay at 0.
         _stats = new float[_numStats];
-        XmlDocument saveGame = new System.Xml.XmlDocument();
+        XmlDocument saveGame = new XmlDocument();
         // With no resolver, external DTDs and entities in the save file are not fetched.
         saveGame.XmlResolver = null;
 
