@@ -32,9 +32,7 @@ public class ChargeBar : MonoBehaviour
         // Zero scale makes the GUITexture size come only from pixelInset.
         _bar.transform.localScale = new Vector3(0, 0, 0);
         
-        Texture2D texture;
-        
-        texture = new Texture2D( 1, 1 );
+        Texture2D texture = new Texture2D( 1, 1 );
 
         texture.SetPixel(0, 0, Globals.sYellow);
         texture.Apply();
@@ -57,8 +55,7 @@ public class ChargeBar : MonoBehaviour
 			pos.y /= _cameraToLookAt.pixelHeight;
 	        _bar.transform.position = pos;
             
-		    Rect r;
-		    r = new Rect();
+		    Rect r = new Rect();
             
 			// The bar grows from its centre; at charge 0.5 and width 100 it spans 50 pixels from x
 			// = -25.

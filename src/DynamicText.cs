@@ -33,7 +33,7 @@ public class DynamicText : MonoBehaviour
         if( _mainCamera == null )
         { _mainCamera = Camera.main; }
 
-        Vector2 screenPos = (Vector2)_mainCamera.WorldToScreenPoint( worldPos );
+        Vector2 screenPos = _mainCamera.WorldToScreenPoint( worldPos );
 
         screenPos.x = screenPos.x / _mainCamera.pixelWidth;
         screenPos.y = screenPos.y / _mainCamera.pixelHeight;

@@ -3,7 +3,7 @@ using UnityEngine;
 /**
  * Fades the screen to black and back
  */
-public partial class Fade : MonoBehaviour
+public class Fade : MonoBehaviour
 {
 	protected float _fadeLength;
 	protected Color _start;

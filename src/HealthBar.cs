@@ -71,7 +71,7 @@ public class HealthBar : StatusBar
         {
             // Maps sin into 0–1 for the blend weight toward _regenColor.
             float currentT = (Mathf.Sin((Time.time - _flashingStartTime) * _regenHealthColorFlashRate) + 1) / 2;
-            _tex.color = _regenColor * currentT + (_healthColor) * (1 - currentT);
+            _tex.color = _regenColor * currentT + _healthColor * (1 - currentT);
         }
         else if (_hitPoints.GetHealth() == 0)
         {

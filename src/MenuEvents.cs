@@ -194,19 +194,19 @@ public class StartGameEvent : MenuEvent
 
     public override void Run( int playerNum, float value )
     {
-        bool hasPlayedTutorial = false;
+        bool needsTutorial = false;
         // The flag becomes true as soon as any registered player has not played the tutorial.
         foreach ( Player player in Globals._players.Values )
         {
             if ( !player._profile._playedTutorial.GetValueBool() )
             {
-                hasPlayedTutorial = true;
+                needsTutorial = true;
                 break;
             }
         }
 
         // A single player without the tutorial sends everyone to the tutorial level.
-        if ( hasPlayedTutorial )
+        if ( needsTutorial )
         {
             Globals.LoadLevel( _tutorialLevel, _fadeLength );
         }

@@ -58,17 +58,13 @@ public class MenuItem : MenuItemBase
 			base.Update( ); // Active menu item's Update method.
 		
 		// Keeps all of the children in front of this parent object.
-		Transform tranToMove;
 		foreach ( Transform tran in GetComponentsInChildren<Transform>( ) )
 		{
+			if ( tran != transform )
 			{
-				tranToMove = tran;
-				if ( tranToMove != transform )
-				{
-					// Every child, except this object itself, is forced to the same local depth
-					// each frame, which keeps it in front of the parent.
-					tranToMove.localPosition = new Vector3( tran.localPosition.x, tran.localPosition.y, _childZDepth );
-				}
+				// Every child, except this object itself, is forced to the same local depth
+				// each frame, which keeps it in front of the parent.
+				tran.localPosition = new Vector3( tran.localPosition.x, tran.localPosition.y, _childZDepth );
 			}
 		}
 	}

@@ -42,16 +42,16 @@ public class PlayerName : FadingObject {
 		}
 		if(Time.time < (_lastUpdateTime + _fadeTime)){
 			// Fading in: alpha goes from 0 to 1 over _fadeTime.
-			float deltaTime = (Time.time - _lastUpdateTime)/_fadeTime;
-			SetAlpha(deltaTime);
+			float alpha = (Time.time - _lastUpdateTime)/_fadeTime;
+			SetAlpha(alpha);
 		}
 		else if(Time.time > (_lastUpdateTime + _displayTime - _fadeTime))
 		{
 			if(_wantsToFadeOut)
 			{
 				_active = false;
-				float deltaTime =  (_lastUpdateTime + _displayTime - Time.time)/_fadeTime;
-				SetAlpha(deltaTime);
+				float alpha =  (_lastUpdateTime + _displayTime - Time.time)/_fadeTime;
+				SetAlpha(alpha);
 			}
 			else
 			{

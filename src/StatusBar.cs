@@ -52,8 +52,8 @@ public class StatusBar : FadingObject {
 		Texture2D tex = new Texture2D(_textureWidth, _textureHeight);
 		// Texture i shows i/(_numTextures-1) of _maxValue. With 21 textures and a maximum of 100,
 		// i=10 gives 50, and barEnd is 20-(50*0.2)=10, so pixels 10 to 19 are painted black.
-		int currentHealth = (int)((float)(_maxValue) / (float)(_numTextures-1) * (float) (i));
-		int barEnd = _textureWidth - (int)((_maxValue - currentHealth) * ((float)_textureWidth / (float)_maxValue));
+		int currentHealth = (int)((float)_maxValue / (_numTextures-1) * i);
+		int barEnd = _textureWidth - (int)((_maxValue - currentHealth) * ((float)_textureWidth / _maxValue));
 		
 		Color[] colors = tex.GetPixels(0);
 		for( int j = 0; j < colors.Length; j++ )
@@ -85,9 +85,7 @@ public class StatusBar : FadingObject {
 		// -1 forces the first real value to differ, so the texture always gets refreshed.
 		_lastValue = -1;
 
-		Color black = Color.black;
-
-		_barTex[0] = CreateBarTex(0, black);
+		_barTex[0] = CreateBarTex(0, Color.black);
 		_tex.texture = _barTex[0];
 	}
 
@@ -100,7 +98,7 @@ public class StatusBar : FadingObject {
 	{
 		// Texture i shows i/(_numTextures-1) of the bar, so only a full value reaches the last
 		// texture. A maxValue of zero yields NaN or infinity before the clamp.
-		int currentTexNumber = Mathf.Clamp( (int)((float)(currentValue) / (float)(maxValue) * (_numTextures - 1)), 0, _numTextures - 1 );
+		int currentTexNumber = Mathf.Clamp( (int)((float)currentValue / maxValue * (_numTextures - 1)), 0, _numTextures - 1 );
 		if (!_barTex[currentTexNumber])
 		{
 			_barTex[currentTexNumber] = CreateBarTex(currentTexNumber, Color.black);
