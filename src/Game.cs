@@ -50,14 +50,12 @@ public class Game:MonoBehaviour{
 	
 	public List<Catwalk> _catwalks;
 	
-	internal Vector3 GetRightEdge(){
-		// Returns _leftEdge, and GetLeftEdge returns _rightEdge. In MoveCamera, _leftEdge comes
-		// from the ray through screen pixel (0,0), so the names of these getters and fields are
-		// crossed. Callers depend on the current pairing.
+	internal Vector3 GetLeftEdge(){
+		// In MoveCamera, _leftEdge comes from the ray through screen pixel (0,0).
 		return _leftEdge;
 	}
 	
-	internal Vector3 GetLeftEdge(){
+	internal Vector3 GetRightEdge(){
 		return _rightEdge;
 	}
 	
@@ -229,9 +227,9 @@ public class Game:MonoBehaviour{
 		_leftArrow = ButtonImage.PrepGUIImage ("LeftArrow", _leftArrowTexture, new Vector2(), 1.0f);
 	 
 		_rightArrowText = _rightArrow.AddComponent("GUIText") as GUIText;
-		_rightArrowText.guiText.font = Resources.Load("Fonts/MOOLBOR") as Font;
+		_rightArrowText.font = Resources.Load("Fonts/MOOLBOR") as Font;
 		_leftArrowText = _leftArrow.AddComponent("GUIText") as GUIText;
-		_leftArrowText.guiText.font = Resources.Load ("Fonts/MOOLBOR") as Font;
+		_leftArrowText.font = Resources.Load ("Fonts/MOOLBOR") as Font;
 		_rightArrowText.text = "";
 		_leftArrowText.text = "";
 	 
@@ -326,10 +324,10 @@ public class Game:MonoBehaviour{
 	 **/
 	private void SwitchPhase(){
 		if(_phases.Count > 0 && _currentPhaseNumber >= 0 && _currentPhaseNumber < _phases.Count){
-			Phase temp = _phases[_currentPhaseNumber];
-			if(temp != null){
-				temp.Activate();
-				_maxCameraZ = temp._maxCameraZoom;
+			Phase phase = _phases[_currentPhaseNumber];
+			if(phase != null){
+				phase.Activate();
+				_maxCameraZ = phase._maxCameraZoom;
 			}
 			else{
 				Debug.LogError("Could not find current phase. Number = " + _currentPhaseNumber);
@@ -385,9 +383,9 @@ public class Game:MonoBehaviour{
 		}
 		
 		//Spawn players that are still alive
-		foreach ( GameObject beastee in _checkpoints[_currentCheckpointNumber]._playerSpawners ) {
-			if ( beastee ) {
-				beastee.GetComponent<PlayerSpawner>().Reset();
+		foreach ( GameObject spawner in _checkpoints[_currentCheckpointNumber]._playerSpawners ) {
+			if ( spawner ) {
+				spawner.GetComponent<PlayerSpawner>().Reset();
 			}
 		}
 	}
@@ -395,41 +393,41 @@ public class Game:MonoBehaviour{
 	private void MoveCamera(float rightExtreme, float leftExtreme, float topExtreme) {
 		Camera camera = Camera.main;
 		
-		Ray rightRay = camera.ScreenPointToRay(new Vector3(0,0,0));
-		Ray leftRay = camera.ScreenPointToRay(new Vector3(camera.GetScreenWidth(),camera.GetScreenHeight(),0));	
+		Ray leftRay = camera.ScreenPointToRay(new Vector3(0,0,0));
+		Ray rightRay = camera.ScreenPointToRay(new Vector3(camera.GetScreenWidth(),camera.GetScreenHeight(),0));	
 	 
 		// Intersects each ray with the z = 0 plane: origin - dir * (origin.z / dir.z). For
 		// example, origin z = -20 and dir z = 0.5 move 40 units along the ray. The ray at (0,0)
 		// gives the bottom-left corner, and the ray at the full screen size gives the top-right
 		// corner.
-		_leftEdge = rightRay.origin-rightRay.direction*rightRay.origin.z/rightRay.direction.z;
-		_rightEdge = leftRay.origin-leftRay.direction*leftRay.origin.z/leftRay.direction.z;
+		_leftEdge = leftRay.origin-leftRay.direction*leftRay.origin.z/leftRay.direction.z;
+		_rightEdge = rightRay.origin-rightRay.direction*rightRay.origin.z/rightRay.direction.z;
 		
 		// A positive value means the rightmost player is within the margin of the visible edge, or
 		// past it, and the camera must pan or zoom out by that much. A negative value means there
 		// is slack on that side.
-		float leftDeltaX = rightExtreme - (_rightEdge.x-_cameraMarginInWorldspace);
-		float rightDeltaX = _leftEdge.x+_cameraMarginInWorldspace-leftExtreme;
+		float rightDeltaX = rightExtreme - (_rightEdge.x-_cameraMarginInWorldspace);
+		float leftDeltaX = _leftEdge.x+_cameraMarginInWorldspace-leftExtreme;
 		float newX = 0.0f;		//Where X will be
 		
 		
 		// When both sides have slack, x stays put. Otherwise the camera pans toward the side that
 		// overflows more.
-		if(rightDeltaX < 0 && leftDeltaX < 0 ) {
+		if(leftDeltaX < 0 && rightDeltaX < 0 ) {
 			newX= camera.transform.position.x;
-		} else if(leftDeltaX > rightDeltaX) {
-			newX = camera.transform.position.x + leftDeltaX;
+		} else if(rightDeltaX > leftDeltaX) {
+			newX = camera.transform.position.x + rightDeltaX;
 		} else {
-			newX = camera.transform.position.x - rightDeltaX;
+			newX = camera.transform.position.x - leftDeltaX;
 		}
 		
 		float wantedDeltaZoom = 0.0f;
 		// If either side overflows, the zoom follows the larger overflow. If neither does, the
 		// zoom follows the smaller slack, which is negative, so the camera zooms in.
-		if(leftDeltaX > 0 || rightDeltaX > 0 ) {
-			wantedDeltaZoom = Mathf.Max(leftDeltaX, rightDeltaX);
+		if(rightDeltaX > 0 || leftDeltaX > 0 ) {
+			wantedDeltaZoom = Mathf.Max(rightDeltaX, leftDeltaX);
 		} else {
-			wantedDeltaZoom = Mathf.Min(leftDeltaX, rightDeltaX);
+			wantedDeltaZoom = Mathf.Min(rightDeltaX, leftDeltaX);
 		}
 		
 		float wantedDeltaYZoom = topExtreme - (_rightEdge.y-_cameraYMarginInWorldSpace);
@@ -443,10 +441,10 @@ public class Game:MonoBehaviour{
 		// Raises the camera by tan(FOV/2) times its distance behind _maxCameraZ, so the floor
 		// framing holds as it zooms out. With a 60° FOV and a height of 10, that is about 5.77
 		// units.
-		float increaseX = Mathf.Tan(Mathf.Deg2Rad* (camera.fieldOfView*0.5f)) *height;
+		float increaseY = Mathf.Tan(Mathf.Deg2Rad* (camera.fieldOfView*0.5f)) *height;
 		
 		Vector3 wantedPosition = new Vector3(newX, 
-		_phases[_currentPhaseNumber]._cameraY+increaseX,
+		_phases[_currentPhaseNumber]._cameraY+increaseY,
 		newZoom);
 		
 		
@@ -595,14 +593,13 @@ public class Game:MonoBehaviour{
 	public void KillPlayer(int playerNum) {
 		Globals._players[playerNum]._gameInfo._isDead = true;
 		
-		bool everyoneDead = false;
+		bool anyoneAlive = false;
 		foreach(Player player in Globals._players.Values) {
-			// This flag is true when anyone is still alive, despite its name. The checkpoint
-			// reload fades in only when every player is dead.
-			everyoneDead |= !player._gameInfo._isDead;
+			// The checkpoint reload fades in only when every player is dead.
+			anyoneAlive |= !player._gameInfo._isDead;
 		}
 		
-		if(!everyoneDead) {
+		if(!anyoneAlive) {
 			GameObject fade = new GameObject("Fade");
 			Fade fadeScript = fade.AddComponent<Fade>();
 			fadeScript.DoFade(1.0f, new Fade.FUNC( LoadCurrentCheckpoint));
@@ -708,7 +705,7 @@ public class Game:MonoBehaviour{
 				Globals.LoadLevel(_winLevel, 0.5f);
 			}
 			else{
-				(Camera.main.GetComponent<GlowEffect>()).enabled = false;
+				Camera.main.GetComponent<GlowEffect>().enabled = false;
 			}
 		}
 		_gameOver = true;
@@ -833,21 +830,21 @@ public class Game:MonoBehaviour{
 	 * Checks the distance of a mover and throws it back.
 	 **/
 	public static void ClampMover(Mover mover) {
-		Game work = Globals._game;
+		Game game = Globals._game;
 		// Movers are only pushed back while the camera is at or beyond its farthest zoom. Before
 		// that, MoveCamera zooms out to keep them in view instead.
-		if (Camera.main.transform.position.z > work._minCameraZ) {
+		if (Camera.main.transform.position.z > game._minCameraZ) {
 			return;
 		}
 		Vector3 pos = Camera.main.WorldToScreenPoint (mover.transform.position);
 		float pctOfWidth = (pos.x / Camera.main.pixelWidth);
 		// Holds the mover within _moveMargin of each screen edge. With 0.05, its x stays between
 		// 5% and 95% of the width, and its horizontal velocity is zeroed when clamped.
-		if ( pctOfWidth > ( 1 - work._moveMargin)) {
-			pctOfWidth = 1 - work._moveMargin;
+		if ( pctOfWidth > ( 1 - game._moveMargin)) {
+			pctOfWidth = 1 - game._moveMargin;
 			mover.rigidbody.velocity = new Vector3(0,mover.rigidbody.velocity.y, mover.rigidbody.velocity.z);
-		} else if ( pctOfWidth < work._moveMargin) {
-			pctOfWidth = work._moveMargin;
+		} else if ( pctOfWidth < game._moveMargin) {
+			pctOfWidth = game._moveMargin;
 			mover.rigidbody.velocity = new Vector3(0,mover.rigidbody.velocity.y, mover.rigidbody.velocity.z);
 		}
 		// Setting pos.x back and un-projecting keeps pos.z, the screen depth, so the new world x
