@@ -17,7 +17,7 @@ public class FireworksShell : MonoBehaviour {
 
     private bool _hasExploded;
 
-    static GameObject _fireworksPrefab;
+    static GameObject _fireworksParticlesPrefab;
 
 	// Use this for initialization
 	void Start () {
@@ -29,7 +29,7 @@ public class FireworksShell : MonoBehaviour {
 
         // Reloaded on every Start, unlike the launcher, which loads only when the static field is
         // empty.
-        _fireworksPrefab = Resources.Load("Effects/Fireworks/FireworksParticles", typeof(GameObject)) as GameObject;
+        _fireworksParticlesPrefab = Resources.Load("Effects/Fireworks/FireworksParticles", typeof(GameObject)) as GameObject;
 	}
 	
 	void FixedUpdate () {
@@ -76,7 +76,7 @@ public class FireworksShell : MonoBehaviour {
 
         _trail.autodestruct = true;
 
-        GameObject fw = Instantiate(_fireworksPrefab, transform.position, Quaternion.identity) as GameObject;
+        GameObject fw = Instantiate(_fireworksParticlesPrefab, transform.position, Quaternion.identity) as GameObject;
         // The burst joins the launcher, not the shell, so it is not removed when the shell is
         // destroyed.
         fw.transform.parent = transform.parent;

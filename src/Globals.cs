@@ -27,7 +27,7 @@ public class Globals
 	static NamedVariableGameObject _RSButton = new NamedVariableGameObject( "RS", _namedVariables, (GameObject)Resources.Load( "Popups/RSButton" ) ); 
 	static NamedVariableGameObject _RTButton = new NamedVariableGameObject( "RT", _namedVariables, (GameObject)Resources.Load( "Popups/RTButton" ) ); 
 	static NamedVariableGameObject _LTButton = new NamedVariableGameObject( "LT", _namedVariables, (GameObject)Resources.Load( "Popups/LTButton" ) ); 
-	static NamedVariableGameObject _RButton = new NamedVariableGameObject( "RB", _namedVariables, (GameObject)Resources.Load( "Popups/RBButton" ) ); 
+	static NamedVariableGameObject _RBButton = new NamedVariableGameObject( "RB", _namedVariables, (GameObject)Resources.Load( "Popups/RBButton" ) ); 
 	static NamedVariableGameObject _LBButton = new NamedVariableGameObject( "LB", _namedVariables, (GameObject)Resources.Load( "Popups/LBButton" ) );
 
 	private static Texture _redPlayerTexture = (Texture)Resources.Load("PlayerTextures/minerdiffusealphared");
@@ -678,10 +678,10 @@ public class Globals
 	{
 		// The current colour goes to the back of the free pool before the head is taken, so
 		// repeated switches cycle through every free colour.
-		_playerColors.Add( _players[ (int)playernum ]._color ); 
-		_usedColors.Remove( _players[ (int)playernum ]._color ); 
-		_playerTextures.Add( _players[ (int)playernum ]._texture ); 
-		_usedTextures.Remove( _players[ (int)playernum ]._texture );
+		_playerColors.Add( _players[ playernum ]._color ); 
+		_usedColors.Remove( _players[ playernum ]._color ); 
+		_playerTextures.Add( _players[ playernum ]._texture ); 
+		_usedTextures.Remove( _players[ playernum ]._texture );
 		
 		AssignColor( playernum ); 
 	}

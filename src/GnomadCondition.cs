@@ -67,10 +67,9 @@ public class GnomadCondition
 		}
 		if (_state == TimelineScript.TriggerState.UNTRIGGERED) {
 			bool allConditionsTrue = true;
-			// Despite its name, this becomes true once any active subcondition exists; a group
-			// with none active never triggers.
-			bool noActiveConditions = false;//if we get no active conditions, the no active
-			//component of the condition groups will START False by default
+			// Becomes true once any active subcondition exists; a group with none active never
+			// triggers.
+			bool anyActiveConditions = false;
 			foreach (GnomadSubcondition subcon in Subconditions) {
 				if (subcon.Type == GnomadSubcondition.SubconditionType.UNDEFINED) {
 					continue;
@@ -80,12 +79,12 @@ public class GnomadCondition
 					allConditionsTrue = subcon.triggerUpdateAndCheck (deltaTime, timeline, curEvent)
 					&& allConditionsTrue;
 					// Marks that at least one subcondition took part in the check.
-					noActiveConditions = true;
+					anyActiveConditions = true;
 				}
 			}
 
 			//if all were true, set this condition group, but NOT event, triggered.
-			if (allConditionsTrue && noActiveConditions != false) {
+			if (allConditionsTrue && anyActiveConditions) {
 				_state = TimelineScript.TriggerState.TRIGGERED;
 			} else if (_concurrentActivation) {
 				//reset all of the subconditions so we can activate again

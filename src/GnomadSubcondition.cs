@@ -458,13 +458,13 @@ public class GnomadSubcondition
 		}
 		else
 		{
-			HitPoints _trigger = _triggerObject.GetComponent<HitPoints>();
-			if (_trigger == null)
+			HitPoints hitPoints = _triggerObject.GetComponent<HitPoints>();
+			if (hitPoints == null)
 			{
 				LogErrorAndDeactivate("Trigger object does not have hitPoints in an object health check subcondition");
 				return;
 			}
-			_comparisonInt = Gnomath.GetRoundedPercent(_trigger.GetHealth(), _trigger.GetFullHealth());
+			_comparisonInt = Gnomath.GetRoundedPercent(hitPoints.GetHealth(), hitPoints.GetFullHealth());
 		}
 		
 		if (intValueCheck(_comparisonInt))
@@ -518,13 +518,13 @@ public class GnomadSubcondition
 			return;
 		}
 		
-		TriggerVolumeBlock _trigger = _triggerObject.GetComponent<TriggerVolumeBlock>();
-		if (_trigger == null)
+		TriggerVolumeBlock volume = _triggerObject.GetComponent<TriggerVolumeBlock>();
+		if (volume == null)
 		{
 			LogErrorAndDeactivate("Trigger object is not a TriggerVolumeBlock in an object health check subcondition");
 			return;
 		}
-		_comparisonInt = _trigger.NumBlocksInTrigger;
+		_comparisonInt = volume.NumBlocksInTrigger;
 		
 		if (intValueCheck(_comparisonInt))
 		{

@@ -49,14 +49,14 @@ public class NPCDialogue : MonoBehaviour {
 		_boxObject.guiTexture.texture = _boxTexture;
 		_boxObject.layer = 30;
 
-		Rect tmp = new Rect();
+		Rect inset = new Rect();
 
 		// set the portrait pixel inset
-		tmp.width = _portraitWidth;
+		inset.width = _portraitWidth;
 		// Keeps the portrait's aspect ratio, e.g. width 128 on a 256x512 texture gives height 256.
-		tmp.height = _portraitWidth*_portraitTexture.height/_portraitTexture.width;
-		tmp.y = -tmp.height;
-		_portraitObject.guiTexture.pixelInset = tmp;
+		inset.height = _portraitWidth*_portraitTexture.height/_portraitTexture.width;
+		inset.y = -inset.height;
+		_portraitObject.guiTexture.pixelInset = inset;
 
 		// text object
 		_textObject = (GameObject)Instantiate(_textPrefab);
@@ -67,12 +67,12 @@ public class NPCDialogue : MonoBehaviour {
 		tf.position = v;
 		_textObject.guiText.text = "" ;
 
-		tmp.x = tmp.width;
+		inset.x = inset.width;
 		// Box starts right of the portrait and matches its height, keeping the box texture's
 		// aspect.
-		tmp.width = tmp.height*_boxTexture.width/_boxTexture.height;
-		tmp.y = -tmp.height;
-		_boxObject.guiTexture.pixelInset = tmp;
+		inset.width = inset.height*_boxTexture.width/_boxTexture.height;
+		inset.y = -inset.height;
+		_boxObject.guiTexture.pixelInset = inset;
 
 		// for whatever reason, setting the scale sets a z of 1, so we need to set z afterwards
 		Vector3 v3 = new Vector3(0,0,1);
@@ -91,10 +91,10 @@ public class NPCDialogue : MonoBehaviour {
 		_eventTime = Time.realtimeSinceStartup;
 
 		// button icon
-		GameObject go = (GameObject)Instantiate(( Globals._namedVariables["Y"].GetValueGameObject() ));
+		GameObject go = (GameObject)Instantiate(Globals._namedVariables["Y"].GetValueGameObject());
 		tf = go.transform;
-		v = new Vector3(_portraitPosition.x + (_portraitWidth + tmp.width)/Camera.main.pixelWidth - 2.5f*_padding,
-			_portraitPosition.y - tmp.height/Camera.main.pixelHeight, 5.0f);
+		v = new Vector3(_portraitPosition.x + (_portraitWidth + inset.width)/Camera.main.pixelWidth - 2.5f*_padding,
+			_portraitPosition.y - inset.height/Camera.main.pixelHeight, 5.0f);
 		tf.position = v;
 
 		_buttonIcon = go;
@@ -104,10 +104,10 @@ public class NPCDialogue : MonoBehaviour {
 	void Update () {
 
 		// do delay and type effect
-		string tmp = _stringList[_currentSlide];
+		string currentString = _stringList[_currentSlide];
 		// Shows one more letter every _letterDelay seconds; position starts at 1 so the first
 		// letter appears first.
-		if ((_currentStringPos <= tmp.Length) && (Time.realtimeSinceStartup > (_eventTime + _letterDelay))){
+		if ((_currentStringPos <= currentString.Length) && (Time.realtimeSinceStartup > (_eventTime + _letterDelay))){
 			_textObject.guiText.text = _stringList[_currentSlide].Substring(0,_currentStringPos);
 			_currentStringPos++;
 			_eventTime = Time.realtimeSinceStartup;
@@ -118,13 +118,13 @@ public class NPCDialogue : MonoBehaviour {
 			// Button names are the player key followed by "Y", e.g. "1Y"; any player can advance.
 			if (Input.GetButtonDown(k + "Y")){
 				// One advance a frame, however many players press.
-				NextSlide(tmp);
+				NextSlide(currentString);
 				break;
 			}
 		}
 
 		// Show the continuation icon
-		if (_currentStringPos < tmp.Length){
+		if (_currentStringPos < currentString.Length){
 			_buttonIcon.active = false;
 		}else{
 			_buttonIcon.active = true;

@@ -17,22 +17,22 @@ public class UnlockDynamite : MonoBehaviour {
 			Globals._game._dynamiteLocked = false;
 			
 			// create our effects
-			GameObject prefab = Resources.Load("Effects/RewardEffect",typeof(GameObject)) as GameObject;
+			GameObject rewardPrefab = Resources.Load("Effects/RewardEffect",typeof(GameObject)) as GameObject;
 			// Loaded on every pickup; both effects are created per player that has a mover.
-			GameObject prefab2 = Resources.Load("Effects/Unlocks/UnlockDynamiteEffect",typeof(GameObject)) as GameObject;
-			foreach( Player play in Globals._players.Values ){
-				Mover m = play._mover;
+			GameObject unlockPrefab = Resources.Load("Effects/Unlocks/UnlockDynamiteEffect",typeof(GameObject)) as GameObject;
+			foreach( Player player in Globals._players.Values ){
+				Mover m = player._mover;
 				if( m ){
 					// this effect pops up above ( includes shockwave )
-					GameObject effect = Instantiate(prefab,m.transform.position,Quaternion.identity) as GameObject;
+					GameObject rewardEffect = Instantiate(rewardPrefab,m.transform.position,Quaternion.identity) as GameObject;
 					// Parented so the reward effect follows the player.
-					effect.transform.parent = m.transform;
+					rewardEffect.transform.parent = m.transform;
 					
 					// this effect is a body-wrapper and must be effected by UnlockEffect
-					GameObject effect2 = Instantiate(prefab2) as GameObject;
-					effect2.transform.position = m.transform.position + _effectOffset;
+					GameObject unlockEffect = Instantiate(unlockPrefab) as GameObject;
+					unlockEffect.transform.position = m.transform.position + _effectOffset;
 					// Not parented; UnlockEffect is given the target instead.
-					effect2.GetComponent<UnlockEffect>().SetTarget( m.gameObject );
+					unlockEffect.GetComponent<UnlockEffect>().SetTarget( m.gameObject );
 				}
 			}
 			

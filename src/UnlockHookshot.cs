@@ -18,22 +18,22 @@ public class UnlockHookshot : MonoBehaviour {
 			Globals._game._hookshotLocked = false;
 			
 			// create our effects
-			GameObject prefab = Resources.Load("Effects/RewardEffect",typeof(GameObject)) as GameObject;
+			GameObject rewardPrefab = Resources.Load("Effects/RewardEffect",typeof(GameObject)) as GameObject;
 			// One reward effect and one unlock wrapper per player that has a mover.
-			GameObject prefab2 = Resources.Load("Effects/Unlocks/UnlockHookshotEffect",typeof(GameObject)) as GameObject;
-			foreach( Player play in Globals._players.Values ){
-				Mover m = play._mover;
+			GameObject unlockPrefab = Resources.Load("Effects/Unlocks/UnlockHookshotEffect",typeof(GameObject)) as GameObject;
+			foreach( Player player in Globals._players.Values ){
+				Mover m = player._mover;
 				if( m ){
 					// this effect pops up above ( includes shockwave )
-					GameObject effect = Instantiate(prefab,m.transform.position,Quaternion.identity) as GameObject;
-					effect.transform.parent = m.transform;
+					GameObject rewardEffect = Instantiate(rewardPrefab,m.transform.position,Quaternion.identity) as GameObject;
+					rewardEffect.transform.parent = m.transform;
 					
 					// this effect is a body-wrapper and must be effected by UnlockEffect
-					GameObject effect2 = Instantiate(prefab2) as GameObject;
-					effect2.transform.position = m.transform.position + _effectOffset;
+					GameObject unlockEffect = Instantiate(unlockPrefab) as GameObject;
+					unlockEffect.transform.position = m.transform.position + _effectOffset;
 					// The wrapper is positioned above the player and tracked through UnlockEffect,
 					// not parenting.
-					effect2.GetComponent<UnlockEffect>().SetTarget( m.gameObject );
+					unlockEffect.GetComponent<UnlockEffect>().SetTarget( m.gameObject );
 				}
 			}
 			
