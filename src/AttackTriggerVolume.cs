@@ -181,15 +181,15 @@ public class AttackTriggerVolume : MonoBehaviour
         {
             special.TakeDamage(_damageToDeal);
         }
-        Block block = otherObject.gameObject.GetComponent<Block>();
+        Block block = otherObject.GetComponent<Block>();
         if (block)
         {
             if (_isChargeAttack)
             {
                 // Stickiness is dropped only for the ApplyForce call and restored right after.
                 block.Sticky = false;
-                Vector3 vectorFromTrigger2 = _playerAttack.blockAttackMovementVector;
-                block.ApplyForce(new Vector3(vectorFromTrigger2.x * _movement.GetForwardVector().x, vectorFromTrigger2.y, 0), _forceToPush);
+                Vector3 vectorFromTrigger = _playerAttack.blockAttackMovementVector;
+                block.ApplyForce(new Vector3(vectorFromTrigger.x * _movement.GetForwardVector().x, vectorFromTrigger.y, 0), _forceToPush);
 
                 block.Sticky = true;
                 SendMessageUpwards("IncrementPlayerStat", Stats.pgcmeleeblokhit);

@@ -72,8 +72,8 @@ public class Bow : PersistentAbility
         parabola.transform.parent = gameObject.transform;
         _parabolaRenderer = parabola.AddComponent<LineRenderer>();
         _parabolaRenderer.material = _bowChargeMaterial;
-        Color temp = Globals._players[_playerNumber]._color;
-        _parabolaRenderer.material.color = new Color(temp.r, temp.g, temp.b, 0.6f);
+        Color playerColor = Globals._players[_playerNumber]._color;
+        _parabolaRenderer.material.color = new Color(playerColor.r, playerColor.g, playerColor.b, 0.6f);
         _parabolaRenderer.SetWidth(0.2f, 0.05f);
         _parabolaRenderer.SetVertexCount(numParabolaVertices);
         _parabolaRenderer.renderer.enabled = false;

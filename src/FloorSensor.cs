@@ -81,11 +81,11 @@ public class FloorSensor : MonoBehaviour
     GameObject Valid(GameObject obj)
     {
         Block block = obj.GetComponent<Block>();
-        BlockSensor hasblocksensor = obj.GetComponent<BlockSensor>();
-        if (hasblocksensor != null)
+        BlockSensor blockSensor = obj.GetComponent<BlockSensor>();
+        if (blockSensor != null)
         {
             // A BlockSensor child counts as its parent block.
-            block = hasblocksensor.transform.parent.GetComponent<Block>();
+            block = blockSensor.transform.parent.GetComponent<Block>();
         }
         if (block != null && !block.IsFloor)
         {

@@ -607,7 +607,7 @@ public class Hookshot : MonoBehaviour {
 		}
 		
 		// Apply the rotation to the Hook End and play it
-		float shootAngle = 57.2957795f * Mathf.Atan2 (normalizedHookshotDirection.y, normalizedHookshotDirection.x);
+		float shootAngle = Mathf.Rad2Deg * Mathf.Atan2 (normalizedHookshotDirection.y, normalizedHookshotDirection.x);
 		hookshotEnd.transform.rotation = Quaternion.Euler(0, 0, -90 + shootAngle);
 		_animations.PlayHookshotAnimation(shootAngle);
 

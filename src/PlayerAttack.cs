@@ -147,7 +147,7 @@ public class PlayerAttack : MonoBehaviour
     /// </summary>
     void Start()
     {
-        _chargeBar = gameObject.AddComponent<ChargeBar>() as ChargeBar;
+        _chargeBar = gameObject.AddComponent<ChargeBar>();
         _chargeBar.transform.parent = gameObject.transform;
         _chargeBar.setBarDimensions(_chargeBarWidth, _chargeBarHeight);
 
@@ -525,17 +525,17 @@ public class PlayerAttack : MonoBehaviour
 
         //Gnomad Ground Pound Upgrade: AoE Damage
         Vector3 forwardVector = _movement.GetForwardVector();
-        bool isGpImpact;
+        bool burnsEnemies;
         if (Globals.GetStats(Stats.firemeleeability, _playerNumber) == 0) {
-            isGpImpact = false;
+            burnsEnemies = false;
         } else {
-            isGpImpact = true;
+            burnsEnemies = true;
         }
 
         if (Globals.GetStats(Stats.aoesmashability, _playerNumber) != 0) 
         {
             Globals.CreateEffect(_gpUpgrExplosionEffect, transform.position);
-            Gnomath.AOEDamage<Enemy>(gameObject, null, gameObject.transform.position, _gpUpgrFullDamageRadius, _gpUpgrMinDamageRadius, _gpUpgrMinDamage, _gpUpgrMaxDamage, _groundPoundKillsEnemies, isGpImpact);
+            Gnomath.AOEDamage<Enemy>(gameObject, null, gameObject.transform.position, _gpUpgrFullDamageRadius, _gpUpgrMinDamageRadius, _gpUpgrMinDamage, _gpUpgrMaxDamage, _groundPoundKillsEnemies, burnsEnemies);
         }
         else
         {
@@ -549,7 +549,7 @@ public class PlayerAttack : MonoBehaviour
             {
                 nearestEnemy.TakeDamageFromPlayer(_groundPoundDamage, gameObject, _groundPoundKillsEnemies, true, null);
 
-                if (isGpImpact)
+                if (burnsEnemies)
                 {
                     Globals.BurnEnemy(nearestEnemy.gameObject, gameObject, null);
                 }
@@ -573,9 +573,9 @@ public class PlayerAttack : MonoBehaviour
         return _isPressingAttack || _isAttackQueued;
     }
 
-    public void SetLastStrike(int _newLastStrike)
+    public void SetLastStrike(int newLastStrike)
     {
-        _lastStrikeNumber = _newLastStrike;
+        _lastStrikeNumber = newLastStrike;
     }
 
     /// <summary>

@@ -204,15 +204,14 @@ public class PlayerCarryManager : MonoBehaviour
 				xOffset = _dropInFrontDistance * (dropToRight ? 1 : -1);
 			}
 			
-			HitResult ObstaclesFound;
-			ObstaclesFound = ObstaclesExist(_playerCenter.position, 
+			HitResult obstaclesFound = ObstaclesExist(_playerCenter.position, 
 			                      new Vector3(Mathf.Sign(xOffset), 0, 0), _carriedObject, Mathf.Abs(xOffset));
 
-			if (ObstaclesFound == HitResult.NONE)
+			if (obstaclesFound == HitResult.NONE)
 			{
 				return _playerCenter.position + new Vector3(xOffset, 0, 0);
 			}
-			else if (ObstaclesFound != HitResult.HIT_ENEMY)
+			else if (obstaclesFound != HitResult.HIT_ENEMY)
 			{
 				//we hit a block, let's see if we can drop it to high ground instead
 
@@ -310,8 +309,8 @@ public class PlayerCarryManager : MonoBehaviour
 		Block block = _carriedObject.GetComponent<Block>();
 		block.IsBeingCarried = true;
 
-		CarriedObjectManager _carriedObjectManager = _carriedObject.AddComponent<CarriedObjectManager>();
-		_carriedObjectManager.setPlayerCarryManager(this);
+		CarriedObjectManager carriedObjectManager = _carriedObject.AddComponent<CarriedObjectManager>();
+		carriedObjectManager.setPlayerCarryManager(this);
 		hookshotable.isCurrentlyCarried = true;
 			
 		// Player and carried object must not push each other while carried; FinishReleaseObject
@@ -482,11 +481,11 @@ public class PlayerCarryManager : MonoBehaviour
 		// FixedUpdate.
 		_movement.StopMovement();
 		
-		CarriedObjectManager _carriedObjectManager = _carriedObject.GetComponent<CarriedObjectManager>();
+		CarriedObjectManager carriedObjectManager = _carriedObject.GetComponent<CarriedObjectManager>();
 
-		if (_carriedObjectManager)
+		if (carriedObjectManager)
 		{
-			_carriedObjectManager.SetSilenced(true); //don't clank when we put down our block
+			carriedObjectManager.SetSilenced(true); //don't clank when we put down our block
 		}
 
 		Block block = _carriedObject.GetComponent<Block>();
@@ -614,12 +613,12 @@ public class PlayerCarryManager : MonoBehaviour
 			_carriedObject.rigidbody.isKinematic = false;
 		}
 
-		CarriedObjectManager _carriedObjectManager = _carriedObject.GetComponent<CarriedObjectManager>();
+		CarriedObjectManager carriedObjectManager = _carriedObject.GetComponent<CarriedObjectManager>();
 
-		if (_carriedObjectManager)
+		if (carriedObjectManager)
 		{
-			_carriedObjectManager.Stop();
-			Destroy(_carriedObjectManager);
+			carriedObjectManager.Stop();
+			Destroy(carriedObjectManager);
 		}
 
 		Block block = _carriedObject.GetComponent<Block>();
@@ -629,15 +628,15 @@ public class PlayerCarryManager : MonoBehaviour
 			SendMessageUpwards("IncrementPlayerStat", Stats.pgblocksdrop);
 			// Experience halves with each earlier drop, e.g. base 10 dropped twice gives 10/4 = 2
 			// after truncation; the text shows only while this is above 0.
-			int expMultiplier = (int)((float)block._baseExp / Mathf.Pow(2.0f, block.GetTimesDropped()));
-			if(expMultiplier > 0)
+			int dropExperience = (int)(block._baseExp / Mathf.Pow(2.0f, block.GetTimesDropped()));
+			if(dropExperience > 0)
 			{
 				List<GameObject> playerMessageTarget = new List<GameObject>();
 				playerMessageTarget.Add(this.gameObject);
 				
 				if(!Globals._game._isTutorial)
 				{
-					Globals._game.CreateFlyingText<ExperienceText>("ExperienceText" ,this.transform.position, playerMessageTarget, expMultiplier.ToString(), _playerNumber); //show experience gained from dropping the block
+					Globals._game.CreateFlyingText<ExperienceText>("ExperienceText" ,this.transform.position, playerMessageTarget, dropExperience.ToString(), _playerNumber); //show experience gained from dropping the block
 				}
 			}
 

@@ -8,9 +8,9 @@ public class PlayerCarryTrigger : MonoBehaviour
 {
 	CarriedObjectManager _carriedObjectManager;
 
-	public void setCarriedObjectManager(CarriedObjectManager _carriedObjectManager)
+	public void setCarriedObjectManager(CarriedObjectManager carriedObjectManager)
 	{
-		this._carriedObjectManager = _carriedObjectManager;
+		this._carriedObjectManager = carriedObjectManager;
 	}
 	public void clearCarriedObjectManager()
 	{

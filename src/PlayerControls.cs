@@ -444,25 +444,25 @@ public class PlayerControls : PlayerKillableControls {
 	//We are in this other function mainly because we need to use FixedUpdate for
 	//the revive, but once we are done we can use this to compare it to other things
 	private void KillVolumeLogic(Collider other) {
-		KillVolume killTest = other.gameObject.GetComponent<KillVolume>();
+		KillVolume killVolume = other.gameObject.GetComponent<KillVolume>();
 
 		// Kills unless the volume only teleports; either way the player is moved to a random point
 		// within plus or minus _deathRegion on each axis around _deathLocation.
-		if(killTest != null && killTest._shouldAffectPlayers) {
-			if(killTest._teleportsPlayersRatherThanKills == false) {
+		if(killVolume != null && killVolume._shouldAffectPlayers) {
+			if(killVolume._teleportsPlayersRatherThanKills == false) {
 				_hitPoints.Kill();
 			}
-			Vector3 awfulName = killTest._deathRegion;
+			Vector3 deathRegion = killVolume._deathRegion;
 			Transform playerLoc = _movement.gameObject.transform;
-			Vector3 deathLocation = killTest._deathLocation;
-			Vector3 randomOffset = new Vector3(Random.Range(-awfulName.x, awfulName.x),
-			                               Random.Range(-awfulName.y, awfulName.y),
-			                               Random.Range(-awfulName.z, awfulName.z));
+			Vector3 deathLocation = killVolume._deathLocation;
+			Vector3 randomOffset = new Vector3(Random.Range(-deathRegion.x, deathRegion.x),
+			                               Random.Range(-deathRegion.y, deathRegion.y),
+			                               Random.Range(-deathRegion.z, deathRegion.z));
 			playerLoc.position = deathLocation + randomOffset;
 			
 			//Make the player stop moving in any direction
 			_mover.IsInKillVolume = true;
-			_hitKillVolume = killTest;
+			_hitKillVolume = killVolume;
 		}
 	}
 	
@@ -504,8 +504,8 @@ public class PlayerControls : PlayerKillableControls {
 			Globals.SetStats(Stats.timenearrevive, 0, _playerNumber);
 			_reviveTarget = null;
 		}
-		KillVolume killTest = other.gameObject.GetComponent<KillVolume>();
-		if(killTest == _hitKillVolume) {
+		KillVolume killVolume = other.gameObject.GetComponent<KillVolume>();
+		if(killVolume == _hitKillVolume) {
 			_mover.IsInKillVolume = false;		
 		}
 	}

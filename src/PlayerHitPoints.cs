@@ -44,14 +44,14 @@ public class PlayerHitPoints : HitPoints {
 			SetFlashFrequency();
 			_healthFloat = value;
 			if(_healthFloat > 1 || _healthFloat < -1) {
-				int wholeParte = (int) _healthFloat;
-				_health += wholeParte;
+				int wholePart = (int) _healthFloat;
+				_health += wholePart;
 				
 				//Check if we were near death before adding health and tell the materialmodifier we aren't anymore
-				if(_health-wholeParte <= _warningHealthAmount*_maxHealth && _health > _warningHealthAmount*_maxHealth && _materialModifier) {
+				if(_health-wholePart <= _warningHealthAmount*_maxHealth && _health > _warningHealthAmount*_maxHealth && _materialModifier) {
 					_materialModifier.DeactivateFlashing();
 				}
-				_healthFloat -= wholeParte;
+				_healthFloat -= wholePart;
 			}
 		}
 	}
@@ -178,7 +178,7 @@ public class PlayerHitPoints : HitPoints {
 			else { //If we aren't done reviving yet
 			// Picks a spinner frame by progress, e.g. 8 images at 40% shows frame 3; Min keeps the
 			// last frame at 100%.
-			_reviveDisplay.guiTexture.texture = (Texture) _reviveImages[Mathf.Min(_reviveImages.Count-1, (int) (( (Time.time - _reviveTimeStart)/_reviveTime)*_reviveImages.Count))];
+			_reviveDisplay.guiTexture.texture = _reviveImages[Mathf.Min(_reviveImages.Count-1, (int) (( (Time.time - _reviveTimeStart)/_reviveTime)*_reviveImages.Count))];
 			}
 			
 		}

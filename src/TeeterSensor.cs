@@ -48,7 +48,7 @@ public class TeeterSensor : MonoBehaviour {
 			Vector3 adjustedDirection = _direction;
 			// The x component is flipped to match the Mover's facing, whatever rotation the sensor
 			// has.
-			adjustedDirection.x *= (float)_mover.FacingDirection.x;
+			adjustedDirection.x *= _mover.FacingDirection.x;
 		
 			return new Ray( transform.position, adjustedDirection );
 		}

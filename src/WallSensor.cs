@@ -103,10 +103,10 @@ public class WallSensor : MonoBehaviour {
 	GameObject Validate( GameObject obj )
 	{
 		Block b = obj.GetComponent<Block>();
-        BlockSensor bs = obj.GetComponent<BlockSensor>();
+        BlockSensor blockSensor = obj.GetComponent<BlockSensor>();
 		// A hit on a BlockSensor child is credited to the Block on its parent.
-		if ( bs != null )
-			b = bs.transform.parent.GetComponent<Block>();
+		if ( blockSensor != null )
+			b = blockSensor.transform.parent.GetComponent<Block>();
 		
         if (b != null && !b.IsFloor)
 		{
