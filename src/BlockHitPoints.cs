@@ -45,7 +45,7 @@ public class BlockHitPoints : HitPoints {
 		// start damage
 		if (_startDamaged) {
 			// Starts at 25% health, assuming full starting health.
-			TakeDamage((int)(_startinghealth*(0.75f)));
+			TakeDamage((int)(_startinghealth*0.75f));
 		}
 	}
 
@@ -53,7 +53,7 @@ public class BlockHitPoints : HitPoints {
 	{
 		// Throws on integer division? No: both are cast first, so zero max health gives infinity
 		// or NaN.
-		float healthRatio = (float)_health/(float)_maxHealth;
+		float healthRatio = (float)_health/_maxHealth;
 
 		_smoke.UpdateEmission(1.0f - healthRatio);
 	}

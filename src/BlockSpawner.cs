@@ -35,22 +35,22 @@ public class BlockSpawner : MonoBehaviour {
 	void OnGUI()
 	{
 		float size = 50.0f;
-		float offset = 50.0f;
+		float height = 50.0f;
 		Vector3 screenPos = Camera.main.WorldToScreenPoint(transform.position);
 		if(!_randomlyJump){
 			// GUI rects count y from the top, so the screen y is flipped against Screen.height.
-			Rect buttonRect = new Rect(screenPos.x - size * 0.5f, Screen.height - screenPos.y - size * 0.5f, size, offset);
+			Rect buttonRect = new Rect(screenPos.x - size * 0.5f, Screen.height - screenPos.y - size * 0.5f, size, height);
 			if(GUI.Button(buttonRect, ">:D"))
 			{
 				Instantiate(_blockPrefab, transform.position, transform.rotation);
 			}
-			Rect button2Rect = new Rect(screenPos.x - size * 0.5f + size + 10, Screen.height - screenPos.y - size * 0.5f, size, offset);
+			Rect button2Rect = new Rect(screenPos.x - size * 0.5f + size + 10, Screen.height - screenPos.y - size * 0.5f, size, height);
 			if(GUI.Button(button2Rect, "*\\o/*"))
 			{
 				_randomlyJump = true;
 			}
 		}else{
-			Rect buttonRect = new Rect(screenPos.x - size * 0.5f, Screen.height - screenPos.y - size * 0.5f, size, offset);
+			Rect buttonRect = new Rect(screenPos.x - size * 0.5f, Screen.height - screenPos.y - size * 0.5f, size, height);
 			if(GUI.Button(buttonRect, ">:D"))
 			{
 				_randomlyJump = false;

@@ -62,9 +62,9 @@ public class CannonBall : Projectile
 			if(this._myRotation == ProjectileRotationMode.MATCH_MOVEMENT_VECTOR) {
 				// Rotation follows the actual displacement since the last step, and a zero step
 				// leaves rotation unchanged.
-				Vector3 direc = transform.position - _lastPosition;
-				if(direc != Vector3.zero)
-					transform.rotation = Quaternion.LookRotation(direc, Vector3.up);
+				Vector3 direction = transform.position - _lastPosition;
+				if(direction != Vector3.zero)
+					transform.rotation = Quaternion.LookRotation(direction, Vector3.up);
 			}
 			_lastPosition = transform.position;
 

@@ -8,10 +8,10 @@ public class CatwalkBelow : OneWayWallOutside {
 	/// </summary>
 	void OnTriggerStay(Collider other)
 	{
-		PlayerCarryManager pcm = other.gameObject.GetComponent<PlayerCarryManager>();
-		if(pcm != null)
+		PlayerCarryManager carryManager = other.gameObject.GetComponent<PlayerCarryManager>();
+		if(carryManager != null)
 		{
-			Block block = pcm.Block;
+			Block block = carryManager.Block;
 			if( block != null )
 			{
 				_oneWayWall.passObject(block.gameObject);
