@@ -1,14 +1,17 @@
+using System.Collections.Generic;
+using UnityEngine;
+
 /// Spawns objects on a time schedule with a per-object maximum
 /// such that only a certain number of the objects
 /// are created at a given time.
 /// If the objects are destroyed they will be respawned.
 /// The position and rotation of the spawner will be used for spawning.
-public class AutoSpawner : UnityEngine.MonoBehaviour
+public class AutoSpawner : MonoBehaviour
 {
   // Prefab of the object to be spawned.
-  public UnityEngine.GameObject _prefab;
+  public GameObject _prefab;
   // List of objects that have been spawned.
-  private System.Collections.Generic.List<UnityEngine.GameObject> _objects;
+  private List<GameObject> _objects;
 
   // Maximum number of objects that cannot be exceeded.
   public int _maxObjects = 3;
@@ -21,7 +24,7 @@ public class AutoSpawner : UnityEngine.MonoBehaviour
   private void Awake()
   {
     // The list is sized to the cap up front; it can still grow if _maxObjects is raised later.
-    _objects = new System.Collections.Generic.List<UnityEngine.GameObject>(_maxObjects);
+    _objects = new List<GameObject>(_maxObjects);
     // Disable the mesh at run-time
     this.renderer.enabled = false;
   }
@@ -43,7 +46,7 @@ public class AutoSpawner : UnityEngine.MonoBehaviour
     {
       // Strictly greater, so with the initial -MaxValue the first tick always passes the time
       // check.
-      return UnityEngine.Time.fixedTime > _nextSpawnTime &&
+      return Time.fixedTime > _nextSpawnTime &&
           NumObjects < _maxObjects;
     }
   }
@@ -64,10 +67,10 @@ public class AutoSpawner : UnityEngine.MonoBehaviour
   // Creates a new object and sets the timer for the next spawn.
   private void Spawn()
   {
-    _objects.Add((UnityEngine.GameObject)UnityEngine.Object.Instantiate(_prefab, transform.position, transform.rotation));
+    _objects.Add((GameObject)Instantiate(_prefab, transform.position, transform.rotation));
     // The period counts from this spawn, so at period 1.0 and spawn at 4.2 the next spawn is after
     // 5.2.
-    _nextSpawnTime = UnityEngine.Time.fixedTime + _period;
+    _nextSpawnTime = Time.fixedTime + _period;
   }
 
   // Clears the dead objects out of the list.

@@ -470,10 +470,10 @@ public class CannonEnemy : Enemy
 				}
 				else
 				{
-					Peon pm = _proximity[i].GetComponent<Peon>();
-					if(pm != null)
+					Peon peon = _proximity[i].GetComponent<Peon>();
+					if(peon != null)
 					{
-						_proximity[i] = pm._myTrigger.gameObject;
+						_proximity[i] = peon._myTrigger.gameObject;
 					}
 				}
 			}
@@ -789,7 +789,7 @@ public class CannonEnemy : Enemy
 		if(_turret.Target != null)
 		{
 			// Aim Cannon
-			Vector3 cannonRotation = new Vector3(0,0,(_turret.IntendedAngle) * MoveDirection);
+			Vector3 cannonRotation = new Vector3(0,0,_turret.IntendedAngle * MoveDirection);
 			_turret.transform.rotation = Quaternion.Euler(cannonRotation);
 		}
 	}

@@ -219,12 +219,12 @@ public abstract class Enemy : MonoBehaviour
 			if(!_attackerTurrets.ContainsKey(player))
 				_attackerTurrets.Add(player, new Dictionary<Turret, int>());
 			if(!_attackerTurrets[player].ContainsKey(turret))
-				_attackerTurrets[player].Add(turret, (int)0);
+				_attackerTurrets[player].Add(turret, 0);
 		}
 		else
 		{
 			if(!_attackers.ContainsKey(player))
-				_attackers.Add(player, (int)0);
+				_attackers.Add(player, 0);
 		}
 		
 	}
@@ -339,8 +339,8 @@ public abstract class Enemy : MonoBehaviour
                 {
                     // This is used to make spawning fun while not influencing the base behavior.
                     int randomAmount = UnityEngine.Random.Range(0, 4) * 90;
-                    GameObject newBlock = (GameObject)(Instantiate(_spawnObjects[i], transform.position, Quaternion.identity));
-                    (newBlock.GetComponent<Block>()._renderer).transform.rotation = Quaternion.Euler(0f, 0f, randomAmount);
+                    GameObject newBlock = (GameObject)Instantiate(_spawnObjects[i], transform.position, Quaternion.identity);
+                    newBlock.GetComponent<Block>()._renderer.transform.rotation = Quaternion.Euler(0f, 0f, randomAmount);
 
 					if(rigidbody)
 						newBlock.rigidbody.velocity = rigidbody.velocity;
@@ -381,7 +381,7 @@ public abstract class Enemy : MonoBehaviour
 				{
 					// Share of total experience by damage fraction; 50 damage on 200 full health
 					// with 100 awarded gives 25.
-					int personalExperience = Mathf.Min(_totalExperienceAwarded, (int)(((float)_attackerTurrets[obj][turret]/(float)_hitPoints.GetFullHealth()) * _totalExperienceAwarded));
+					int personalExperience = Mathf.Min(_totalExperienceAwarded, (int)(((float)_attackerTurrets[obj][turret]/_hitPoints.GetFullHealth()) * _totalExperienceAwarded));
 					if (personalExperience > 0)
 					{
 						//  The player gets some experience for doing damage to the enemy.
@@ -418,10 +418,10 @@ public abstract class Enemy : MonoBehaviour
 			{
 				// Experience is computed after the turret totals have been merged in, and extraXP
 				// is added once per player.
-				int giveToBarrel = Mathf.Min(_totalExperienceAwarded, (int)(((float)_attackers[player]/(float)_hitPoints.GetFullHealth()) * _totalExperienceAwarded));
+				int personalExperience = Mathf.Min(_totalExperienceAwarded, (int)(((float)_attackers[player]/_hitPoints.GetFullHealth()) * _totalExperienceAwarded));
 				if (player && !player.GetComponent<Enemy>())
 				{
-					GenerateExperience(player, giveToBarrel + extraXP);
+					GenerateExperience(player, personalExperience + extraXP);
 				}
 			}
 		}

@@ -31,7 +31,7 @@ public class EnemyHitPoints : HitPoints
 		// can own the material colour.
 		if (!_isInSpawner && !(_hookshotable && _hookshotable.isCurrentlyTargeted))
 		{
-			float ratio = ((float)_health/(float)_maxHealth);
+			float ratio = ((float)_health/_maxHealth);
 			// At half health with a ratio of 0.5 this gives (1 - 0.5) * 0.5 = 0.25, so the colour
 			// is three quarters initial and one quarter target.
 			float changeColorRatio = (1 - ratio)*_targetToInitialColorRatio;

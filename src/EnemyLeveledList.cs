@@ -87,16 +87,16 @@ public class EnemyLeveledList : MonoBehaviour {
     ///                           20%  Tier1
     /// 
     /// </summary>
-    private int getTierIndex(int[] _spawnChances)
+    private int getTierIndex(int[] spawnChances)
     {
         // The roll runs from 1 to 100 inclusive. Each entry is subtracted in order and the first
         // entry that brings it to zero or below is chosen. Example: with [80, 20, ...], a roll of
         // 85 gives 5 after tier 0, then -15 at tier 1, so tier 1 is returned.
         int roll = Random.Range(0, 100) + 1;
 
-        for (int i = 0; i < _spawnChances.Length; i++)
+        for (int i = 0; i < spawnChances.Length; i++)
         {
-            roll -= _spawnChances[i];
+            roll -= spawnChances[i];
             if(roll <= 0)
             {
                 return i;

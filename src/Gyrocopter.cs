@@ -65,8 +65,8 @@ public class Gyrocopter : Enemy
 
 	public bool DEBUG = false;
 
-	public Gyrocopter.State _myState;
-	public Gyrocopter.ZState _myZState;
+	public State _myState;
+	public ZState _myZState;
 	
 	protected bool _isTurning = false;
 	

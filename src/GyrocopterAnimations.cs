@@ -23,9 +23,9 @@ public class GyrocopterAnimations : MonoBehaviour
 		_animation["idle"].normalizedTime = Random.Range(0f, 1f);
 
 		layer = 1;
-		var leanFowardAnim = _animation["lean_forward"];
-		leanFowardAnim.layer = layer;
-		leanFowardAnim.wrapMode = WrapMode.Once;
+		var leanForwardAnim = _animation["lean_forward"];
+		leanForwardAnim.layer = layer;
+		leanForwardAnim.wrapMode = WrapMode.Once;
 		var leanBackAnim = _animation["lean_backward"];
 		leanBackAnim.layer = layer;
 		leanBackAnim.wrapMode = WrapMode.Once;

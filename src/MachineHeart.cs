@@ -41,32 +41,32 @@ public class MachineHeart : MonoBehaviour {
 		if(!_isFalling)
 			return;
 		
-		GameObject cObject = colInfo.gameObject;
+		GameObject collidedObject = colInfo.gameObject;
 		
-		if(cObject.GetComponent<PlayerName>())
+		if(collidedObject.GetComponent<PlayerName>())
 		{
 			// The hit collider is a child; hit points live on its parent.
-			GameObject pObject = cObject.transform.parent.gameObject;
+			GameObject playerObject = collidedObject.transform.parent.gameObject;
 			// Only players level with or below the core's position are hurt and pushed.
-			if(cObject.transform.position.y <= transform.position.y)
+			if(collidedObject.transform.position.y <= transform.position.y)
 			{
-				PlayerHitPoints phit = pObject.GetComponent<PlayerHitPoints>();
-				phit.TakeDamage(_damageToPlayer);
+				PlayerHitPoints playerHitPoints = playerObject.GetComponent<PlayerHitPoints>();
+				playerHitPoints.TakeDamage(_damageToPlayer);
 				
 				Vector3 dirVector = Vector3.right;
-				if(cObject.transform.position.x < transform.position.x)
+				if(collidedObject.transform.position.x < transform.position.x)
 					dirVector = Vector3.left;
 				
 				// A living player is pushed away; a dead body is moved instead.
-				if(!phit.IsDead())
-					cObject.rigidbody.AddForce(dirVector*_pushForce);
+				if(!playerHitPoints.IsDead())
+					collidedObject.rigidbody.AddForce(dirVector*_pushForce);
 				else
-					pObject.transform.Translate(dirVector*_bodyTeleportDistance);
+					playerObject.transform.Translate(dirVector*_bodyTeleportDistance);
 			}
 		}
 		else
 		{
-			Block block = cObject.GetComponent<Block>();
+			Block block = collidedObject.GetComponent<Block>();
 			if(block != null)
 			{
 				if(block.IsFloor)
@@ -75,10 +75,10 @@ public class MachineHeart : MonoBehaviour {
 					// body kinematic.
 					_isFalling = false;
 				}
-				else if(cObject.transform.position.y <= transform.position.y)
+				else if(collidedObject.transform.position.y <= transform.position.y)
 				{
 					// Only blocks not above the core are destroyed.
-					cObject.GetComponent<HitPoints>().Kill();
+					collidedObject.GetComponent<HitPoints>().Kill();
 				}
 			}
 		}

@@ -93,13 +93,13 @@ public class MachineRocketSmoke : MonoBehaviour {
     {
         if (_plane != null)
         {
-            Particle[] dandelions = _smoke.particles;
+            Particle[] particles = _smoke.particles;
 
             float planeY = _plane.transform.position.y;
 
-            for (int i = 0; i < dandelions.Length; ++i)
+            for (int i = 0; i < particles.Length; ++i)
             {
-                Particle p = dandelions[i];
+                Particle p = particles[i];
 
                 if (p.position.y < planeY)
                 {
@@ -117,11 +117,11 @@ public class MachineRocketSmoke : MonoBehaviour {
 
                     p.energy *= 0.5f;
 
-                    dandelions[i] = p;
+                    particles[i] = p;
                 }
             }
 
-            _smoke.particles = dandelions;
+            _smoke.particles = particles;
         }
     }
 }

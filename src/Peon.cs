@@ -154,9 +154,9 @@ public class Peon : Enemy
 		{
 			// Heads for whichever director target is farther. A peon closer to the left target
 			// walks right.
-			Vector3 directorPos = _director._leftTarget.transform.position;
+			Vector3 leftTargetPos = _director._leftTarget.transform.position;
 			
-			if (Mathf.Abs(directorPos.x - transform.position.x) < Mathf.Abs(_director._rightTarget.transform.position.x - transform.position.x))
+			if (Mathf.Abs(leftTargetPos.x - transform.position.x) < Mathf.Abs(_director._rightTarget.transform.position.x - transform.position.x))
 			{
 				_moveDirection = 1;
 				_optimalGoal = _director._rightTarget.gameObject;
@@ -174,9 +174,9 @@ public class Peon : Enemy
 		_currentGoal = _optimalGoal;
 		_myState = State.IDLE;
 
-		Animation peonAnimManager = GetComponentInChildren<Animation>();
-		if (peonAnimManager == null) Debug.Log("anim == null in " + gameObject.name);
-		_animationManager.MyAnimation = peonAnimManager;
+		Animation peonAnimation = GetComponentInChildren<Animation>();
+		if (peonAnimation == null) Debug.Log("anim == null in " + gameObject.name);
+		_animationManager.MyAnimation = peonAnimation;
 	}
 	
 	protected override void FixedUpdate()
@@ -750,16 +750,16 @@ public class Peon : Enemy
 			else
 			{
 				// A hit on this peon's own body is dropped, so it never climbs or attacks itself.
-				Peon ClimbTarget = _proximity[i].GetComponent<Peon>();			
+				Peon peon = _proximity[i].GetComponent<Peon>();			
 				
-				if (ClimbTarget == this)
+				if (peon == this)
 				{
-					ClimbTarget = null;
+					peon = null;
 					_proximity[i] = null;
 				}
-				else if(ClimbTarget != null)
+				else if(peon != null)
 				{
-					_proximity[i] = ClimbTarget._myTrigger.gameObject;
+					_proximity[i] = peon._myTrigger.gameObject;
 				}
 			}
 		}
@@ -893,34 +893,34 @@ public class Peon : Enemy
 		// the peon is out of it.
 		if (_proximity[climbingPointToLookAt1] != null)
 		{
-			OneWayWall temp = _proximity[climbingPointToLookAt1].GetComponent<OneWayWall>();
-			if(temp != null && temp._passingObjects.Contains(gameObject))
+			OneWayWall oneWayWall = _proximity[climbingPointToLookAt1].GetComponent<OneWayWall>();
+			if(oneWayWall != null && oneWayWall._passingObjects.Contains(gameObject))
 			{
 				_proximity[climbingPointToLookAt1] = null;
 				_canMove = true;
-				_cachedWall = temp;
+				_cachedWall = oneWayWall;
 			}
 		}
 		
 		if (_proximity[climbingPointToLookAt2] != null)
 		{
-			OneWayWall temp = _proximity[climbingPointToLookAt2].GetComponent<OneWayWall>();
-			if(temp != null && temp._passingObjects.Contains(gameObject))
+			OneWayWall oneWayWall = _proximity[climbingPointToLookAt2].GetComponent<OneWayWall>();
+			if(oneWayWall != null && oneWayWall._passingObjects.Contains(gameObject))
 			{
 				_proximity[climbingPointToLookAt2] = null;
 				_canMove = true;
-				_cachedWall = temp;
+				_cachedWall = oneWayWall;
 			}
 		}
 		
 		if (_proximity[climbingPointToLookAt3] != null)
 		{
-			OneWayWall temp = _proximity[climbingPointToLookAt3].GetComponent<OneWayWall>();
-			if(temp != null && temp._passingObjects.Contains(gameObject))
+			OneWayWall oneWayWall = _proximity[climbingPointToLookAt3].GetComponent<OneWayWall>();
+			if(oneWayWall != null && oneWayWall._passingObjects.Contains(gameObject))
 			{
 				_proximity[climbingPointToLookAt3] = null;
 				_canMove = true;
-				_cachedWall = temp;
+				_cachedWall = oneWayWall;
 			}
 		}
 		

@@ -75,11 +75,9 @@ public class PeonAnimationManager : MonoBehaviour
 		// Move to the start point for climbing
 		if ( _movingToClimbStartPoint )
 		{
-			float climbStartTransformPos = _climbStartDistance;
-			
 			// Distance is measured on the absolute local x, so it works for either facing; with a
 			// start distance of 0.5 and x at -0.2, 0.3 is left.
-			float distanceLeft = Mathf.Abs( Mathf.Abs( _animation.transform.localPosition.x ) - climbStartTransformPos );
+			float distanceLeft = Mathf.Abs( Mathf.Abs( _animation.transform.localPosition.x ) - _climbStartDistance );
 			
 			// Snap once the remaining gap is within one step; otherwise the next step would
 			// overshoot the start point.
@@ -89,7 +87,7 @@ public class PeonAnimationManager : MonoBehaviour
 			}
 			else
 			{
-				_animation.transform.localPosition = new Vector3( climbStartTransformPos * _peon.MoveDirection, 0, 0 );
+				_animation.transform.localPosition = new Vector3( _climbStartDistance * _peon.MoveDirection, 0, 0 );
 				_movingToClimbStartPoint = false;
 				PlayAnimation( "idle" );
 			}

@@ -19,11 +19,11 @@ public class SpecialHitPoints : HitPoints
 		// death.
 		base.TakeDamage(amount);
 
-		BaseMaterialModifier bmm = gameObject.GetComponent<BaseMaterialModifier>();
+		BaseMaterialModifier materialModifier = gameObject.GetComponent<BaseMaterialModifier>();
 
-		if (bmm)
+		if (materialModifier)
 		{
-			bmm.ActivateFlashing(Globals.sRed, 1, 0.2f);
+			materialModifier.ActivateFlashing(Globals.sRed, 1, 0.2f);
 		}
 		else
 		{

@@ -11,9 +11,9 @@ public class TurretPeonAnimations : MonoBehaviour
 		int priority = 2;
 
 		// idle
-		AnimationState test = animation[ "idle" ];
-		test.layer = priority;
-		test.blendMode = AnimationBlendMode.Additive;
-		test.wrapMode = WrapMode.Loop;
+		AnimationState idle = animation[ "idle" ];
+		idle.layer = priority;
+		idle.blendMode = AnimationBlendMode.Additive;
+		idle.wrapMode = WrapMode.Loop;
 	}
 }
